@@ -1,0 +1,32 @@
+using System;
+
+namespace TALTEDEX.Interface
+{
+    /// <summary>
+    /// Holds an error code chosen at construction, which ErrorCode() returns, and a prefixed text.
+    /// </summary>
+    public class GenericDataException : Exception
+    {
+
+        private string Text;
+        private tErrorCode Code;
+
+        public enum tErrorCode
+        {
+            Less_Data,
+            StreamToShort,
+            unknownError
+        }
+
+        public GenericDataException(tErrorCode code, string Message)
+        {
+            Code = code;
+            Text = "Generic Data Error: " + Message;
+        }
+
+        public tErrorCode ErrorCode()
+        {
+            return Code;
+        }
+    }
+}
