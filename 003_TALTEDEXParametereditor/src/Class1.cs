@@ -244,7 +244,7 @@ namespace TALTEDEX.Parametereditor
                 MessageBox.Show("Error not found on device");
                 return;
             }
-            MemoryArea errDefMem = new MemoryArea(address, Logfenster.DeviceEntryLogmessage.ErrorDefinition.SizeErrorDefinition, dev);
+            MemoryArea errDefMem = new MemoryArea(address, (uint)Logfenster.DeviceEntryLogmessage.ErrorDefinition.SizeErrorDefinition, dev);
             errDefMem.ReadCompleted += ErrorDescriptionsReadCompleted;
             // The error definition is read in the background. ErrorDescriptionsReadCompleted takes
             // over once the memory transfer has finished.
@@ -313,7 +313,7 @@ namespace TALTEDEX.Parametereditor
             // after every change. A tag that is replaced can never match again, so the loop ends.
             while (m.Success)
             {
-                Group g = m.Groups[0];
+                System.Text.RegularExpressions.Group g = m.Groups[0];
                 try
                 {
                     // Convert.ToUInt16 fails on anything that is not a number from 0 to 65535, for
@@ -364,7 +364,7 @@ namespace TALTEDEX.Parametereditor
             Match m = tagExp.Match(Description);
             while (m.Success)
             {
-                Group g = m.Groups[0];
+                System.Text.RegularExpressions.Group g = m.Groups[0];
                 try
                 {
                     ID = Convert.ToUInt16(m.Groups[1].Value);
@@ -507,10 +507,10 @@ namespace TALTEDEX.Parametereditor
             {
                 htmlCode = Regex.Replace(htmlCode,@"<!-- Values { -->(?:.|\n)*<!-- Values } -->", "");
             }
-            htmlCode = htmlCode.Replace("{AccesViewer}", AccesRestrictionsStrDe(p, AccesRestrictions.Viewer_R, AccesRestrictions.Viewer_W));
-            htmlCode = htmlCode.Replace("{AccesUser}", AccesRestrictionsStrDe(p, AccesRestrictions.User_R, AccesRestrictions.User_W));
-            htmlCode = htmlCode.Replace("{AccesProfessional}", AccesRestrictionsStrDe(p, AccesRestrictions.Professional_R, AccesRestrictions.Professional_W));
-            htmlCode = htmlCode.Replace("{AccesDeveloper}", AccesRestrictionsStrDe(p, AccesRestrictions.Developer_R, AccesRestrictions.Developer_W));
+            htmlCode = htmlCode.Replace("{AccesViewer}", AccesRestrictionsStrDe(p, AccesRestrictions.VIEWER_READ, AccesRestrictions.VIEWER_WRITE));
+            htmlCode = htmlCode.Replace("{AccesUser}", AccesRestrictionsStrDe(p, AccesRestrictions.USER_READ, AccesRestrictions.USER_WRITE));
+            htmlCode = htmlCode.Replace("{AccesProfessional}", AccesRestrictionsStrDe(p, AccesRestrictions.PROFESSIONAL_READ, AccesRestrictions.PROFESSIONAL_WRITE));
+            htmlCode = htmlCode.Replace("{AccesDeveloper}", AccesRestrictionsStrDe(p, AccesRestrictions.DEVELOPER_READ, AccesRestrictions.DEVELOPER_WRITE));
             if (!p.FlagIsNoFileRead)
             {
                 htmlCode = Regex.Replace(htmlCode, @"<!-- ParameterFlagNoFileOverwrite { -->(?:.|\n)*<!-- ParameterFlagNoFileOverwrite } -->", "");

@@ -384,7 +384,7 @@ namespace TALTEDEX.Parametereditor
 
         static bool IsParameterOkForScope(Parameter p)
         {
-            if (p.DataType == Parameter.DataTypes.STRING)
+            if (p.DataType == Parameter.DataTypes.TYPE_string)
                 return false;
             return true;
         }

@@ -172,6 +172,7 @@ namespace TALTEDEX.Parametereditor
             set
             {
                 this._AcceptParameterDrop = value;
+                this.AllowDrop = value;
             }
         }
 
@@ -579,27 +580,27 @@ namespace TALTEDEX.Parametereditor
             int tmp = 0;
             if (this._ShowParaID)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithParaID;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID;
             }
             if (this._ShowDevice)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithDevice;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDevice;
             }
             if (this._ShowName)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithName;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithName;
             }
             if (this._ShowValue)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithValue;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithValue;
             }
             if (this._ShowDescription)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithDescription;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDescription;
             }
             if (this._ShowDataType)
             {
-                Columns[tmp++].Width = Parametereditor.Properties.Settings.Default.ColumnWithDataType;
+                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDataType;
             }
         }
 

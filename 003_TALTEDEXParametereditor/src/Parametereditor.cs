@@ -23,6 +23,10 @@ namespace TALTEDEX.Parametereditor
         public Parametereditor(EventHandler LabNotifocationHandler, List<DockFenster_info> Docklist)
         {
             InitializeComponent();
+            // Mono has no WebView2 runtime: the control would end the program at its first paint, so it stays hidden
+            // and the other tabs keep working.
+            if (Type.GetType("Mono.Runtime") != null)
+                webView2Control.Visible = false;
             LabNotification = LabNotifocationHandler;
             ListViews = new List<DockParaListView>();
             CustomViews = new List<CustomView>();
@@ -448,6 +452,7 @@ namespace TALTEDEX.Parametereditor
             v.MouseDoubleClickParaID += new EventHandler(ParameterListView_MouseDoubleClickParaID);
             v.MouseDoubleClickValue += new EventHandler(ParameterListView_MouseDoubleClickValue);
             v.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
+            v.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
             v.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
             v.MouseDownName += ListViewParameter_MouseDownParaID;
             v.KeyDown += ListViewParameter_KeyDown;
@@ -572,6 +577,16 @@ namespace TALTEDEX.Parametereditor
                 }
             }
             view.EndUpdate();
+        }
+
+        /// <summary>
+        /// Shows the help page of the parameter in the Help tab.
+        /// </summary>
+        void ParameterListView_MouseDoubleClickDescription(object sender, EventArgs e)
+        {
+            ParameterListView.ParameterListViewItemClickEventArgs ev = (ParameterListView.ParameterListViewItemClickEventArgs)e;
+            if (ev.Info.GetType() == typeof(ParameterListView.ParameterListViewItemInfo))
+                ParameterDescription.Show(((ParameterListView.ParameterListViewItemInfo)ev.Info).Parameter);
         }
 
         /// <summary>
@@ -1732,7 +1747,7 @@ namespace TALTEDEX.Parametereditor
 
                     // Reads synchronously from the device on the worker thread.
                     paraList.Parameter.ReadFromDevice();
-                    Object[] data = paraList.Parameter[paraList.SubID];
+                    string data = paraList.Parameter[paraList.SubID];
                     try
                     {
                         // The raw value of the sub ID must convert to a double. Non-numeric values
@@ -2024,6 +2039,7 @@ namespace TALTEDEX.Parametereditor
                     paraList[para.Device].Add(para);
                 }
             }
+            ParaInterface.ReadParameterListDone += new EventHandler(ReadParameterListDone_Event);
             ParaInterface.ReadParameterList(paraList, true, false, paraList.Count);
 
 
@@ -2326,7 +2342,7 @@ namespace TALTEDEX.Parametereditor
                         Parameter paraDest;
                         // Only source parameters that exist in the filtered list and have at least
                         // one of the bits in 0xAA set in AccessModes are written.
-                        if (filteredParameterList.TryGetValue(paraSource.ParameterID, out paraDest) && ((paraSource.AccessModes & 0xAA) > 0))
+                        if (filteredParameterList.TryGetValue(paraSource.ParameterID, out paraDest) && (((int)paraSource.AccessModes & 0xAA) > 0))
                         {
                             if (writeEnableProtectedParametersToolStripMenuItem.Checked || !paraDest.FlagSpecialWriteEnableNeccessary)
                             {

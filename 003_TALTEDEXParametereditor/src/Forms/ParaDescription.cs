@@ -87,7 +87,7 @@ namespace TALTEDEX.Parametereditor.Forms
             Match m = r.Match(Description);
             while (m.Success)
             {
-                Group g = m.Groups[0];
+                System.Text.RegularExpressions.Group g = m.Groups[0];
                 ID = Convert.ToUInt16(m.Groups[1].Value);
                 if (dev.Parameters.ContainsKey(ID))
                 {
@@ -216,7 +216,7 @@ namespace TALTEDEX.Parametereditor.Forms
             // Zugriffsrechte
             HtmlStr = HtmlStr.Replace("{SubIDCount}", p.SubIDCount.ToString());
             HtmlStr = HtmlStr.Replace("{Datatype}", p.DataTypeString());
-            if ((p.AccessModes & Parameter.AccesRestrictions.AllRead) != 0)
+            if ((p.AccessModes & (Parameter.AccesRestrictions.VIEWER_READ | Parameter.AccesRestrictions.USER_READ | Parameter.AccesRestrictions.PROFESSIONAL_READ | Parameter.AccesRestrictions.DEVELOPER_READ)) != 0)
             {
                 HtmlStr = HtmlStr.Replace("{Minimum}", WebUtility.HtmlEncode(p.MinValueStr.ToString()));
                 HtmlStr = HtmlStr.Replace("{Maximum}", WebUtility.HtmlEncode(p.MaxValueStr.ToString()));
@@ -225,10 +225,10 @@ namespace TALTEDEX.Parametereditor.Forms
             else
                 HtmlStr = Regex.Replace(HtmlStr, "<!-- Values { -->(?:.|\\n)*<!-- Values } -->", "");
 
-            HtmlStr = HtmlStr.Replace("{AccesViewer}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.ViewerRead, Parameter.AccesRestrictions.ViewerWrite));
-            HtmlStr = HtmlStr.Replace("{AccesUser}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.UserRead, Parameter.AccesRestrictions.UserWrite));
-            HtmlStr = HtmlStr.Replace("{AccesProfessional}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.ProfessionalRead, Parameter.AccesRestrictions.ProfessionalWrite));
-            HtmlStr = HtmlStr.Replace("{AccesDeveloper}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.DevRead, Parameter.AccesRestrictions.DevWrite));
+            HtmlStr = HtmlStr.Replace("{AccesViewer}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.VIEWER_READ, Parameter.AccesRestrictions.VIEWER_WRITE));
+            HtmlStr = HtmlStr.Replace("{AccesUser}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.USER_READ, Parameter.AccesRestrictions.USER_WRITE));
+            HtmlStr = HtmlStr.Replace("{AccesProfessional}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.PROFESSIONAL_READ, Parameter.AccesRestrictions.PROFESSIONAL_WRITE));
+            HtmlStr = HtmlStr.Replace("{AccesDeveloper}", AccesRestrictionsStrDe(p, Parameter.AccesRestrictions.DEVELOPER_READ, Parameter.AccesRestrictions.DEVELOPER_WRITE));
             if (!p.FlagIsNoFileRead)
                 HtmlStr = Regex.Replace(HtmlStr, "<!-- ParameterFlagNoFileOverwrite { -->(?:.|\\n)*<!-- ParameterFlagNoFileOverwrite } -->", "");
             if (!p.FlagSpecialWriteEnableNeccessary)
@@ -269,36 +269,36 @@ namespace TALTEDEX.Parametereditor.Forms
 
         private void ParaDescription_Load(object sender, EventArgs e)
         {
-            if (Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Width == 0)
+            if (TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Width == 0)
             {
-                Parametereditor.Properties.Settings.Default.Upgrade();
+                TALTEDEX.Parametereditor.Properties.Settings.Default.Upgrade();
             }
-            if (Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Width == 0 || Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Height == 0)
+            if (TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Width == 0 || TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize.Height == 0)
             {
                 return;
             }
 
-            WindowState = Parametereditor.Properties.Settings.Default.ParaDescriptionState;
+            WindowState = TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionState;
             if (WindowState == FormWindowState.Minimized) WindowState = FormWindowState.Normal;
-            Location = Parametereditor.Properties.Settings.Default.ParaDescriptionLocation;
-            Size = Parametereditor.Properties.Settings.Default.ParaDescriptionSize;
+            Location = TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionLocation;
+            Size = TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize;
         }
 
         private void ParaDescription_FormClosing(object sender, FormClosingEventArgs e)
         {
-            Parametereditor.Properties.Settings.Default.ParaDescriptionState = WindowState;
+            TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionState = WindowState;
 
             if (WindowState == FormWindowState.Normal)
             {
-                Parametereditor.Properties.Settings.Default.ParaDescriptionLocation = this.Location;
-                Parametereditor.Properties.Settings.Default.ParaDescriptionSize = this.Size;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionLocation = this.Location;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize = this.Size;
             }
             else
             {
-                Parametereditor.Properties.Settings.Default.ParaDescriptionLocation = this.RestoreBounds.Location;
-                Parametereditor.Properties.Settings.Default.ParaDescriptionSize = this.RestoreBounds.Size;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionLocation = this.RestoreBounds.Location;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionSize = this.RestoreBounds.Size;
             }
-            Parametereditor.Properties.Settings.Default.Save();
+            TALTEDEX.Parametereditor.Properties.Settings.Default.Save();
         }
 
         void cleanUp()

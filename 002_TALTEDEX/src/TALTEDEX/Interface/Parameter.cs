@@ -638,7 +638,8 @@ namespace TALTEDEX.Interface
             TYPE_float32 = 8,
             TYPE_float64 = 9,
             TYPE_boolean = 10,
-            TYPE_string = 11
+            TYPE_string = 11,
+            Linker = 12
         }
 
         public static int DataTypeSize(DataTypes dt)
