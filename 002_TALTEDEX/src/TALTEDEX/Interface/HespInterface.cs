@@ -1118,7 +1118,7 @@ namespace TALTEDEX.Interface
                 }
                 if(DeviceRemoved != null)
                     DeviceRemoved(this, new DeviceEventArg(this.Device));
-                throw new ParameterTransferException(0, p.ParaID, SubID);
+                throw new ParameterTransferException(this.Device, p.ParaID, SubID, "no answer");
             }
         }
 
@@ -1138,7 +1138,7 @@ namespace TALTEDEX.Interface
                         return;
                     }
                 }
-                throw new ParameterTransferException(0, p.ParaID, SubID);
+                throw new ParameterTransferException(this.Device, p.ParaID, SubID, "no answer");
             }
         }
         #endregion

@@ -425,6 +425,8 @@ namespace TALTEDEX.Interface
             return ValueFormat(SubID, Unit, true);
         }
 
+        public string Value() { return Value(0); }
+
         /// <summary>
         /// Formats and returns the <paramref name="SubID"/> of Value
         /// </summary>

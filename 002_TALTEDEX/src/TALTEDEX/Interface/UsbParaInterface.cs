@@ -837,6 +837,8 @@ namespace TALTEDEX.Interface
             }
             return USB_ParameterSchreiben(p, SubID, value);
         }
+
+        public bool WriteToDevice<T>(Parameter p, T[] values) { return USB_ParameterSchreiben(p, values); }
         public bool WriteToDevice<T>(Parameter p, ushort SubID, T value)
         {
 

@@ -5,6 +5,32 @@ using System.Windows.Forms;
 namespace TALTEDEX.Interface
 {
 	/// <summary>
+	/// The transport of one device: reads and writes its parameters and memory.
+	/// Implemented by every parameter interface (TCP, serial, USB, UDP, CAN, file, offline).
+	/// </summary>
+	public interface iParaInterface
+	{
+		event EventHandler DeviceRemoved;
+		event EventHandler ParameterRead;
+		event EventHandler ParameterWritten;
+		string Address { get; }
+		string DeviceName { get; }
+		string[] ReadFromDevice(Parameter p);
+		string ReadFromDevice(Parameter p, UInt16 SubID);
+		bool WriteToDevice(Parameter p, string[] values);
+		bool WriteToDevice(Parameter p, UInt16 SubID, string value);
+		bool WriteToDevice<T>(Parameter p, T[] values);
+		bool WriteToDevice<T>(Parameter p, UInt16 SubID, T value);
+		T ReadFromDevice<T>(Parameter p, UInt16 SubID);
+		T[] ReadFromDevice<T>(Parameter p);
+		bool ReadFromDeviceBurst(List<Parameter> list);
+		bool ReadParameterListBurst(ref Dictionary<ushort, Parameter> list, UInt32 ParameterCount, UInt16 actual_access_level);
+		bool ReadScopeMemoryBurst(ref List<byte> ScopeBuffer, ref ProgressBar progress, ref Label TimeLabel);
+		bool ReadMemoryFromDeviceBurst(List<MemoryArea> list);
+		bool ReadFromDeviceBackground(Parameter p);
+	}
+
+	/// <summary>
 	/// This Exception is used when a Parameterinterface Error Occures
 	/// </summary>
 	public class ParaInterfaceException : Exception

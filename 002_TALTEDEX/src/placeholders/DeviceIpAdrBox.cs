@@ -1,0 +1,17 @@
+// PLACEHOLDER (core); owned by "lab".
+using System.Collections;
+using System.Windows.Forms;
+
+namespace TALTEDEX.Interface.Forms
+{
+    public class DeviceIpAdrBox : Form
+    {
+        public DeviceIpAdrBoxSettings settings;
+        public ArrayList ip_adressen = new ArrayList();
+
+        public DeviceIpAdrBox(DeviceIpAdrBoxSettings _settings, string header)
+        {
+            settings = _settings;
+        }
+    }
+}

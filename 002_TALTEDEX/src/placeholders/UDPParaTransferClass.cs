@@ -1,0 +1,9 @@
+// PLACEHOLDER (core); owned by "udp".
+namespace TALTEDEX.Interface
+{
+    public class UDPParaTransferClass
+    {
+        public void DropDevice() { }
+        public void sendObject(Parameter_TransferObject o) { }
+    }
+}
