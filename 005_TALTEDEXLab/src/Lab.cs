@@ -761,6 +761,7 @@ namespace TALTEDEX.Lab
 			LabNotificationEventArgs LEA = (LabNotificationEventArgs)e;
 			switch (LEA.command)
 			{
+				case LabNotificationEventArgs.commands.Initialize:
 				case LabNotificationEventArgs.commands.UpdateDeviceList:
 					LookForFileDevices(this, e);
 					break;
