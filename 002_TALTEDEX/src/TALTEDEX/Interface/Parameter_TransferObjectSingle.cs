@@ -104,6 +104,7 @@ namespace TALTEDEX.Interface
             Parameter_TransferObject.logger.Warn("Resend Parameter with id " + _p.ParameterID.ToString() + ". Subids " + receivedSubIDs.ToString() + " of " + _p.SubIDCount.ToString() + " received");
             //Restart!
             receivedSubIDs = 0;
+            ReceivedDataBuffer = null;
 
         }
 
