@@ -22,10 +22,13 @@ namespace TALTEDEX.Tests
             Assert.False(pi.AddDevice(new Device(pi, new TestInterface(), Device.CommInterfaceType.ComInterfaceEthernet)));
             first.Remove();
             Assert.Empty(pi.Devices);
-            Assert.True(pi.AddDevice(new Device(pi, new TestInterface(), Device.CommInterfaceType.ComInterfaceEthernet)));
+            TestInterface second = new TestInterface();
+            Assert.True(pi.AddDevice(new Device(pi, second, Device.CommInterfaceType.ComInterfaceEthernet)));
 
             Assert.Equal("found lost reconnect", events);
             Assert.Same(dev, Assert.Single(pi.Devices.Values));
+            Assert.Same(second, dev.PInterfaceHandler);
+            Assert.Same(dev, second.Device);
         }
 
         [Fact]

@@ -16,6 +16,7 @@ namespace TALTEDEX.Tests
         public event EventHandler ParameterWritten;
         public string Address { get; set; } = "test:1";
         public string DeviceName => "TestDevice";
+        public Device Device;
         public int Reads;
         public bool MemoryFails;
 

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Serialization;
 using log4net;
@@ -101,6 +102,11 @@ namespace TALTEDEX.Interface
                 }
             }
             dev.ParaInterface = this;
+            // The interfaces name their device in events and exceptions through a field Device
+            // that nothing else sets.
+            FieldInfo deviceField = dev.PInterfaceHandler.GetType().GetField("Device", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (deviceField != null && deviceField.FieldType == typeof(Device))
+                deviceField.SetValue(dev.PInterfaceHandler, dev);
             dev.PInterfaceHandler.DeviceRemoved += Interface_DeviceRemoved;
             dev.PInterfaceHandler.ParameterRead += Interface_ParameterRead;
             dev.PInterfaceHandler.ParameterWritten += Interface_ParameterWritten;
