@@ -43,21 +43,28 @@ namespace TALTEDEX.Tests
             pi.ReadParameterListDone += (s, e) => cycles++;
 
             pi.TransferListAddParameterOnce(dev.Parameters[101]);
-            Thread.Sleep(500);
+            Assert.True(WaitFor(() => cycles == 1));
+            Thread.Sleep(300);
             Assert.Equal(1, reads);
             Assert.Equal(1, cycles);
 
             pi.TransferListAddParameter(dev.Parameters[100]);
             pi.TransferListAddParameter(dev.Parameters[100]);
             pi.TransferListRemoveParameter(dev.Parameters[100]);
-            Thread.Sleep(500);
-            Assert.True(cycles > 2);
+            Assert.True(WaitFor(() => cycles > 3));
             pi.TransferListRemoveParameter(dev.Parameters[100], 1);
-            Thread.Sleep(300);
+            Thread.Sleep(1000);
             int after = iface.Reads;
-            Thread.Sleep(300);
+            Thread.Sleep(500);
             Assert.Equal(after, iface.Reads);
             pi.ShutDown();
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+            return condition();
         }
 
         [Fact]
