@@ -23,7 +23,7 @@ namespace TALTEDEX.Scope
                 case 3: this.zedGraphScope.GraphPane.GetImage().Save(file, ImageFormat.Jpeg); break;
                 case 4: this.zedGraphScope.GraphPane.GetImage().Save(file, ImageFormat.Tiff); break;
                 case 5: this.zedGraphScope.GraphPane.GetImage().Save(file, ImageFormat.Bmp); break;
-                case 6: this.zedGraphScope.SaveEmfFile(file); break;
+                case 6: this.zedGraphScope.GraphPane.GetImage().Save(file, ImageFormat.Emf); break;
                 case 7: File.WriteAllText(file, this.CurvesAsCSV()); break;
                 default: this.zedGraphScope.GraphPane.GetImage().Save(file, ImageFormat.Png); break;
             }

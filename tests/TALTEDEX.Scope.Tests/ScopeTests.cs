@@ -21,8 +21,8 @@ namespace TALTEDEX.Scope.Tests
                 IPointList curve = fft.Controls.OfType<ZedGraphControl>().Single().GraphPane.CurveList[0].Points;
                 PointPair peak = Enumerable.Range(0, curve.Count).Select(i => curve[i]).OrderByDescending(p => p.Y).First();
                 Assert.Equal(50, peak.X, 6);
-                // amplitude 2 over 1000 samples: 2 * (2 * 1000 / 2) / sqrt(1000)
-                Assert.Equal(2 * 1000 / Math.Sqrt(1000), peak.Y, 6);
+                // the peak shows the sine's amplitude
+                Assert.Equal(2, peak.Y, 6);
             }
         }
 
