@@ -540,7 +540,7 @@ namespace TALTEDEX.Lab.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("500")]
+        [global::System.Configuration.DefaultSettingValueAttribute("1000")]
         public int CANTimeout {
             get {
                 return ((int)(this["CANTimeout"]));
@@ -552,7 +552,7 @@ namespace TALTEDEX.Lab.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("2047")]
+        [global::System.Configuration.DefaultSettingValueAttribute("1792")]
         public int CANBroadcastID {
             get {
                 return ((int)(this["CANBroadcastID"]));
@@ -588,7 +588,7 @@ namespace TALTEDEX.Lab.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("1")]
+        [global::System.Configuration.DefaultSettingValueAttribute("288")]
         public ushort CANDefaultAddress {
             get {
                 return ((ushort)(this["CANDefaultAddress"]));
