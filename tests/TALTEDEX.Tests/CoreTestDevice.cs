@@ -52,7 +52,7 @@ namespace TALTEDEX.Tests
             dev.Name = "Pump";
             Add(dev, 100, Parameter.DataTypes.TYPE_int32, 3, 0, 1000, 10, 20, 30);
             Add(dev, 101, Parameter.DataTypes.TYPE_float32, 1, -1f, 1f, 0.25f);
-            Add(dev, 102, Parameter.DataTypes.TYPE_string, 2, (ushort)0, (ushort)16, "eins", "zwei");
+            Add(dev, 102, Parameter.DataTypes.TYPE_string, 2, (ushort)0, (ushort)16, "eins", "grün");
             dev.DeviceInitialize(false, null);
             return dev;
         }

@@ -63,7 +63,7 @@ namespace TALTEDEX.Tests
             Assert.Equal("Pump", back.Name);
             Assert.Equal(new object[] { 10, 20, 30 }, back.Parameters[100].Data);
             Assert.Equal(0.25f, back.Parameters[101].Data[0]);
-            Assert.Equal(new object[] { "eins", "zwei" }, back.Parameters[102].Data);
+            Assert.Equal(new object[] { "eins", "grün" }, back.Parameters[102].Data);
             Assert.Equal(1000, back.Parameters[100]._MaxValue);
             Assert.Equal(extension == ".xml" ? Device.CommInterfaceType.ComInterfaceXmlFile : Device.CommInterfaceType.FILE, back.ConnectionType);
             Assert.Equal(0, back.Access_Level);

@@ -365,7 +365,8 @@ namespace TALTEDEX.Interface
         }
 
         /// <summary>
-        /// The .bpf layout (little-endian, strings as BinaryWriter strings): u32 "TBPF", Name,
+        /// The .bpf layout (little-endian, strings as UTF-8 BinaryWriter strings, as FileParaInterface
+        /// reads them): u32 "TBPF", Name,
         /// Version, UserName, u16 group count, per group GroupID, ParentGroupID, Name; u16 parameter
         /// count, per parameter ParaID, GroupID, SubIDCount, DataType, Access (u16 each), u32 Flags,
         /// Name, Description, Unit, Scaling, SubstitutionTextString, min/max/default as
@@ -378,7 +379,7 @@ namespace TALTEDEX.Interface
             List<Parameter> list = paras.ToList();
             using (FileStream fs = File.Create(file))
             {
-                BinaryWriter w = new BinaryWriter(fs, Encoding.GetEncoding(28591));
+                BinaryWriter w = new BinaryWriter(fs);
                 w.Write(BpfIdentifier);
                 w.Write(Name);
                 w.Write(Version);
@@ -413,9 +414,11 @@ namespace TALTEDEX.Interface
                         for (int i = 0; i < p.AnzahlWerte; i++)
                         {
                             string s = (p._Data[i] as string) ?? "";
-                            byte[] value = Generic.GetValueData(p, s.Length >= slot ? s.Substring(0, slot - 1) : s);
-                            w.Write(value);
-                            w.Write(new byte[slot - value.Length]);
+                            while (Encoding.UTF8.GetByteCount(s) >= slot)
+                                s = s.Substring(0, s.Length - 1);
+                            long start = fs.Position;
+                            w.Write(s);
+                            w.Write(new byte[slot - (fs.Position - start)]);
                         }
                     }
                     else
@@ -438,7 +441,7 @@ namespace TALTEDEX.Interface
             FileParaInterface fileInterface = new FileParaInterface(file);
             using (FileStream fs = File.OpenRead(file))
             {
-                BinaryReader r = new BinaryReader(fs, Encoding.GetEncoding(28591));
+                BinaryReader r = new BinaryReader(fs);
                 if (r.ReadUInt32() != BpfIdentifier)
                     throw new GenericDataException(GenericDataException.tErrorCode.unknownError, file + " is no parameter file");
                 Name = r.ReadString();
