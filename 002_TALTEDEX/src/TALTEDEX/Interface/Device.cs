@@ -92,21 +92,19 @@ namespace TALTEDEX.Interface
         /// <summary>
         /// A device read from a binary log file.
         /// </summary>
-        public Device(string name)
+        public Device(string name) : this((TALTEDEXParaInterface)null)
         {
             Name = name;
-            ConnectionType = CommInterfaceType.LogFile;
-            PInterfaceHandler = new LogFileParaInterface();
         }
 
         /// <summary>
-        /// A device that is not connected.
+        /// A device that is not connected; its values are the ones it holds (log files).
         /// </summary>
         public Device(TALTEDEXParaInterface pi)
         {
             ParaInterface = pi;
-            ConnectionType = CommInterfaceType.ComInterfaceOffline;
-            PInterfaceHandler = new OfflineParaInterface();
+            ConnectionType = CommInterfaceType.Offline;
+            PInterfaceHandler = new LogFileParaInterface();
         }
 
         /// <summary>
@@ -338,6 +336,7 @@ namespace TALTEDEX.Interface
             if (Path.GetExtension(file).ToLowerInvariant() == ".xml")
             {
                 dev.ConnectionType = CommInterfaceType.ComInterfaceXmlFile;
+                dev.PInterfaceHandler = new OfflineParaInterface();
                 dev.ReadXmlFile(file);
             }
             else

@@ -170,8 +170,18 @@ namespace TALTEDEX.Interface
                 DeviceLost(this, new DeviceEventArg(dev));
         }
 
+        /// <summary>
+        /// Forgets the offline devices and the lost ones; the lost ones are marked Offline for the
+        /// windows that still show them.
+        /// </summary>
         public void RemoveOfflineDevices()
         {
+            lock (LostDevices)
+            {
+                foreach (Device d in LostDevices)
+                    d.ConnectionType = Device.CommInterfaceType.Offline;
+                LostDevices.Clear();
+            }
             OfflineDevices.Clear();
             if (OfflineDevicesRemoved != null)
                 OfflineDevicesRemoved(this, EventArgs.Empty);
