@@ -58,7 +58,7 @@ namespace TALTEDEX.Parametereditor
         private void comboBoxDevice_SelectedIndexChanged(object sender, EventArgs e)
         {
             listBoxDevice.Items.Clear();
-            foreach (Parameter p in Devices[comboBoxDevice.SelectedIndex].Parameters.Values.OrderBy(p => p.ParaID))
+            foreach (Parameter p in Devices[comboBoxDevice.SelectedIndex].Parameters.Values.OrderBy(p => p.ParameterID))
                 if (p.visible || showSystemParameters)
                     listBoxDevice.Items.Add(p);
         }
@@ -73,7 +73,7 @@ namespace TALTEDEX.Parametereditor
         private void listBox_Format(object sender, ListControlConvertEventArgs e)
         {
             Parameter p = (Parameter)e.ListItem;
-            e.Value = p.ParaID.ToString("0000") + " " + p.Name + (p.Device != null ? " (" + p.Device.Description + ")" : "");
+            e.Value = p.ParameterID.ToString("0000") + " " + p.Name + (p.Device != null ? " (" + p.Device.Description + ")" : "");
         }
 
         private void buttonAdd_Click(object sender, EventArgs e)
