@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 
 namespace TALTEDEX.Interface
@@ -116,8 +117,15 @@ namespace TALTEDEX.Interface
             return false;
         }
 
+        /// <summary>
+        /// An area is complete when its last byte has arrived, so every area starts invalid.
+        /// </summary>
         public bool ReadMemoryFromDeviceBurst(List<MemoryArea> list)
         {
+            foreach (MemoryArea area in list)
+            {
+                area.DataValid = false;
+            }
             for (int i = 0; i < list.Count; i += MaxMemoryAreasPerRequest)
             {
                 Parameter_TransferObjectMemory memory = Parameter_TransferObjectMemory.CreateMemoryAreaList(Transfer, list.GetRange(i, Math.Min(MaxMemoryAreasPerRequest, list.Count - i)));
@@ -161,7 +169,7 @@ namespace TALTEDEX.Interface
         {
             int count = Math.Min(values.Length, p.SubIDCount);
             MemoryStream ms = new MemoryStream();
-            BinaryWriter writer = new BinaryWriter(ms);
+            BinaryWriter writer = new BinaryWriter(ms, Encoding.GetEncoding(28591));
             for (int i = 0; i < count; i++)
             {
                 Generic.WriteDataToStream(p, values[i], writer);
@@ -175,7 +183,7 @@ namespace TALTEDEX.Interface
         public bool WriteToDevice<T>(Parameter p, UInt16 SubID, T value)
         {
             MemoryStream ms = new MemoryStream();
-            BinaryWriter writer = new BinaryWriter(ms);
+            BinaryWriter writer = new BinaryWriter(ms, Encoding.GetEncoding(28591));
             Generic.WriteDataToStream(p, value, writer);
             writer.Flush();
             return Exchange(new Parameter_TransferObjectSingle(Transfer, Parameter_TransferObject.PARA_CMD.PARAMETER_WRITE_REQUEST, p, SubID, false, ms.ToArray(), (ushort)ms.Length));

@@ -51,8 +51,10 @@ namespace TALTEDEX.Interface
 
         /// <summary>
         /// The first call gives the object its running id and starts its timer; a call for an
-        /// object that is still pending is a resend and counts a retry. Objects that are no longer
-        /// pending (answered, or their device dropped) are not sent again.
+        /// object that is still pending is a resend. Each send carries the number of sends before
+        /// it in its retry byte and counts one up, so the timer drops the device after the first
+        /// send and maxRetries resends. Objects that are no longer pending (answered, or their
+        /// device dropped) are not sent again.
         /// </summary>
         public void sendObject(Parameter_TransferObject o)
         {
@@ -70,16 +72,13 @@ namespace TALTEDEX.Interface
                     pending[o.runningID] = o;
                     o.StartTimeoutTimer(Timeout, MaxRetries);
                 }
-                else if (pending.ContainsKey(o.runningID))
-                {
-                    o.retries++;
-                }
-                else
+                else if (!pending.ContainsKey(o.runningID))
                 {
                     return;
                 }
                 byte[] data = o.toStream(UDP_Data_Version).ToArray();
                 client.Send(data, data.Length, DevEndPoint);
+                o.retries++;
             }
         }
 
@@ -128,7 +127,7 @@ namespace TALTEDEX.Interface
 
         /// <summary>
         /// Every pending transfer fails with a timeout, the socket is closed and the interface
-        /// reports the device as removed.
+        /// reports the device as removed before the waiting calls return.
         /// </summary>
         public void DropDevice()
         {
@@ -146,10 +145,13 @@ namespace TALTEDEX.Interface
                 }
                 pending.Clear();
                 client.Close();
-                Monitor.PulseAll(syncObject);
             }
             logger.Error("UDP Device " + ToString() + " dropped");
             _interface.TransferDeviceDropped();
+            lock (syncObject)
+            {
+                Monitor.PulseAll(syncObject);
+            }
         }
 
         public void Close()
