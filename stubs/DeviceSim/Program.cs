@@ -1,5 +1,9 @@
 // Device stand-in: plays a device for the project's own transport code on this machine (see README).
+//   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
+// TCP on 127.0.0.1:47300 and the USB-HID bridge on 127.0.0.1:47303 by default; --mkpty adds the
+// serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
 using System;
+using System.Threading;
 
 namespace DeviceSim
 {
@@ -7,6 +11,28 @@ namespace DeviceSim
     {
         static int Main(string[] args)
         {
+            int tcp = 47300, usb = 47303;
+            string pty = null, dir = null;
+            byte addr = 1;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--tcp": tcp = int.Parse(args[i + 1]); break;
+                    case "--usb": usb = int.Parse(args[i + 1]); break;
+                    case "--mkpty": pty = args[i + 1]; break;
+                    case "--addr": addr = byte.Parse(args[i + 1]); break;
+                    case "--dir": dir = args[i + 1]; break;
+                    default: Console.Error.WriteLine("unknown option " + args[i]); return 1;
+                }
+            }
+            Sim sim = new Sim(dir);
+            Console.WriteLine("device " + sim.Device.Name + ": " + sim.Device.Params.Count + " parameters");
+            Console.WriteLine("TCP 127.0.0.1:" + sim.StartTcp(tcp));
+            Console.WriteLine("USB bridge 127.0.0.1:" + sim.StartUsb(usb));
+            if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
+            Console.CancelKeyPress += (s, e) => sim.Stop();
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }
