@@ -116,7 +116,7 @@ namespace TALTEDEX.Interface.Forms
 
         private void button_none_Click(object sender, EventArgs e)
         {
-            foreach (int index in checkedListBox1.CheckedIndices)
+            foreach (int index in new ArrayList(checkedListBox1.CheckedIndices))
                 checkedListBox1.SetItemChecked(index, false);
         }
 
