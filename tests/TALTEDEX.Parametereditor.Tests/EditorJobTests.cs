@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using TALTEDEX.Interface;
+using TALTEDEX.PlugIn;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+
+namespace TALTEDEX.Parametereditor.Tests
+{
+    /// <summary>
+    /// The editor opened through its plugin class as the Lab opens it, on an interface that found the device
+    /// stand-in over TCP. Parameter 101 (group 3) is an uint8 with limits 0..200, 312 the device clock.
+    /// </summary>
+    public class EditorJobTests : IDisposable
+    {
+        readonly DeviceSim.Sim sim = new DeviceSim.Sim();
+        readonly TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+        readonly PlugInParametereditor plugin = new PlugInParametereditor();
+        readonly Parametereditor editor;
+        readonly Device dev;
+
+        public EditorJobTests()
+        {
+            File.Delete(Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "default.desktop"));
+            dev = Connect(sim);
+            plugin.Initialize(pi, (s, e) => { }, new AvailablePlugins());
+            editor = Field<Parametereditor>(plugin, "editor");
+            WaitFor(() => Tree.Nodes.Count == 1);
+        }
+
+        public void Dispose()
+        {
+            plugin.CloseRequest();
+            pi.ShutDown();
+            sim.Stop();
+        }
+
+        Device Connect(DeviceSim.Sim s)
+        {
+            int before = pi.Devices.Count;
+            pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)s.StartTcp(0), "SIM1", 2000);
+            Device d = pi.Devices.Values.First(x => !x.isInitialized);
+            Assert.True(d.DeviceInitialize(false, pi.Licenses));
+            return d;
+        }
+
+        TreeView Tree { get { return Field<TreeView>(editor, "TreeViewMain"); } }
+
+        List<DockParaListView> ListViews { get { return Field<List<DockParaListView>>(editor, "ListViews"); } }
+
+        DockParaListView OpenGroupOf(ushort paraId)
+        {
+            Assert.True(editor.OpenParameterGroup(dev, paraId));
+            return ListViews.Single(v => v.Group.Parameters.ContainsKey(paraId));
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        static void WaitFor(Func<bool> done, int ms = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done());
+        }
+
+        static string ValueCell(ParameterListView view, ushort paraId)
+        {
+            foreach (ListViewItem item in view.Items)
+            {
+                ParameterListView.ParameterListViewItemInfo info = (ParameterListView.ParameterListViewItemInfo)item.Tag;
+                if (info.Parameter.ParameterID == paraId)
+                    return item.SubItems.Cast<ListViewItem.ListViewSubItem>().First(s => ((ParameterListView.ListViewItemInfo)s.Tag).SubItemType == ParameterListView.ListViewItemInfo.SubItemInfo.Value).Text;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Opens the inline editor on the row of paraId, types text and presses Return, as the user does.
+        /// </summary>
+        void EditValue(ParameterListView view, ushort paraId, string text)
+        {
+            view.SelectParameter(paraId);
+            Call(editor, "ParameterListView_CreateCustomEditControl", view);
+            Control edit = view.Controls.Cast<Control>().Last();
+            edit.Text = text;
+            Call(editor, "ParameterListView_CustomControl_KeyDown", edit, new KeyEventArgs(Keys.Return));
+        }
+
+        [Fact]
+        public void TreeShowsTheDeviceWithItsGroups()
+        {
+            TreeNode root = Tree.Nodes[0];
+            Assert.Equal(dev.Description, root.Text);
+            Assert.Contains(root.Nodes.Cast<TreeNode>(), n => n.Text == dev.GetGroupByID(3).Name);
+        }
+
+        [Fact]
+        public void ShowParaIdOpensTheGroupWithLiveValues()
+        {
+            plugin.ShowParaID(101, dev);
+            DockParaListView view = ListViews.Single();
+            Assert.Equal(101, view.ListViewParameter.SelectedParameter.ParameterID);
+            sim.Device.Set(101, 0, "9");
+            WaitFor(() => ValueCell(view.ListViewParameter, 101) == "9");
+        }
+
+        [Fact]
+        public void InlineEditorWritesAValueAndRefusesOneAboveItsMaximum()
+        {
+            DockParaListView view = OpenGroupOf(101);
+            EditValue(view.ListViewParameter, 101, "42");
+            Assert.Equal(42, sim.Device.Get(101).Raw[0]);
+            EditValue(view.ListViewParameter, 101, "201");
+            Assert.Equal(42, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
+        public void InlineEditorWritesTheDeviceTextOfTheChosenSubstitutionText()
+        {
+            ParameterWertersatzttexte texts = new ParameterWertersatzttexte { ParaId = 101 };
+            texts.Wertersatztexte.Add(new Wertersatztext("0", "Off"));
+            texts.Wertersatztexte.Add(new Wertersatztext("5", "Half"));
+            dev.SubstitutionalTexts.SubstitutionalTexts.Add(texts);
+            Wertersatztexte.ReInitialize(dev.SubstitutionalTexts);
+            DockParaListView view = OpenGroupOf(101);
+            view.ListViewParameter.SelectParameter(101);
+            Call(editor, "ParameterListView_CreateCustomEditControl", view.ListViewParameter);
+            ComboBox combo = view.ListViewParameter.Controls.OfType<ComboBox>().Single();
+            combo.SelectedIndex = combo.Items.Cast<Wertersatztext>().ToList().FindIndex(t => t.ErsatzText == "Half");
+            Call(editor, "ParameterListView_CustomControl_KeyDown", combo, new KeyEventArgs(Keys.Return));
+            Assert.Equal(5, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
+        public void SetToMaxMinAndDefaultFromTheContextMenu()
+        {
+            DockParaListView view = OpenGroupOf(101);
+            view.ListViewParameter.SelectParameter(101);
+            Call(editor, "ParameterListView_MouseRightClickValue", view.ListViewParameter, EventArgs.Empty);
+            Field<ContextMenuStrip>(editor, "contextMenuStripPara").Close();
+            Field<ToolStripMenuItem>(editor, "maxValueToolStripMenuItem").PerformClick();
+            Assert.Equal(200, sim.Device.Get(101).Raw[0]);
+            Field<ToolStripMenuItem>(editor, "defaultValueToolStripMenuItem").PerformClick();
+            Assert.Equal(0, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
+        public void DoubleClickOnTheIdExpandsTheSubIds()
+        {
+            DockParaListView view = OpenGroupOf(110);
+            view.ListViewParameter.SelectParameter(110);
+            ListViewItem row = view.ListViewParameter.SelectedItems[0];
+            Call(editor, "ParameterListView_MouseDoubleClickParaID", view.ListViewParameter,
+                new ParameterListView.ParameterListViewItemClickEventArgs((ParameterListView.ListViewItemInfo)row.Tag, row));
+            Assert.True(view.ListViewParameter.ParameterExpanded(dev.Parameters[110]));
+            Assert.Equal(100, view.ListViewParameter.Items.Cast<ListViewItem>().Count(i => ((ParameterListView.ParameterListViewItemInfo)i.Tag).Parameter.ParameterID == 110));
+        }
+
+        [Fact]
+        public void DeviceSavedToBpfOpensAgainAsAFileDevice()
+        {
+            sim.Device.Set(101, 0, "77");
+            string file = Path.Combine(Path.GetTempPath(), "pe-test.bpf");
+            Call(editor, "UpdateAllParameterValues", dev);
+            dev.WriteToFile(file, null);
+            Device fileDev = Device.ReadFromFile(file, pi);
+            Assert.Equal("77", fileDev.Parameters[101].Value(0));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void CopyToAnotherDeviceWritesItsParameters()
+        {
+            DeviceSim.Sim sim2 = new DeviceSim.Sim();
+            try
+            {
+                Device dev2 = Connect(sim2);
+                sim.Device.Set(101, 0, "123");
+                dev.ReadFromDevice(101);
+                Tree.SelectedNode = Tree.Nodes.Cast<TreeNode>().First(n => n.Tag != null && ((TreeNodeInfo)n.Tag).Device == dev);
+                ToolStripMenuItem item = new ToolStripMenuItem { Tag = dev2 };
+                Call(editor, "WriteToDevice_Click", item, EventArgs.Empty);
+                Assert.Equal(123, sim2.Device.Get(101).Raw[0]);
+            }
+            finally
+            {
+                sim2.Stop();
+            }
+        }
+
+        [Fact]
+        public void GraphSamplesAParameterOverTimeAndExportsCsv()
+        {
+            Oscilloscope scope = (Oscilloscope)Call(editor, "AddGraphToView");
+            editor.ScopeAddParameter(scope, dev.Parameters[312], 0);
+            Call(editor, "LoadValuesForGraph");
+            Thread.Sleep(1100);
+            Call(editor, "LoadValuesForGraph");
+            ParameterPointPairList series = Field<List<ParameterPointPairList>>(editor, "GraphParaList").Single();
+            Assert.True(series.PointPairList.Count >= 3);
+            Assert.True(series.PointPairList.Last().Y > series.PointPairList.First().Y);
+            scope.UpdateGraph(Field<List<ParameterPointPairList>>(editor, "GraphParaList"));
+            StringWriter csv = new StringWriter();
+            Call(scope, "WriteCsvDataToStream", csv);
+            string[] lines = csv.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.StartsWith("Datum;Uhrzeit;", lines[0]);
+            Assert.True(lines.Length >= 3);
+        }
+
+        [Fact]
+        public void CustomViewSavedToAFileLoadsBack()
+        {
+            DockParaListView view = (DockParaListView)Call(editor, "create_customView");
+            view.ListViewParameter.ParameterAnzeigen(dev.Parameters[101]);
+            view.ListViewParameter.ParameterAnzeigen(dev.Parameters[312]);
+            string file = Path.Combine(Path.GetTempPath(), "pe-test.CustomView");
+            view.SaveToFile(file);
+            DockParaListView loaded = (DockParaListView)Call(editor, "CreateCustomViewFromString", (object)File.ReadAllText(file).Split(','));
+            Assert.Equal(view.Text, loaded.Text);
+            Assert.Equal(new ushort[] { 101, 312 }, loaded.ListViewParameter.Parameters.Select(p => p.ParameterID).OrderBy(i => i));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void DesktopLayoutSavedAndRestored()
+        {
+            OpenGroupOf(101);
+            DockPanel panel = Field<DockPanel>(editor, "DockPanelMain");
+            string file = Path.Combine(Path.GetTempPath(), "pe-test.desktop");
+            panel.SaveAsXml(file);
+            Call(editor, "DockPanelMainCloseAll");
+            Assert.Empty(ListViews);
+            panel.LoadFromXml(file, new DeserializeDockContent(s => (IDockContent)Call(editor, "deserialize_dock", s)));
+            Assert.Equal(3, ListViews.Single().Group.GroupID);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void CyclicLogWritesTheOpenGroupViews()
+        {
+            DockParaListView view = OpenGroupOf(101);
+            string title = view.Text;
+            Parametereditor.replaceInvalidFilenameChars(ref title);
+            string file = Path.Combine(Field<string>(editor, "cyclic_save_data_path"), "Paradata-" + title + ".csv");
+            File.Delete(file);
+            Call(editor, "cyclic_save_Tick", null, EventArgs.Empty);
+            Call(editor, "cyclic_save_Tick", null, EventArgs.Empty);
+            string[] lines = File.ReadAllLines(file);
+            Assert.StartsWith("Time; ", lines[0]);
+            Assert.Contains("TestUInt8", lines[0]);
+            Assert.Equal(3, lines.Length);
+        }
+
+        [Fact]
+        public void ConsoleLinesGoToTheEventsList()
+        {
+            Console.WriteLine("event from a test");
+            ListView events = Field<ListView>(editor, "ListViewEvents");
+            Assert.Equal("event from a test", events.Items[events.Items.Count - 1].SubItems[1].Text);
+        }
+
+        [Fact]
+        public void ColumnChoiceIsSavedAndAppliedToOpenViews()
+        {
+            DockParaListView view = OpenGroupOf(101);
+            bool before = Properties.Settings.Default.ViewDescription;
+            ToolStripMenuItem item = Field<ToolStripMenuItem>(editor, "view_descriptionToolStripMenuItem");
+            try
+            {
+                item.PerformClick();
+                Assert.Equal(!before, Properties.Settings.Default.ViewDescription);
+                Assert.Equal(!before, view.ListViewParameter.ShowDescription);
+            }
+            finally
+            {
+                item.PerformClick();
+            }
+        }
+    }
+}
