@@ -3575,7 +3575,7 @@ namespace TALTEDEX.Log
                 Properties.Settings.Default.Breite_Devlist2;
             this.dataGridView2.Columns[(int)DataGridView2Columns.MessageCounterColumn].Width =
                 Properties.Settings.Default.Breite_Devlist3;
-            this.dataGridView2.Columns[(int)DataGridView2Columns.DevEntryColumn].Width = 0;
+            this.dataGridView2.Columns[(int)DataGridView2Columns.DevEntryColumn].Width = this.DevEntry.MinimumWidth;
             this.dataGridView2.CellContentClick += datagridView2Cell_Click;
             foreach (Device UDevice in PInterface.Devices.Values)
             {
@@ -4976,7 +4976,7 @@ namespace TALTEDEX.Log
         private void dataGridView1_SelectionChanged(object sender, EventArgs e)
         {
             // Show Errorhelptext
-            if (dataGridView1.SelectedRows.Count > 0 && dataGridView1.SelectedRows[dataGridView1.SelectedRows.Count - 1].Cells[(int)LogColums.Device].Value.GetType() == typeof(DeviceEntryLogmessage.LogLineError))
+            if (dataGridView1.SelectedRows.Count > 0 && dataGridView1.SelectedRows[dataGridView1.SelectedRows.Count - 1].Cells[(int)LogColums.Device].Value is DeviceEntryLogmessage.LogLineError)
             {
                 DeviceEntryLogmessage.LogLineError Error = (DeviceEntryLogmessage.LogLineError)dataGridView1.SelectedRows[dataGridView1.SelectedRows.Count - 1].Cells[(int)LogColums.Device].Value;
                 this.ErrDescription.Show(Error);
