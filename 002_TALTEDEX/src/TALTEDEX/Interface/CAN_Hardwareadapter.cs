@@ -198,7 +198,7 @@ namespace TALTEDEX.Interface
 
                 // The event's native handle is narrowed to 32 bits, as PCAN_RECEIVE_EVENT takes a
                 // UInt32 buffer.
-                UInt32 iBuffer = Convert.ToUInt32(m_ReceiveEvent.SafeWaitHandle.DangerousGetHandle().ToInt32());
+                UInt32 iBuffer = unchecked((UInt32)m_ReceiveEvent.SafeWaitHandle.DangerousGetHandle().ToInt64());
                 stsResult = PCANBasic.SetValue(settings.CANHandle, TPCANParameter.PCAN_RECEIVE_EVENT, ref iBuffer, sizeof(UInt32));
 
 
