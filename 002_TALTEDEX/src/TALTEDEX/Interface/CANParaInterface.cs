@@ -208,11 +208,7 @@ namespace TALTEDEX.Interface
             AktivesTelegram t = Transfer(CANMessages.READ_REQUEST, p.ParaID, SubID, length, null);
             if (t == null || t.error || (p.DataType != Parameter.DataTypes.TYPE_string && t.buffer.Length != length))
                 return false;
-            using (MemoryStream memStream = new MemoryStream(t.buffer))
-            using (BinaryReader reader = new BinaryReader(memStream))
-            {
-                p.UpdateParameterFromStream(reader, SubID, count);
-            }
+            p.UpdateParameterFromStream(t.buffer, SubID, count);
             if (ParameterRead != null)
                 ParameterRead(this, new ParameterEventArg(p));
             return true;

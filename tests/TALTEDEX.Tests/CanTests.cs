@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Peak.Can.Basic;
+using TALTEDEX.Interface;
+using Xunit;
+
+namespace TALTEDEX.Tests
+{
+    public class CanTests
+    {
+        private static TPCANMsg Frame(uint id, params byte[] data)
+        {
+            TPCANMsg msg = new TPCANMsg();
+            msg.ID = id;
+            msg.LEN = (byte)data.Length;
+            msg.DATA = new byte[8];
+            data.CopyTo(msg.DATA, 0);
+            return msg;
+        }
+
+        [Fact]
+        public void Announcement_OnlyThreeBytesOnTheBroadcastIdWithAVersionInRange()
+        {
+            List<LabNotificationEventArgs> found = new List<LabNotificationEventArgs>();
+            // a handle no other test opens: the listener is never connected
+            CAN_HardwareSettings settings = new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS8, 0, 0);
+            CANBroadcastInterfaceClass listener = new CANBroadcastInterfaceClass(settings, (s, e) => found.Add((LabNotificationEventArgs)e), 2, 1, null, 1000, 0x700, true);
+
+            listener.message_empfangen(Frame(0x700, 1, 0x34, 0x12));
+            listener.message_empfangen(Frame(0x700, 2, 0x20, 0x01));
+            listener.message_empfangen(Frame(0x700, 0, 0x20, 0x01));
+            listener.message_empfangen(Frame(0x700, 3, 0x20, 0x01));
+            listener.message_empfangen(Frame(0x700, 1, 0x20, 0x01, 0x00));
+            listener.message_empfangen(Frame(0x700, 1, 0x20));
+            listener.message_empfangen(Frame(0x701, 1, 0x20, 0x01));
+
+            Assert.Equal(new ushort[] { 0x1234, 0x120 }, found.Select(a => a.CANAddress));
+            Assert.Equal(new byte[] { 1, 2 }, found.Select(a => a.CANVersion));
+            Assert.All(found, a => Assert.Equal(LabNotificationEventArgs.commands.AddCANDevice, a.command));
+
+            CANBroadcastInterfaceClass notFinding = new CANBroadcastInterfaceClass(settings, (s, e) => found.Add((LabNotificationEventArgs)e), 2, 1, null, 1000, 0x700, false);
+            notFinding.message_empfangen(Frame(0x700, 1, 0x34, 0x12));
+            Assert.Equal(2, found.Count);
+        }
+
+        /// <summary>
+        /// The test plays the bus: it takes the client's frames from the bridge socket and hands the
+        /// answer frames to the interface as its receiver thread would.
+        /// </summary>
+        private static List<byte[]> Answer(UdpClient bus, CANParaInterface iface, int requestFrames, params TPCANMsg[] answer)
+        {
+            List<byte[]> request = new List<byte[]>();
+            while (request.Count < requestFrames)
+            {
+                IPEndPoint from = null;
+                byte[] datagram = bus.Receive(ref from);
+                if (datagram.Length == 14)
+                    request.Add(datagram);
+            }
+            foreach (TPCANMsg msg in answer)
+                iface.message_empfangen(msg);
+            return request;
+        }
+
+        [Fact]
+        public void MultiFrameTelegrams_AreSplitAndJoinedInOrder_AndAMissingFrameFailsTheRead()
+        {
+            using (UdpClient bus = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                bus.Client.ReceiveTimeout = 5000;
+                Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + ((IPEndPoint)bus.Client.LocalEndPoint).Port);
+                CAN_Hardwareadapter adapter = new CAN_Hardwareadapter(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS2, 0, 0));
+                Assert.True(adapter.connect());
+                try
+                {
+                    CANParaInterface iface = new CANParaInterface(adapter, 0x300, 3000);
+                    Parameter p = new Parameter(null, 0, 500, "Array", "", "", "", 3, Parameter.DataTypes.TYPE_uint32, 0xFF, "");
+
+                    Task<uint[]> read = Task.Run(() => iface.ReadFromDevice<uint>(p));
+                    byte[] header = Answer(bus, iface, 1,
+                        Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
+                        Frame(0x300, 0x10, 0, 1, 0, 0, 0, 2, 0),
+                        Frame(0x300, 0x10, 1, 0, 0, 3, 0, 0, 0))[0];
+                    Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
+                    Assert.Equal(new byte[] { 0x00, 0x03, 0, 0, 0, 7, 0x01, 0xF4, 0x01, 0, 0, 12, 0, 0 }, header);
+
+                    read = Task.Run(() => iface.ReadFromDevice<uint>(p));
+                    Answer(bus, iface, 1,
+                        Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
+                        Frame(0x300, 0x10, 0, 7, 0, 0, 0, 8, 0),
+                        Frame(0x300, 0x10, 2, 0, 0, 9, 0, 0, 0));
+                    Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
+
+                    Task<bool> write = Task.Run(() => iface.WriteToDevice<uint>(p, new uint[] { 4, 5, 6 }));
+                    List<byte[]> frames = Answer(bus, iface, 3, Frame(0x300, 0x82, 0xF4, 0x01, 0, 0, 0, 0));
+                    Assert.True(write.Result);
+                    Assert.Equal(new byte[] { 0x02, 0xF4, 0x01, 0, 0, 12, 0 }, frames[0].Skip(6).Take(7));
+                    Assert.Equal(new byte[] { 8, 0x10, 0, 4, 0, 0, 0, 5, 0 }, frames[1].Skip(5).Take(9));
+                    Assert.Equal(new byte[] { 8, 0x10, 1, 0, 0, 6, 0, 0, 0 }, frames[2].Skip(5).Take(9));
+
+                    write = Task.Run(() => iface.WriteToDevice<uint>(p, 0, 7u));
+                    Answer(bus, iface, 2, Frame(0x300, 0xFF, (byte)CANMessages.INVALID_DATA, 0xF4, 0x01, 0, 0));
+                    Assert.False(write.Result);
+                }
+                finally
+                {
+                    adapter.disconnect();
+                }
+            }
+        }
+    }
+}
