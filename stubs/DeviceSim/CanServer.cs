@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace DeviceSim
 {
-    public class CanServer
+    public class CanServer : IDisposable
     {
         private const byte READ = 0x01, WRITE = 0x02, LIST = 0x03, DATA = 0x10, ANSWER = 0x80, ERROR = 0xFF;
         private const byte INVALID_DATA = 0x01, INVALID_STARTADR = 0x02, INVALID_DATALENGTH = 0x03;
@@ -25,6 +25,7 @@ namespace DeviceSim
         public readonly ushort Address;
         public readonly ushort BroadcastId;
         public int ErrorResets;
+        private volatile bool stopped;
 
         // the write telegram being received
         private ushort writeParaID, writeSubID;
@@ -50,9 +51,15 @@ namespace DeviceSim
             Console.WriteLine("CAN node 0x{0:X3} on udp {1}, announcing on 0x{2:X3}", Address, socket.LocalEndPoint, BroadcastId);
         }
 
+        public void Dispose()
+        {
+            stopped = true;
+            socket.Close();
+        }
+
         private void Announce()
         {
-            while (true)
+            while (!stopped)
             {
                 Send(BroadcastId, new byte[] { Version, (byte)Address, (byte)(Address >> 8) });
                 Thread.Sleep(1000);
@@ -75,7 +82,16 @@ namespace DeviceSim
                     if ((DateTime.Now - member.Value).TotalSeconds > 5)
                         bus.Remove(member.Key);
                     else
-                        socket.SendTo(datagram, member.Key);
+                    {
+                        try
+                        {
+                            socket.SendTo(datagram, member.Key);
+                        }
+                        catch (Exception)
+                        {
+                            // the bridge is closed, or the channel is gone
+                        }
+                    }
                 }
             }
         }
@@ -95,6 +111,10 @@ namespace DeviceSim
                 {
                     continue;
                 }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
                 lock (bus)
                     bus[from] = DateTime.Now;
                 if (n != 14)
@@ -107,13 +127,25 @@ namespace DeviceSim
                 {
                     Console.WriteLine("CAN 0x201 error reset [{0}]", BitConverter.ToString(data, 0, len));
                     if (len >= 1 && data[0] == 0x07)
-                    {
                         Interlocked.Increment(ref ErrorResets);
-                        model.ClearErrors();
-                    }
                 }
                 else if (id == Address && len >= 2)
-                    Handle(data, len);
+                {
+                    lock (model.Sync)
+                    {
+                        try
+                        {
+                            Handle(data, len);
+                        }
+                        catch (Exception e)
+                        {
+                            writeBuffer = null;
+                            DeviceError error = e as DeviceError;
+                            bool unknown = error != null && (error.Code == DeviceError.ParaIdNotFound || error.Code == DeviceError.SubIdNotFound);
+                            Error(unknown ? INVALID_STARTADR : INVALID_DATA, BitConverter.ToUInt16(data, 1), BitConverter.ToUInt16(data, 3));
+                        }
+                    }
+                }
             }
         }
 
@@ -140,9 +172,9 @@ namespace DeviceSim
                 case LIST:
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        foreach (ushort id in model.Ids.Where(i => !NotOnCan.Contains(i)))
+                        foreach (Param p in model.Params.Values.Where(p => !NotOnCan.Contains(p.Id)))
                         {
-                            byte[] record = model.ListRecord(id);
+                            byte[] record = model.InfoRecord(p);
                             ms.Write(record, 0, record.Length);
                         }
                         Answer(LIST, 0, 0, ms.ToArray());
@@ -167,9 +199,11 @@ namespace DeviceSim
             }
         }
 
-        private bool Known(ushort para, ushort sub)
+        private Param Get(ushort para)
         {
-            return model.Exists(para) && !NotOnCan.Contains(para) && sub < model.SubIDCount(para);
+            if (NotOnCan.Contains(para))
+                throw new DeviceError(DeviceError.ParaIdNotFound);
+            return model.Get(para);
         }
 
         private void Read(ushort para, ushort sub, ushort length)
@@ -179,20 +213,14 @@ namespace DeviceSim
                 Answer(READ, para, sub, new byte[0]);
                 return;
             }
-            if (!Known(para, sub))
-            {
-                Error(INVALID_STARTADR, para, sub);
-                return;
-            }
-            int size = model.ValueSize(para);
-            int count = size == 0 ? 1 : length / size;
-            if ((size != 0 && length % size != 0) || sub + count > model.SubIDCount(para))
-            {
-                Error(INVALID_DATALENGTH, para, sub);
-                return;
-            }
-            byte[] data = Enumerable.Range(sub, count).SelectMany(i => model.Encode(para, (ushort)i)).ToArray();
-            if (data.Length > length)
+            Param p = Get(para);
+            byte[] data;
+            ushort n = 1;
+            if (p.IsString)
+                data = DeviceModel.StringBytes(model.ReadString(para, sub));
+            else
+                data = model.ReadValues(para, sub, length / p.Size, length, out n);
+            if (data.Length > length || (!p.IsString && (length % p.Size != 0 || n * p.Size != length)))
                 Error(INVALID_DATALENGTH, para, sub);
             else
                 Answer(READ, para, sub, data);
@@ -202,31 +230,15 @@ namespace DeviceSim
         {
             byte[] data = writeBuffer;
             writeBuffer = null;
-            ushort para = writeParaID, sub = writeSubID;
-            if (!Known(para, sub))
+            Param p = Get(writeParaID);
+            if (p.IsString)
+                model.WriteString(writeParaID, writeSubID, DeviceModel.ParseString(data, 0));
+            else if (data.Length % p.Size != 0 || model.WriteValues(writeParaID, writeSubID, data, 0, data.Length / p.Size) * p.Size != data.Length)
             {
-                Error(INVALID_STARTADR, para, sub);
+                Error(INVALID_DATALENGTH, writeParaID, writeSubID);
                 return;
             }
-            int size = model.ValueSize(para);
-            int count = size == 0 ? 1 : data.Length / size;
-            if ((size != 0 && data.Length % size != 0) || sub + count > model.SubIDCount(para))
-            {
-                Error(INVALID_DATALENGTH, para, sub);
-                return;
-            }
-            using (BinaryReader reader = new BinaryReader(new MemoryStream(data)))
-            {
-                for (int i = 0; i < count; i++)
-                {
-                    if (!model.Decode(para, (ushort)(sub + i), reader))
-                    {
-                        Error(INVALID_DATA, para, sub);
-                        return;
-                    }
-                }
-            }
-            Answer(WRITE, para, sub, new byte[0]);
+            Answer(WRITE, writeParaID, writeSubID, new byte[0]);
         }
 
         private void Answer(byte cmd, ushort para, ushort sub, byte[] data)

@@ -164,6 +164,9 @@ namespace Peak.Can.Basic
             catch (SocketException)
             {
             }
+            catch (ObjectDisposedException)
+            {
+            }
             return TPCANStatus.PCAN_ERROR_OK;
         }
 

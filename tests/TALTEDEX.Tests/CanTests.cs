@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Peak.Can.Basic;
+using DeviceSim;
 using TALTEDEX.Interface;
 using Xunit;
 
@@ -20,6 +23,40 @@ namespace TALTEDEX.Tests
             msg.DATA = new byte[8];
             data.CopyTo(msg.DATA, 0);
             return msg;
+        }
+
+        [Fact]
+        public void AnnouncedDevice_IsFoundReadAndWritten_AndASearchWhereNothingAnswersEndsEmpty()
+        {
+            Sim sim = new Sim();
+            CanServer node = new CanServer(sim.Device, new IPEndPoint(IPAddress.Loopback, 0), 1, 0x7FF);
+            sim.Track(node);
+            node.Start();
+            Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + node.Port);
+            TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+            BlockingCollection<LabNotificationEventArgs> announced = new BlockingCollection<LabNotificationEventArgs>();
+            pi.InitCANInterface(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS1, 0, 0), (s, e) => announced.Add((LabNotificationEventArgs)e), 500, 0x7FF, true);
+
+            // the adapter's receive loop reads its first frame about 10 s after connect
+            LabNotificationEventArgs lea;
+            Assert.True(announced.TryTake(out lea, 15000));
+            Assert.Equal(1, lea.CANAddress);
+            Assert.True(pi.CANLookForDevice(lea.CANAddress, pi.Licenses, 500));
+            Device dev = pi.Devices.Values.Single();
+            Assert.True(dev.DeviceInitialize(false, pi.Licenses));
+            Assert.False(dev.ParameterExists(307));
+            Assert.Equal(0x401u, dev.Parameters[40].ReadFromDevice<uint>(0));
+            Assert.Equal(Enumerable.Range(0, 100).Select(i => (uint)i), dev.Parameters[100].ReadFromDevice<uint>());
+            Assert.True(dev.Parameters[100].WriteToDevice<uint>(Enumerable.Range(0, 100).Select(i => (uint)(500 + i)).ToArray()));
+            Assert.Equal(599u, BitConverter.ToUInt32(sim.Device.Params[100].Raw, 99 * 4));
+            Assert.True(dev.Parameters[6].WriteToDevice("4.02.1-7-gdef", 0));
+            Assert.Equal("4.02.1-7-gdef", dev.Parameters[6].ReadFromDevice<string>(0));
+
+            Stopwatch searching = Stopwatch.StartNew();
+            Assert.False(pi.CANLookForDevice(2, pi.Licenses, 500));
+            Assert.InRange(searching.ElapsedMilliseconds, 400, 3000);
+            Assert.Single(pi.Devices);
+            sim.Stop();
         }
 
         [Fact]
@@ -75,41 +112,34 @@ namespace TALTEDEX.Tests
                 Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + ((IPEndPoint)bus.Client.LocalEndPoint).Port);
                 CAN_Hardwareadapter adapter = new CAN_Hardwareadapter(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS2, 0, 0));
                 Assert.True(adapter.connect());
-                try
-                {
-                    CANParaInterface iface = new CANParaInterface(adapter, 0x300, 3000);
-                    Parameter p = new Parameter(null, 0, 500, "Array", "", "", "", 3, Parameter.DataTypes.TYPE_uint32, 0xFF, "");
+                CANParaInterface iface = new CANParaInterface(adapter, 0x300, 3000);
+                Parameter p = new Parameter(null, 0, 500, "Array", "", "", "", 3, Parameter.DataTypes.TYPE_uint32, 0xFF, "");
 
-                    Task<uint[]> read = Task.Run(() => iface.ReadFromDevice<uint>(p));
-                    byte[] header = Answer(bus, iface, 1,
-                        Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
-                        Frame(0x300, 0x10, 0, 1, 0, 0, 0, 2, 0),
-                        Frame(0x300, 0x10, 1, 0, 0, 3, 0, 0, 0))[0];
-                    Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
-                    Assert.Equal(new byte[] { 0x00, 0x03, 0, 0, 0, 7, 0x01, 0xF4, 0x01, 0, 0, 12, 0, 0 }, header);
+                Task<uint[]> read = Task.Run(() => iface.ReadFromDevice<uint>(p));
+                byte[] header = Answer(bus, iface, 1,
+                    Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
+                    Frame(0x300, 0x10, 0, 1, 0, 0, 0, 2, 0),
+                    Frame(0x300, 0x10, 1, 0, 0, 3, 0, 0, 0))[0];
+                Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
+                Assert.Equal(new byte[] { 0x00, 0x03, 0, 0, 0, 7, 0x01, 0xF4, 0x01, 0, 0, 12, 0, 0 }, header);
 
-                    read = Task.Run(() => iface.ReadFromDevice<uint>(p));
-                    Answer(bus, iface, 1,
-                        Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
-                        Frame(0x300, 0x10, 0, 7, 0, 0, 0, 8, 0),
-                        Frame(0x300, 0x10, 2, 0, 0, 9, 0, 0, 0));
-                    Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
+                read = Task.Run(() => iface.ReadFromDevice<uint>(p));
+                Answer(bus, iface, 1,
+                    Frame(0x300, 0x81, 0xF4, 0x01, 0, 0, 12, 0),
+                    Frame(0x300, 0x10, 0, 7, 0, 0, 0, 8, 0),
+                    Frame(0x300, 0x10, 2, 0, 0, 9, 0, 0, 0));
+                Assert.Equal(new uint[] { 1, 2, 3 }, read.Result);
 
-                    Task<bool> write = Task.Run(() => iface.WriteToDevice<uint>(p, new uint[] { 4, 5, 6 }));
-                    List<byte[]> frames = Answer(bus, iface, 3, Frame(0x300, 0x82, 0xF4, 0x01, 0, 0, 0, 0));
-                    Assert.True(write.Result);
-                    Assert.Equal(new byte[] { 0x02, 0xF4, 0x01, 0, 0, 12, 0 }, frames[0].Skip(6).Take(7));
-                    Assert.Equal(new byte[] { 8, 0x10, 0, 4, 0, 0, 0, 5, 0 }, frames[1].Skip(5).Take(9));
-                    Assert.Equal(new byte[] { 8, 0x10, 1, 0, 0, 6, 0, 0, 0 }, frames[2].Skip(5).Take(9));
+                Task<bool> write = Task.Run(() => iface.WriteToDevice<uint>(p, new uint[] { 4, 5, 6 }));
+                List<byte[]> frames = Answer(bus, iface, 3, Frame(0x300, 0x82, 0xF4, 0x01, 0, 0, 0, 0));
+                Assert.True(write.Result);
+                Assert.Equal(new byte[] { 0x02, 0xF4, 0x01, 0, 0, 12, 0 }, frames[0].Skip(6).Take(7));
+                Assert.Equal(new byte[] { 8, 0x10, 0, 4, 0, 0, 0, 5, 0 }, frames[1].Skip(5).Take(9));
+                Assert.Equal(new byte[] { 8, 0x10, 1, 0, 0, 6, 0, 0, 0 }, frames[2].Skip(5).Take(9));
 
-                    write = Task.Run(() => iface.WriteToDevice<uint>(p, 0, 7u));
-                    Answer(bus, iface, 2, Frame(0x300, 0xFF, (byte)CANMessages.INVALID_DATA, 0xF4, 0x01, 0, 0));
-                    Assert.False(write.Result);
-                }
-                finally
-                {
-                    adapter.disconnect();
-                }
+                write = Task.Run(() => iface.WriteToDevice<uint>(p, 0, 7u));
+                Answer(bus, iface, 2, Frame(0x300, 0xFF, (byte)CANMessages.INVALID_DATA, 0xF4, 0x01, 0, 0));
+                Assert.False(write.Result);
             }
         }
     }

@@ -234,17 +234,6 @@ namespace TALTEDEX.Interface
             return true;
         }
 
-        private static byte[] StringData(string value)
-        {
-            using (MemoryStream memStream = new MemoryStream())
-            using (BinaryWriter writer = new BinaryWriter(memStream))
-            {
-                writer.Write(value ?? "");
-                writer.Flush();
-                return memStream.ToArray();
-            }
-        }
-
         private static byte[] ValueData<T>(Parameter p, T[] values)
         {
             using (MemoryStream memStream = new MemoryStream())
@@ -288,19 +277,12 @@ namespace TALTEDEX.Interface
 
         public bool WriteToDevice(Parameter p, string[] values)
         {
-            if (p.DataType != Parameter.DataTypes.TYPE_string)
-                return ParameterSchreiben(p, 0, Generic.GetValueData(p, values));
-            bool ret = true;
-            for (UInt16 i = 0; i < values.Length; i++)
-                ret &= ParameterSchreiben(p, i, StringData(values[i]));
-            return ret;
+            return WriteToDevice<string>(p, values);
         }
 
         public bool WriteToDevice(Parameter p, UInt16 SubID, string value)
         {
-            if (p.DataType == Parameter.DataTypes.TYPE_string)
-                return ParameterSchreiben(p, SubID, StringData(value));
-            return ParameterSchreiben(p, SubID, Generic.GetValueData(p, value));
+            return ParameterSchreiben(p, SubID, ValueData(p, new string[] { value }));
         }
 
         public bool WriteToDevice<T>(Parameter p, T[] values)
@@ -309,14 +291,12 @@ namespace TALTEDEX.Interface
                 return ParameterSchreiben(p, 0, ValueData(p, values));
             bool ret = true;
             for (UInt16 i = 0; i < values.Length; i++)
-                ret &= ParameterSchreiben(p, i, StringData(values[i] as string));
+                ret &= ParameterSchreiben(p, i, ValueData(p, new T[] { values[i] }));
             return ret;
         }
 
         public bool WriteToDevice<T>(Parameter p, UInt16 SubID, T value)
         {
-            if (p.DataType == Parameter.DataTypes.TYPE_string)
-                return ParameterSchreiben(p, SubID, StringData(value as string));
             return ParameterSchreiben(p, SubID, ValueData(p, new T[] { value }));
         }
 

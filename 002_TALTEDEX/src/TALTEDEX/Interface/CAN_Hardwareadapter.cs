@@ -162,7 +162,7 @@ namespace TALTEDEX.Interface
         {
             is_initalized = false;
 
-            if (Receiver_Worker != null)
+            if (Receiver_Worker != null && Receiver_Worker.IsAlive)
             {
                 // The thread is suspended, not ended, so its receive loop continues from where it
                 // paused on the next connect.

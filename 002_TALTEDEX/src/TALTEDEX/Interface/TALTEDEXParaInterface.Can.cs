@@ -23,7 +23,7 @@ namespace TALTEDEX.Interface
                 CANBroadcast.CAN_Hardware.disconnect();
             CANBroadcast = new CANBroadcastInterfaceClass(settings, labNotification, CAN_Data_Version_actual, CAN_Data_Version_minimum, this, timeout, broadcastId, autoFind);
             if (!CANBroadcast.connect())
-                log.Error("CAN: the adapter could not be opened");
+                logger.Error("CAN: the adapter could not be opened");
         }
 
         /// <summary>
