@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Serialization;
 using log4net;
@@ -101,6 +102,11 @@ namespace TALTEDEX.Interface
                 }
             }
             dev.ParaInterface = this;
+            // The interfaces name their device in events and exceptions through a field Device
+            // that nothing else sets.
+            FieldInfo deviceField = dev.PInterfaceHandler.GetType().GetField("Device", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (deviceField != null && deviceField.FieldType == typeof(Device))
+                deviceField.SetValue(dev.PInterfaceHandler, dev);
             dev.PInterfaceHandler.DeviceRemoved += Interface_DeviceRemoved;
             dev.PInterfaceHandler.ParameterRead += Interface_ParameterRead;
             dev.PInterfaceHandler.ParameterWritten += Interface_ParameterWritten;
@@ -164,8 +170,18 @@ namespace TALTEDEX.Interface
                 DeviceLost(this, new DeviceEventArg(dev));
         }
 
+        /// <summary>
+        /// Forgets the offline devices and the lost ones; the lost ones are marked Offline for the
+        /// windows that still show them.
+        /// </summary>
         public void RemoveOfflineDevices()
         {
+            lock (LostDevices)
+            {
+                foreach (Device d in LostDevices)
+                    d.ConnectionType = Device.CommInterfaceType.Offline;
+                LostDevices.Clear();
+            }
             OfflineDevices.Clear();
             if (OfflineDevicesRemoved != null)
                 OfflineDevicesRemoved(this, EventArgs.Empty);
