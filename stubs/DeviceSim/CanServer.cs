@@ -15,7 +15,7 @@ namespace DeviceSim
     public class CanServer : IDisposable
     {
         private const byte READ = 0x01, WRITE = 0x02, LIST = 0x03, DATA = 0x10, ANSWER = 0x80, ERROR = 0xFF;
-        private const byte INVALID_DATA = 0x01, INVALID_STARTADR = 0x02, INVALID_DATALENGTH = 0x03;
+        private const byte INVALID_DATA = 0xE1, INVALID_STARTADR = 0xE2, INVALID_DATALENGTH = 0xE3;
         public const byte Version = 1;
         private static readonly ushort[] NotOnCan = { 307, 1038 };
 

@@ -46,9 +46,10 @@ namespace TALTEDEX.Tests
             Assert.True(dev.DeviceInitialize(false, pi.Licenses));
             Assert.False(dev.ParameterExists(307));
             Assert.Equal(0x401u, dev.Parameters[40].ReadFromDevice<uint>(0));
-            Assert.Equal(Enumerable.Range(0, 100).Select(i => (uint)i), dev.Parameters[100].ReadFromDevice<uint>());
+            byte[] array = sim.Device.Params[100].Raw;
+            Assert.Equal(Enumerable.Range(0, 100).Select(i => BitConverter.ToUInt32(array, i * 4)), dev.Parameters[100].ReadFromDevice<uint>());
             Assert.True(dev.Parameters[100].WriteToDevice<uint>(Enumerable.Range(0, 100).Select(i => (uint)(500 + i)).ToArray()));
-            Assert.Equal(599u, BitConverter.ToUInt32(sim.Device.Params[100].Raw, 99 * 4));
+            Assert.Equal(599u, BitConverter.ToUInt32(array, 99 * 4));
             Assert.True(dev.Parameters[6].WriteToDevice("4.02.1-7-gdef", 0));
             Assert.Equal("4.02.1-7-gdef", dev.Parameters[6].ReadFromDevice<string>(0));
 

@@ -25,9 +25,9 @@ namespace TALTEDEX.Interface
         ANSWER = 0x80,
         ERROR = 0xFF,
 
-        INVALID_DATA = 0x01,
-        INVALID_STARTADR = 0x02,
-        INVALID_DATALENGTH = 0x03,
+        INVALID_DATA = 0xE1,
+        INVALID_STARTADR = 0xE2,
+        INVALID_DATALENGTH = 0xE3,
     }
 
     /// <summary>
