@@ -40,16 +40,12 @@ namespace DeviceSim
             BroadcastId = broadcastId;
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.Bind(bridge);
+            new Thread(Receive) { IsBackground = true, Name = "CAN bridge" }.Start();
+            new Thread(Announce) { IsBackground = true, Name = "CAN announce" }.Start();
+            Console.WriteLine("CAN node 0x{0:X3} on the bridge udp {1}, announcing on 0x{2:X3}", Address, socket.LocalEndPoint, BroadcastId);
         }
 
         public int Port { get { return ((IPEndPoint)socket.LocalEndPoint).Port; } }
-
-        public void Start()
-        {
-            new Thread(Receive) { IsBackground = true, Name = "CAN bridge" }.Start();
-            new Thread(Announce) { IsBackground = true, Name = "CAN announce" }.Start();
-            Console.WriteLine("CAN node 0x{0:X3} on udp {1}, announcing on 0x{2:X3}", Address, socket.LocalEndPoint, BroadcastId);
-        }
 
         public void Dispose()
         {

@@ -31,7 +31,6 @@ namespace TALTEDEX.Tests
             Sim sim = new Sim();
             CanServer node = new CanServer(sim.Device, new IPEndPoint(IPAddress.Loopback, 0), 1, 0x7FF);
             sim.Track(node);
-            node.Start();
             Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + node.Port);
             TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
             BlockingCollection<LabNotificationEventArgs> announced = new BlockingCollection<LabNotificationEventArgs>();
@@ -46,12 +45,13 @@ namespace TALTEDEX.Tests
             Assert.True(dev.DeviceInitialize(false, pi.Licenses));
             Assert.False(dev.ParameterExists(307));
             Assert.Equal(0x401u, dev.Parameters[40].ReadFromDevice<uint>(0));
-            byte[] array = sim.Device.Params[100].Raw;
-            Assert.Equal(Enumerable.Range(0, 100).Select(i => BitConverter.ToUInt32(array, i * 4)), dev.Parameters[100].ReadFromDevice<uint>());
-            Assert.True(dev.Parameters[100].WriteToDevice<uint>(Enumerable.Range(0, 100).Select(i => (uint)(500 + i)).ToArray()));
+            byte[] array = sim.Device.Params[110].Raw;
+            Assert.Equal(Enumerable.Range(0, 100).Select(i => BitConverter.ToUInt32(array, i * 4)), dev.Parameters[110].ReadFromDevice<uint>());
+            Assert.True(dev.Parameters[110].WriteToDevice<uint>(Enumerable.Range(0, 100).Select(i => (uint)(500 + i)).ToArray()));
             Assert.Equal(599u, BitConverter.ToUInt32(array, 99 * 4));
-            Assert.True(dev.Parameters[6].WriteToDevice("4.02.1-7-gdef", 0));
-            Assert.Equal("4.02.1-7-gdef", dev.Parameters[6].ReadFromDevice<string>(0));
+            Assert.True(dev.Parameters[111].WriteToDevice("written over CAN", 1));
+            Assert.Equal("written over CAN", sim.Device.ReadString(111, 1));
+            Assert.Equal("hello", dev.Parameters[111].ReadFromDevice<string>(0));
 
             Stopwatch searching = Stopwatch.StartNew();
             Assert.False(pi.CANLookForDevice(2, pi.Licenses, 500));

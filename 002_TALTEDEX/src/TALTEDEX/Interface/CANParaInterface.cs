@@ -334,6 +334,8 @@ namespace TALTEDEX.Interface
                     Generic.ReadMinMaxDefValueFromStream(param, ref sr);
                     if (list.ContainsKey(param.ParaID))
                         return false;
+                    if (param.ParaID >= 50 && param.ParaID <= 67)
+                        continue;
                     if (actual_access_level > 0 && (param.Access & (1 << ((actual_access_level - 1) * 2))) == 0)
                         continue;
                     list[param.ParaID] = param;
