@@ -169,7 +169,7 @@ namespace DeviceSim
             if (p.ReadOnly) throw new DeviceError(DeviceError.AccessDenied);
             int n = Math.Min(Math.Min(count, p.SubIDs - sub), (data.Length - offset) / p.Size);
             Array.Copy(data, offset, p.Raw, sub * p.Size, n * p.Size);
-            if (id == ErrorLookupId) Array.Clear(p.Raw, 0, p.Raw.Length);
+            if (id == ErrorLookupId) BitConverter.GetBytes(DeviceLog.FindDefinition(this, BitConverter.ToUInt32(p.Raw, 0))).CopyTo(p.Raw, 0);
             if (id == ErrorResetId && (p.Raw[sub] & 1) != 0) { Set(306, 0, "0"); Set(319, 0, "0"); Set(315, 0, (BitConverter.ToUInt32(Get(315).Raw, 0) + 1).ToString()); }
             if (id == ErrorResetId && (p.Raw[sub] & 2) != 0) { Set(132, 0, "0"); Set(133, 0, "0"); }
             return (ushort)n;

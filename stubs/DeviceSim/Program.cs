@@ -32,6 +32,7 @@ namespace DeviceSim
             Console.WriteLine("TCP 127.0.0.1:" + sim.StartTcp(tcp));
             Console.WriteLine("USB bridge 127.0.0.1:" + sim.StartUsb(usb));
             sim.Track(new CanServer(sim.Device, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, can), 1, 0x7FF));
+            sim.Track(new DeviceLog(sim.Device, 5000));
             if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
             Console.CancelKeyPress += (s, e) => sim.Stop();
             Thread.Sleep(Timeout.Infinite);
