@@ -43,10 +43,10 @@ namespace TALTEDEX.Parametereditor.Tests
 
         Device Connect(DeviceSim.Sim s)
         {
-            int before = pi.Devices.Count;
+            List<Device> known = pi.Devices.Values.ToList();
             pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)s.StartTcp(0), "SIM1", 2000);
-            Device d = pi.Devices.Values.First(x => !x.isInitialized);
-            Assert.True(d.DeviceInitialize(false, pi.Licenses));
+            Device d = pi.Devices.Values.Single(x => !known.Contains(x));
+            WaitFor(() => d.isInitialized || d.DeviceInitialize(false, pi.Licenses));
             return d;
         }
 
@@ -209,8 +209,12 @@ namespace TALTEDEX.Parametereditor.Tests
         [Fact]
         public void GraphSamplesAParameterOverTimeAndExportsCsv()
         {
-            Oscilloscope scope = (Oscilloscope)Call(editor, "AddGraphToView");
-            editor.ScopeAddParameter(scope, dev.Parameters[312], 0);
+            DockParaListView view = OpenGroupOf(312);
+            view.ListViewParameter.SelectParameter(312);
+            Call(editor, "ParameterListView_MouseRightClickValue", view.ListViewParameter, EventArgs.Empty);
+            Field<ContextMenuStrip>(editor, "contextMenuStripPara").Close();
+            Call(editor, "AddToGraphToolStripMenuItem_Click", Field<ToolStripMenuItem>(editor, "newWindowToolStripMenuItem"), EventArgs.Empty);
+            Oscilloscope scope = Field<List<Oscilloscope>>(editor, "GraphViews").Single();
             Call(editor, "LoadValuesForGraph");
             Thread.Sleep(1100);
             Call(editor, "LoadValuesForGraph");
@@ -251,6 +255,35 @@ namespace TALTEDEX.Parametereditor.Tests
             panel.LoadFromXml(file, new DeserializeDockContent(s => (IDockContent)Call(editor, "deserialize_dock", s)));
             Assert.Equal(3, ListViews.Single().Group.GroupID);
             File.Delete(file);
+        }
+
+        [Fact]
+        public void ClosingTellsTheLabAndTheNextStartRestoresTheLayout()
+        {
+            OpenGroupOf(101);
+            bool closed = false;
+            plugin.PlugInClosed += (s, e) => closed = s == plugin;
+            plugin.CloseRequest();
+            Assert.True(closed);
+            plugin.Initialize(pi, (s, e) => { }, new AvailablePlugins());
+            Parametereditor reopened = Field<Parametereditor>(plugin, "editor");
+            Assert.Equal(3, Field<List<DockParaListView>>(reopened, "ListViews").Single().Group.GroupID);
+        }
+
+        [Fact]
+        public void UnknownParameterIdOpensNothing()
+        {
+            Assert.False(editor.OpenParameterGroup(dev, 9999));
+            Assert.Empty(ListViews);
+        }
+
+        [Fact]
+        public void PartialLoadTakesTheGroupsBelowTheSelectedOne()
+        {
+            List<Group> groups = new List<Group> { new Group(dev, 5, "a") { ParentGroupID = 3 }, new Group(dev, 3, "b") { ParentGroupID = 1 } };
+            Assert.True((bool)Call(editor, "IsParentGroupSelected", groups, (ushort)3, (ushort)1));
+            Assert.False((bool)Call(editor, "IsParentGroupSelected", groups, (ushort)3, (ushort)7));
+            Assert.False((bool)Call(editor, "IsParentGroupSelected", groups, (ushort)0, (ushort)0));
         }
 
         [Fact]
