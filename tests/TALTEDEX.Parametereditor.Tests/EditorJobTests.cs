@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using TALTEDEX.Interface;
+using TALTEDEX.Interface.Forms;
 using TALTEDEX.PlugIn;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
@@ -104,6 +105,34 @@ namespace TALTEDEX.Parametereditor.Tests
             Call(editor, "ParameterListView_CustomControl_KeyDown", edit, new KeyEventArgs(Keys.Return));
         }
 
+        /// <summary>
+        /// Runs a command of the editor and presses OK on each message box it shows, as a user does; returns their texts.
+        /// </summary>
+        List<string> ConfirmingMessages(string handler)
+        {
+            List<string> texts = new List<string>();
+            Tree.SelectedNode = Tree.Nodes[0];
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (InfoBox box in Application.OpenForms.OfType<InfoBox>().Where(f => f.Modal).ToList())
+                    {
+                        texts.Add(string.Join(" ", AllTexts(box)));
+                        box.DialogResult = DialogResult.OK;
+                    }
+                };
+                timer.Start();
+                Call(editor, handler, null, EventArgs.Empty);
+            }
+            return texts;
+        }
+
+        static IEnumerable<string> AllTexts(Control c)
+        {
+            return new[] { c.Text }.Concat(c.Controls.Cast<Control>().SelectMany(AllTexts));
+        }
+
         [Fact]
         public void TreeShowsTheDeviceWithItsGroups()
         {
@@ -160,6 +189,39 @@ namespace TALTEDEX.Parametereditor.Tests
             Assert.Equal(200, sim.Device.Get(101).Raw[0]);
             Field<ToolStripMenuItem>(editor, "defaultValueToolStripMenuItem").PerformClick();
             Assert.Equal(0, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
+        public void SaveToMemoryStoresTheChangedValues()
+        {
+            EditValue(OpenGroupOf(101).ListViewParameter, 101, "42");
+            Assert.Equal(1, sim.Device.Get(85).Raw[0]);
+            Assert.Contains(ConfirmingMessages("toolStripButton_MemCmd_Click"), t => t.Contains("Settings saved"));
+            Assert.Equal(0, sim.Device.Get(85).Raw[0]);
+            Assert.Equal("Parameters not modified", Field<ToolStripStatusLabel>(editor, "toolStripLabelFlashModifiedText").Text);
+        }
+
+        [Fact]
+        public void FactoryResetRestoresTheDefaults()
+        {
+            sim.Device.Set(101, 0, "42");
+            Assert.Contains(ConfirmingMessages("toolStripButton_ResetFlash_Click"), t => t.Contains("All settings have been restored"));
+            Assert.Equal(0, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
+        public void ResetCommandRestartsTheDevice()
+        {
+            Assert.Contains(ConfirmingMessages("toolStripButton_ResetDevice_Click"), t => t.Contains("Device restarting"));
+        }
+
+        [Fact]
+        public void LoadFromFileIsRefusedWhileRunningAndBelowUserAccess()
+        {
+            Assert.Contains(ConfirmingMessages("loadFromFileCompleteToolStripMenuItem_Click"), t => t.Contains("running mode"));
+            sim.Device.Set(1038, 0, "0");
+            Assert.Equal(0, dev.Access_Level);
+            Assert.Contains(ConfirmingMessages("loadFromFileCompleteToolStripMenuItem_Click"), t => t.Contains("Viewer Access-Level"));
         }
 
         [Fact]
