@@ -1,7 +1,7 @@
 // Device stand-in: plays a device for the project's own transport code on this machine (see README).
 //   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
-// TCP on 127.0.0.1:47300, the USB-HID bridge on 127.0.0.1:47303 and the CAN bridge (node 1) on 127.0.0.1:47304 by default; --mkpty adds the
-// serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
+// TCP on 127.0.0.1:47300, the USB-HID bridge on 127.0.0.1:47303 and the CAN bridge on 127.0.0.1:47304
+// (node 0x120, announcing on 0x700) by default; --mkpty adds the serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
 using System;
 using System.Threading;
 
@@ -31,7 +31,7 @@ namespace DeviceSim
             Console.WriteLine("device " + sim.Device.Name + ": " + sim.Device.Params.Count + " parameters");
             Console.WriteLine("TCP 127.0.0.1:" + sim.StartTcp(tcp));
             Console.WriteLine("USB bridge 127.0.0.1:" + sim.StartUsb(usb));
-            sim.Track(new CanServer(sim.Device, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, can), 1, 0x7FF));
+            sim.Track(new CanServer(sim.Device, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, can), 0x120, 0x700));
             if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
             Console.CancelKeyPress += (s, e) => sim.Stop();
             Thread.Sleep(Timeout.Infinite);

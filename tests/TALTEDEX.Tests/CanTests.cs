@@ -29,18 +29,18 @@ namespace TALTEDEX.Tests
         public void AnnouncedDevice_IsFoundReadAndWritten_AndASearchWhereNothingAnswersEndsEmpty()
         {
             Sim sim = new Sim();
-            CanServer node = new CanServer(sim.Device, new IPEndPoint(IPAddress.Loopback, 0), 1, 0x7FF);
+            CanServer node = new CanServer(sim.Device, new IPEndPoint(IPAddress.Loopback, 0), 0x120, 0x700);
             sim.Track(node);
             Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + node.Port);
             TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
             BlockingCollection<LabNotificationEventArgs> announced = new BlockingCollection<LabNotificationEventArgs>();
-            pi.InitCANInterface(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS1, 0, 0), (s, e) => announced.Add((LabNotificationEventArgs)e), 500, 0x7FF, true);
+            pi.InitCANInterface(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS1, 0, 0), (s, e) => announced.Add((LabNotificationEventArgs)e), 1000, 0x700, true);
 
             // the adapter's receive loop reads its first frame about 10 s after connect
             LabNotificationEventArgs lea;
             Assert.True(announced.TryTake(out lea, 15000));
-            Assert.Equal(1, lea.CANAddress);
-            Assert.True(pi.CANLookForDevice(lea.CANAddress, pi.Licenses, 500));
+            Assert.Equal(0x120, lea.CANAddress);
+            Assert.True(pi.CANLookForDevice(lea.CANAddress, pi.Licenses, 1000));
             Device dev = pi.Devices.Values.Single();
             Assert.True(dev.DeviceInitialize(false, pi.Licenses));
             Assert.False(dev.ParameterExists(307));
@@ -54,7 +54,7 @@ namespace TALTEDEX.Tests
             Assert.Equal("hello", dev.Parameters[111].ReadFromDevice<string>(0));
 
             Stopwatch searching = Stopwatch.StartNew();
-            Assert.False(pi.CANLookForDevice(2, pi.Licenses, 500));
+            Assert.False(pi.CANLookForDevice(0x121, pi.Licenses, 500));
             Assert.InRange(searching.ElapsedMilliseconds, 400, 3000);
             Assert.Single(pi.Devices);
             sim.Stop();
