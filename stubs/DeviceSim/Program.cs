@@ -1,7 +1,8 @@
 // Device stand-in: plays a device for the project's own transport code on this machine (see README).
 //   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
 // TCP on 127.0.0.1:47300, the USB-HID bridge on 127.0.0.1:47303 and the CAN bridge on 127.0.0.1:47304
-// (node 0x120, announcing on 0x700) by default; --mkpty adds the serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
+// (node 0x120, announcing on 0x700) by default; --mkpty adds the serial protocol on a new pty behind the
+// symlink LINK. It runs until it is ended.
 using System;
 using System.Threading;
 
