@@ -26,7 +26,7 @@ namespace TALTEDEX.Log.Tests
             return Strings + (uint)texts.Take(index).Sum(t => Encoding.GetEncoding(28591).GetByteCount(t) + 1);
         }
 
-        static uint Word(byte b0, byte b1, byte type, byte marker)
+        public static uint Word(byte b0, byte b1, byte type, byte marker)
         {
             return (uint)(b0 | b1 << 8 | type << 16 | marker << 24);
         }
@@ -49,7 +49,7 @@ namespace TALTEDEX.Log.Tests
             };
         }
 
-        public static byte[] Bytes(int version = 2)
+        public static byte[] Bytes(int version = 2, uint[] ring = null)
         {
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream, Encoding.GetEncoding(28591));
@@ -66,7 +66,7 @@ namespace TALTEDEX.Log.Tests
             w.Write(3u);
             w.Write("SIM".ToCharArray());
             w.Write(strings);
-            foreach (uint word in sources.Concat(reactions).Concat(definitions).Concat(Ring()))
+            foreach (uint word in sources.Concat(reactions).Concat(definitions).Concat(ring ?? Ring()))
                 w.Write(word);
             return stream.ToArray();
         }

@@ -51,6 +51,35 @@ namespace TALTEDEX.Log.Tests
             Assert.Equal(new[] { "Error while reading binary Log File", "Error while reading binary Log File" }, captions);
         }
 
+        /// <summary>
+        /// Ring rules: a word that is no record is skipped, an unknown message type is skipped,
+        /// a message without timestamp continues the previous one, and nothing after an overflow
+        /// record or a record cut off by the end of the data is read.
+        /// </summary>
+        [Fact]
+        public void LgFile_RingSkipsUnknownWordsAndStopsAtOverflowOrCutRecord()
+        {
+            uint boot = LgFile.Text(1);
+            uint[] ring =
+            {
+                0x12345678, LgFile.Word(0, 0, 0x7F, 0xAA),
+                LgFile.Word(9, 0x01, 0x01, 0xAA), boot, 10, 0,
+                LgFile.Word(9, 0x00, 0x01, 0xAA), boot,
+                LgFile.Word(0, 0, 0xFF, 0xAA),
+                LgFile.Word(9, 0x01, 0x01, 0xAA), boot, 20, 0,
+            };
+            var afterOverflow = new DeviceEntry();
+            Assert.True(afterOverflow.LoadFromFile(LgFile.Write(LgFile.Bytes(2, ring))));
+            var cutOff = new DeviceEntry();
+            Assert.True(cutOff.LoadFromFile(LgFile.Write(LgFile.Bytes(2, ring.Take(7).ToArray()))));
+
+            string csv = Path.GetTempFileName();
+            afterOverflow.SaveToCSV(csv);
+            Assert.Single(File.ReadAllLines(csv), l => l.Contains("; Boot done Boot done; "));
+            Assert.Equal(2u, afterOverflow.actualMessageCount);
+            Assert.Equal(1u, cutOff.actualMessageCount);
+        }
+
         [Theory]
         [InlineData("T=%d V=%.1f", new byte[] { 0xFB, 0xFF, 0xFF, 0xFF, 0, 0, 0x60, 0x40 }, "T=-5 V=3.5")]
         [InlineData("T=%d V=%.1f!", new byte[] { 0xFB, 0xFF, 0xFF, 0xFF }, "T=-5 V= no data !")]
