@@ -130,10 +130,8 @@ namespace DeviceSim
                         {
                             if (dev.WriteValues(id, sub, data, 0, 1) != 1) throw new DeviceError(DeviceError.WrongPacket);
                         }
-                        else if (data.Length > 0 && data[0] == data.Length - 1)   // with or without its length byte
-                            dev.WriteString(id, sub, DeviceModel.ParseString(data, 0));
                         else
-                            dev.WriteString(id, sub, Encoding.UTF8.GetString(data));
+                            dev.WriteString(id, sub, WrittenString(data));
                         return Reply(Write + 1, rc);
                     }
                     uint memAddress = BitConverter.ToUInt32(f, 2);
@@ -143,6 +141,19 @@ namespace DeviceSim
                 catch (DeviceError e) { return Reply(Error, rc, new byte[] { e.Code }); }
                 catch (EndOfStreamException) { return Reply(Error, rc, new byte[] { DeviceError.WrongPacket }); }
             }
+        }
+
+        /// <summary>A written string comes with or without its 7-bit length in front.</summary>
+        static string WrittenString(byte[] data)
+        {
+            MemoryStream ms = new MemoryStream(data);
+            try
+            {
+                string s = new BinaryReader(ms, Encoding.UTF8).ReadString();
+                if (ms.Position == data.Length) return s;
+            }
+            catch (EndOfStreamException) { }
+            return Encoding.UTF8.GetString(data);
         }
 
         byte[] Reply(int func, ushort rc, params byte[][] parts)
