@@ -152,7 +152,7 @@ namespace TALTEDEX.Tests
             try
             {
                 sim.StartSerial(link, 1);
-                Device dev = CheckFoundDevice(pi, sim, pi.SerialLookForDevice(1, 500, 1, link, 115200, Parity.None, pi.Licenses, 115200) ? 1 : 0);
+                Device dev = CheckFoundDevice(pi, sim, pi.SerialLookForDevice(1, 500, 1, link, 9600, Parity.None, pi.Licenses, 115200) ? 1 : 0);
                 Assert.Equal("SIM1", dev.Name);
 
                 // A string longer than 127 characters has a two-byte length field in the answer.

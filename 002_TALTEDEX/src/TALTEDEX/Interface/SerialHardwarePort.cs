@@ -23,6 +23,8 @@ namespace TALTEDEX.Interface
         private const int InterCharTimeout = 20;
 
         private SerialPort Port;
+        private int Baudrate;
+        private int BurstBaudrate;
         private int Timeout;
         private uint Retries;
         private ushort RunningCounter;
@@ -33,9 +35,15 @@ namespace TALTEDEX.Interface
             get { return Port.PortName; }
         }
 
-        public SerialHardwarePort(string port, int baudrate, Parity parity, int timeout, uint retries)
+        /// <summary>
+        /// burstBaudrate is the rate that the ping asks the device to use for parameter and memory
+        /// frames (TransceivePacket with burst true).
+        /// </summary>
+        public SerialHardwarePort(string port, int baudrate, Parity parity, int timeout, uint retries, int burstBaudrate)
         {
             Port = new SerialPort(port, baudrate, parity, 8, StopBits.One);
+            Baudrate = baudrate;
+            BurstBaudrate = burstBaudrate;
             Timeout = timeout;
             Retries = retries;
         }
@@ -50,6 +58,9 @@ namespace TALTEDEX.Interface
             lock (syncObject)
             {
                 Open(dev);
+                int baudrate = burst ? BurstBaudrate : Baudrate;
+                if (Port.BaudRate != baudrate)
+                    Port.BaudRate = baudrate;
                 for (uint attempt = 0; ; attempt++)
                 {
                     byte[] frame = packet.toStream(++RunningCounter).ToArray();

@@ -35,7 +35,7 @@ namespace TALTEDEX.Interface
             {
                 if (!SerialPorts.TryGetValue(port, out hardwarePort))
                 {
-                    hardwarePort = new SerialHardwarePort(port, baudrate, parity, timeout, retries);
+                    hardwarePort = new SerialHardwarePort(port, baudrate, parity, timeout, retries, burstBaudrate);
                     SerialPorts[port] = hardwarePort;
                 }
             }
