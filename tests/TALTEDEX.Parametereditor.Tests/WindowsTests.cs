@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceSim;
+using TALTEDEX.Interface;
+using TALTEDEX.Parametereditor;
+using TALTEDEX.Parametereditor.Forms;
+using Xunit;
+
+namespace TALTEDEX.Parametereditor.Tests
+{
+    /// <summary>
+    /// The editor's other windows, each doing its job on a device of the stand-in found over TCP.
+    /// </summary>
+    public class WindowsTests : IDisposable
+    {
+        readonly Sim sim = new Sim();
+        readonly TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+        readonly Device dev;
+
+        public WindowsTests()
+        {
+            Assert.Equal(1, pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)sim.StartTcp(0), null, 1000));
+            dev = pi.Devices.Values.Single();
+            dev.DeviceInitialize(false, pi.Licenses);
+            dev.ReadAllParameterValues(false);
+        }
+
+        public void Dispose()
+        {
+            pi.ShutDown();
+            sim.Stop();
+        }
+
+        static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void ScriptWritesAndReadsParameters()
+        {
+            scripting script = new scripting(pi);
+
+            string output = script.Run(dev, "P101 = 42 // write\r\nP111[1]\r\nP9999");
+
+            Assert.Equal("P101 = 42\r\nP111[1] = world\r\nline 3: parameter P9999 does not exist\r\n", output.Replace(Environment.NewLine, "\r\n"));
+            Assert.Equal("42", sim.Device.Get(101).Raw[0].ToString());
+        }
+
+        [Fact]
+        public void CompareListsTheParametersThatDifferFromTheFile()
+        {
+            string file = Path.GetTempFileName() + ".bpf";
+            dev.WriteToFile(file, null);
+            dev.Parameters[102].WriteToDevice("-99", 0);
+            ParaCompare compare = new ParaCompare(dev);
+
+            compare.Load_Device_from_File(file, pi);
+            compare.window_update();
+
+            string[] rows = Find<ListView>(compare, "listViewCompare").Items.Cast<ListViewItem>()
+                .Select(row => string.Join(";", row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text)))
+                .Where(row => !row.StartsWith("0312")).ToArray(); // the device clock runs on
+            Assert.Equal(new[] { "0102;TestInt16;-99;-1234" }, rows);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void EditedSubstitutionalTextShowsInTheValue()
+        {
+            EditSubstitutionalTexts edit = new EditSubstitutionalTexts();
+            edit.wet = dev.SubstitutionalTexts;
+            edit.Show();
+            Find<DataGridView>(edit, "dataGridViewTexts").Rows.Add("101", "7", "Seven");
+
+            Find<Button>(edit, "buttonOK").PerformClick();
+
+            Assert.Equal(DialogResult.OK, edit.DialogResult);
+            Wertersatztexte.ReInitialize(edit.wet);
+            Assert.Equal("Seven", dev.Parameters[101].Value());
+        }
+
+        [Fact]
+        public void ElementsAreAddedToAndRemovedFromACustomView()
+        {
+            ParameterListView list = new ParameterListView(false);
+            AddCustomViewElement edit = new AddCustomViewElement(null, pi, list, false);
+            edit.Show();
+            ListBox deviceList = Find<ListBox>(edit, "listBoxDevice");
+            deviceList.SelectedItem = dev.Parameters[103];
+
+            Find<Button>(edit, "buttonAdd").PerformClick();
+            Assert.Equal(new[] { dev.Parameters[103] }, list.Parameters);
+            Find<ListBox>(edit, "listBoxView").SelectedIndex = 0;
+            Find<Button>(edit, "buttonRemove").PerformClick();
+
+            Assert.Empty(list.Parameters);
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+    }
+}
