@@ -1,6 +1,6 @@
 // Device stand-in: plays a device for the project's own transport code on this machine (see README).
-//   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
-// TCP on 127.0.0.1:47300, the USB-HID bridge on 127.0.0.1:47303 and the CAN bridge (node 1) on 127.0.0.1:47304 by default; --mkpty adds the
+//   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--udp PORT] [--announce PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
+// TCP on 127.0.0.1:47300, UDP on 127.0.0.1:47301 (announced to the Lab's port 47302, 0 = no announcements), the USB-HID bridge on 127.0.0.1:47303 and the CAN bridge (node 1) on 127.0.0.1:47304 by default; --mkpty adds the
 // serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
 using System;
 using System.Threading;
@@ -11,7 +11,7 @@ namespace DeviceSim
     {
         static int Main(string[] args)
         {
-            int tcp = 47300, usb = 47303, can = 47304;
+            int tcp = 47300, usb = 47303, can = 47304, udp = 47301, announce = 47302;
             string pty = null, dir = null;
             byte addr = 1;
             for (int i = 0; i + 1 < args.Length; i += 2)
@@ -21,6 +21,8 @@ namespace DeviceSim
                     case "--tcp": tcp = int.Parse(args[i + 1]); break;
                     case "--usb": usb = int.Parse(args[i + 1]); break;
                     case "--can": can = int.Parse(args[i + 1]); break;
+                    case "--udp": udp = int.Parse(args[i + 1]); break;
+                    case "--announce": announce = int.Parse(args[i + 1]); break;
                     case "--mkpty": pty = args[i + 1]; break;
                     case "--addr": addr = byte.Parse(args[i + 1]); break;
                     case "--dir": dir = args[i + 1]; break;
@@ -31,6 +33,8 @@ namespace DeviceSim
             Console.WriteLine("device " + sim.Device.Name + ": " + sim.Device.Params.Count + " parameters");
             Console.WriteLine("TCP 127.0.0.1:" + sim.StartTcp(tcp));
             Console.WriteLine("USB bridge 127.0.0.1:" + sim.StartUsb(usb));
+            sim.Track(new UdpServer(sim.Device, udp, announce));
+            Console.WriteLine("UDP 127.0.0.1:" + udp + (announce != 0 ? ", announced to 127.0.0.1:" + announce : ""));
             sim.Track(new CanServer(sim.Device, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, can), 1, 0x7FF));
             if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
             Console.CancelKeyPress += (s, e) => sim.Stop();

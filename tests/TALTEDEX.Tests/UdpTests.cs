@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using DeviceSim;
 using TALTEDEX.Interface;
 using Xunit;
 
@@ -147,6 +148,78 @@ namespace TALTEDEX.Tests
                 Assert.Equal(3, device.Requests.Count);
                 Assert.Empty(pi.Devices);
                 pi.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void SearchFindsTheStandInWhoseParametersAndMemoryAreReadAndWritten()
+        {
+            Sim sim = new Sim();
+            UdpServer server = new UdpServer(sim.Device, 0, 0);
+            sim.Track(server);
+            TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+            try
+            {
+                byte version = UDPParaInterface.UDP_Parameterinterface_Version_actual;
+                Assert.Equal(0, pi.UDPLookForDevices(IPAddress.Loopback, (ushort)server.Port, 500, 3, true, version));
+                Assert.Equal(1, pi.UDPLookForDevices(IPAddress.Loopback, (ushort)server.Port, 500, 3, false, version));
+                Assert.Equal(0, pi.UDPLookForDevices(IPAddress.Loopback, (ushort)server.Port, 500, 3, false, version));
+                Device dev = pi.Devices.Values.Single();
+                Assert.True(dev.DeviceInitialize(false, pi.Licenses));
+
+                dev.ReadAllParameterValues(false);
+                Assert.Equal(10u, dev.Parameters[110].Data[9]);
+                Assert.Equal("world", dev.Parameters[111].Data[1]);
+
+                Assert.True(dev.Parameters[105].WriteToDevice<uint>(123456u, 0));
+                Assert.True(dev.Parameters[111].WriteToDevice("abc", 1));
+                Assert.Equal(BitConverter.GetBytes(123456u), sim.Device.Get(105).Raw);
+                dev.ReadFromDevice(111);
+                Assert.Equal("abc", dev.Parameters[111].Data[1]);
+
+                MemoryArea area = new MemoryArea(DeviceModel.MemoryBase, 3000, dev);
+                bool completed = false;
+                area.ReadCompleted += (s, e) => completed = true;
+                dev.ReadMemoryFromDevice(area);
+                Assert.True(completed);
+                Assert.Equal(sim.Device.ReadMemory(DeviceModel.MemoryBase, 3000), area.Data);
+            }
+            finally
+            {
+                pi.ShutDown();
+                sim.Stop();
+            }
+        }
+
+        [Fact]
+        public void AnnouncingDeviceReachesTheNotificationHandler()
+        {
+            UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            ushort listenPort = (ushort)((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            probe.Close();
+            ushort defaultPort = TALTEDEXParaInterface.UDPListenPort;
+            TALTEDEXParaInterface.UDPListenPort = listenPort;
+            TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+            Sim sim = new Sim();
+            try
+            {
+                LabNotificationEventArgs received = null;
+                ManualResetEvent announced = new ManualResetEvent(false);
+                pi.InitUDPInterface((s, e) => { received = (LabNotificationEventArgs)e; announced.Set(); }, 500, 3);
+                UdpServer server = new UdpServer(sim.Device, 0, listenPort);
+                sim.Track(server);
+                Assert.True(announced.WaitOne(5000));
+                Assert.Equal(LabNotificationEventArgs.commands.AddUDPDevice, received.command);
+                Assert.Equal(IPAddress.Loopback, received.device.IpAdr);
+                Assert.Equal(server.Port, received.device.port);
+                Assert.False(received.device.encrypted);
+                Assert.Equal(UDPParaInterface.UDP_Parameterinterface_Version_actual, received.device.Version);
+            }
+            finally
+            {
+                TALTEDEXParaInterface.UDPListenPort = defaultPort;
+                pi.ShutDown();
+                sim.Stop();
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -76,9 +77,10 @@ namespace TALTEDEX.Interface
         }
 
         /// <summary>
-        /// Asks ip:port for a device and registers it. Returns the number of devices registered:
-        /// 0 when nothing answered within the retries, the device is already registered, or it
-        /// is encrypted (no transfer is encrypted here, so such a device is refused).
+        /// Asks ip:port for a device, reads its parameter descriptions (P50-P52, as over serial and
+        /// USB) and registers it. Returns the number of devices registered: 0 when nothing answered
+        /// within the retries, the device is already registered, or it is encrypted (no transfer is
+        /// encrypted here, so such a device is refused).
         /// </summary>
         public int UDPLookForDevices(IPAddress ip, ushort port, int timeout, int maxRetries, bool encrypted, byte version)
         {
@@ -88,15 +90,15 @@ namespace TALTEDEX.Interface
                 return 0;
             }
             UDPParaInterface udp = new UDPParaInterface(ip, port, timeout, maxRetries, version);
-            if (!udp.Transfer.Discover())
+            if (Devices.Values.Any(d => d.ConnectionType == Device.CommInterfaceType.ComInterfaceUDP && d.Adress == udp.Address) || !udp.Transfer.Discover())
             {
-                UDPParaInterface.logger.Info("No UDP Device answers at " + udp.Address);
+                UDPParaInterface.logger.Info("No new UDP Device answers at " + udp.Address);
                 udp.Close();
                 return 0;
             }
             Device dev = new Device(this, udp, Device.CommInterfaceType.ComInterfaceUDP);
             udp.Device = dev;
-            if (!AddDevice(dev))
+            if (!ReadParameterDescriptions(dev, udp, Licenses) || !AddDevice(dev))
             {
                 udp.Close();
                 return 0;
