@@ -205,7 +205,15 @@ namespace TALTEDEX.Interface
                     logger.Warn(new UDPErrorException(UDPErrorException.UDPTransferErrors.TELEGRAM_TOO_SHORT).Message);
                     continue;
                 }
-                ReceiveAnswer(data);
+                try
+                {
+                    ReceiveAnswer(data);
+                }
+                catch (Exception ex)
+                {
+                    // The transfer stays pending and is resent, so a bad answer ends in its retries.
+                    logger.Error("UDP answer from " + ToString() + " could not be handled", ex);
+                }
             }
         }
 
