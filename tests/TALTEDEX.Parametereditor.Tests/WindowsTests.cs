@@ -52,6 +52,27 @@ namespace TALTEDEX.Parametereditor.Tests
         }
 
         [Fact]
+        public void MemoryDumpShowsTheAddressRange()
+        {
+            // TCP reads no memory; the stand-in's UDP server does.
+            UdpServer udp = new UdpServer(sim.Device, 0, 0);
+            sim.Track(udp);
+            Assert.Equal(1, pi.UDPLookForDevices(IPAddress.Loopback, (ushort)udp.Port, 500, 3, false, UDPParaInterface.UDP_Parameterinterface_Version_actual));
+            Device udpDevice = pi.Devices.Values.Single(d => d.ConnectionType == Device.CommInterfaceType.ComInterfaceUDP);
+            DockMemoryDump view = new DockMemoryDump(udpDevice, pi);
+            view.CreateControl();
+            Find<ToolStrip>(view, "toolStrip").Items["toolStripTextBoxAddress"].Text = "0x20000120";
+            Find<ToolStrip>(view, "toolStrip").Items["toolStripTextBoxLength"].Text = "22";
+
+            ((ToolStripButton)Find<ToolStrip>(view, "toolStrip").Items["toolStripButtonRead"]).PerformClick();
+
+            TextBox dump = Find<TextBox>(view, "textBoxDump");
+            Assert.True(WaitFor(() => dump.Text.StartsWith("20000120")), dump.Text);
+            Assert.Equal("20000120  50 75 6D 70 20 70 72 65 73 73 75 72 65 20 74 6F  Pump pressure to\r\n" +
+                         "20000130  6F 20 68 69 67 68" + new string(' ', 30) + "  o high\r\n", dump.Text.Replace(Environment.NewLine, "\r\n"));
+        }
+
+        [Fact]
         public void CompareListsTheParametersThatDifferFromTheFile()
         {
             string file = Path.GetTempFileName() + ".bpf";
