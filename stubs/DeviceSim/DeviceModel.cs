@@ -42,6 +42,9 @@ namespace DeviceSim
         public const ushort ParameterCountId = 50, ParameterInfoIndexId = 51, ParameterInfoId = 52;
         /// <summary>P312 is the device clock; a write to P307 clears errors (1) and log messages (2); P341 finds no error definition.</summary>
         public const ushort ClockId = 312, ErrorResetId = 307, ErrorLookupId = 341;
+        /// <summary>P4 stores the settings (1) or restores the defaults (0x55AA, then 0xAA55), P28 restarts the device
+        /// (336742804); both read 0 when done. P85 bit 0: a parameter was written since the last store.</summary>
+        public const ushort MemoryCommandId = 4, ResetId = 28, UnsavedId = 85;
         static readonly string[] TypeNames = { "int8", "uint8", "int16", "uint16", "int32", "uint32", "int64", "uint64", "float32", "float64", "boolean", "string" };
         static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
@@ -172,7 +175,22 @@ namespace DeviceSim
             if (id == ErrorLookupId) BitConverter.GetBytes(DeviceLog.FindDefinition(this, BitConverter.ToUInt32(p.Raw, 0))).CopyTo(p.Raw, 0);
             if (id == ErrorResetId && (p.Raw[sub] & 1) != 0) { Set(306, 0, "0"); Set(319, 0, "0"); Set(315, 0, (BitConverter.ToUInt32(Get(315).Raw, 0) + 1).ToString()); }
             if (id == ErrorResetId && (p.Raw[sub] & 2) != 0) { Set(132, 0, "0"); Set(133, 0, "0"); }
+            if (id == MemoryCommandId) MemoryCommand(BitConverter.ToUInt32(p.Raw, 0));
+            else if (id == ResetId) Array.Clear(p.Raw, 0, p.Raw.Length);
+            else if (p.Group != 0 && Params.ContainsKey(UnsavedId)) Get(UnsavedId).Raw[0] |= 1;
             return (ushort)n;
+        }
+
+        bool factoryArmed;
+
+        void MemoryCommand(uint command)
+        {
+            if (command == 0xAA55 && factoryArmed)
+                foreach (Param q in Params.Values)
+                    if (!q.ReadOnly && !q.IsString && q.Id != MemoryCommandId)
+                        for (ushort s = 0; s < q.SubIDs; s++) Set(q.Id, s, q.Def);
+            factoryArmed = command == 0x55AA;
+            if (command == 1 || command == 0xAA55) { Set(UnsavedId, 0, "0"); Set(MemoryCommandId, 0, "0"); }
         }
 
         /// <summary>Sets one numeric value from text, as the device itself would (no access check).</summary>

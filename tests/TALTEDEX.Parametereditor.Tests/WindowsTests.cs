@@ -85,7 +85,7 @@ namespace TALTEDEX.Parametereditor.Tests
 
             string[] rows = Find<ListView>(compare, "listViewCompare").Items.Cast<ListViewItem>()
                 .Select(row => string.Join(";", row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text)))
-                .Where(row => !row.StartsWith("0312")).ToArray(); // the device clock runs on
+                .Where(row => !row.StartsWith("0312") && !row.StartsWith("0085")).ToArray(); // the device clock runs on, P85 marks the unsaved write
             Assert.Equal(new[] { "0102;TestInt16;-99;-1234" }, rows);
             File.Delete(file);
         }
