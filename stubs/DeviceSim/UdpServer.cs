@@ -159,7 +159,7 @@ namespace DeviceSim
             for (ushort area = 0; area < n; area++)
             {
                 byte[] data = dev.ReadMemory(r.ReadUInt32(), (int)r.ReadUInt32());
-                for (int offset = 0; offset < data.Length; offset += FragmentSize)
+                for (int offset = 0; offset < data.Length || offset == 0; offset += FragmentSize)
                 {
                     byte[] head = Packet(request, MemoryResponse, (byte)answers.Count, n, (ushort)total, (ushort)(total >> 16), area, (ushort)offset, (ushort)(offset >> 16));
                     answers.Add(head.Concat(data.Skip(offset).Take(FragmentSize)).ToArray());
