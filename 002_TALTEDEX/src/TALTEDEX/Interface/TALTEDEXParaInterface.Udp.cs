@@ -89,10 +89,15 @@ namespace TALTEDEX.Interface
                 UDPParaInterface.logger.Warn("UDP Device " + ip.ToString() + ":" + port.ToString() + " is encrypted; encrypted transfers are not supported");
                 return 0;
             }
-            UDPParaInterface udp = new UDPParaInterface(ip, port, timeout, maxRetries, version);
-            if (Devices.Values.Any(d => d.ConnectionType == Device.CommInterfaceType.ComInterfaceUDP && d.Adress == udp.Address) || !udp.Transfer.Discover())
+            // A device announces itself again and again; one that is registered is left alone.
+            if (Devices.Values.Any(d => d.PInterfaceHandler is UDPParaInterface && ((UDPParaInterface)d.PInterfaceHandler).DevIP.Equals(ip) && ((UDPParaInterface)d.PInterfaceHandler).port == port))
             {
-                UDPParaInterface.logger.Info("No new UDP Device answers at " + udp.Address);
+                return 0;
+            }
+            UDPParaInterface udp = new UDPParaInterface(ip, port, timeout, maxRetries, version);
+            if (!udp.Transfer.Discover())
+            {
+                UDPParaInterface.logger.Info("No UDP Device answers at " + udp.Address);
                 udp.Close();
                 return 0;
             }
