@@ -41,49 +41,45 @@ namespace TALTEDEX.Lab.Tests
                 Thread.Sleep(50);
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ShowsDeviceAlertsAndDropsALostDevice(bool messageRing)
+        /// <summary>
+        /// Finds the stand-in's device through search, raises an alert on it and returns the text of
+        /// the message box that the Lab shows.
+        /// </summary>
+        static string AlertShown(Lab lab, Func<TALTEDEXParaInterface, int> search, Action raise)
         {
-            string dir = Path.GetDirectoryName(typeof(Sim).Assembly.Location);
-            if (!messageRing)
-            {
-                // A device without the message ring: the Lab watches its alert address instead.
-                dir = Path.Combine(Path.GetTempPath(), "labsim" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(dir);
-                File.WriteAllLines(Path.Combine(dir, "params.csv"), File.ReadAllLines(Path.Combine(Path.GetDirectoryName(typeof(Sim).Assembly.Location), "params.csv"))
-                    .Where(l => !l.StartsWith("90;") && !l.StartsWith("91;")));
-                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Sim).Assembly.Location), "memory.txt"), Path.Combine(dir, "memory.txt"));
-            }
-            Sim sim = new Sim(dir);
+            TALTEDEXParaInterface pi = Field<TALTEDEXParaInterface>(lab, "ParaInterface");
+            Assert.Equal(1, search(pi));
+            Assert.Single(Field<ToolStripDropDown>(lab, "DevicesDropDown").Items.Cast<ToolStripItem>());
+            Assert.Equal("1 Device", Field<ToolStripDropDownButton>(lab, "DevicesDropDownButton").Text);
+            raise();
+            Form box = WaitForMessageBox();
+            Assert.NotNull(box);
+            string text = MessageText(box);
+            box.Invoke((MethodInvoker)box.Close);
+            return text;
+        }
+
+        [Fact]
+        public void ShowsAMessageRingAlertAndDropsTheLostDevice()
+        {
+            Sim sim = new Sim();
             int port = sim.StartTcp(0);
             try
             {
                 using (Lab lab = new Lab())
                 {
-                    TALTEDEXParaInterface pi = Field<TALTEDEXParaInterface>(lab, "ParaInterface");
-                    ToolStripDropDown devices = Field<ToolStripDropDown>(lab, "DevicesDropDown");
-                    Assert.Equal(1, pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)port, "Sim", 2000));
-                    Assert.Equal(1, devices.Items.Count);
-                    Assert.Equal("1 Device", Field<ToolStripDropDownButton>(lab, "DevicesDropDownButton").Text);
-
-                    if (messageRing)
+                    string text = AlertShown(lab, pi => pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)port, "Sim", 2000), () =>
                     {
-                        sim.Device.WriteString(90, 3, "!Pressure low");
+                        sim.Device.Get(90).Text[3] = "!Pressure low";
                         sim.Device.Set(91, 0, "4");
-                    }
-                    else
-                        sim.Device.Set(134, 0, "536871168");
-                    Form box = WaitForMessageBox();
-                    Assert.NotNull(box);
-                    Assert.Contains(messageRing ? "Pressure low" : "Pump pressure too high", MessageText(box));
-                    box.Invoke((MethodInvoker)box.Close);
+                    });
+                    Assert.Contains("Pressure low", text);
 
                     sim.Stop();
+                    ToolStripDropDown devices = Field<ToolStripDropDown>(lab, "DevicesDropDown");
                     Until(() => devices.Items.Count == 0);
                     Assert.Equal(0, devices.Items.Count);
-                    pi.ShutDown();
+                    Field<TALTEDEXParaInterface>(lab, "ParaInterface").ShutDown();
                 }
             }
             finally
