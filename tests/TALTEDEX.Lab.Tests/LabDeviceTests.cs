@@ -7,17 +7,18 @@ using System.Threading;
 using System.Windows.Forms;
 using DeviceSim;
 using TALTEDEX.Interface;
+using TALTEDEX.PlugIn;
 using Xunit;
 using static TALTEDEX.Lab.Tests.LabTests;
 
 namespace TALTEDEX.Lab.Tests
 {
     /// <summary>
-    /// A device found over TCP from the stand-in: it gets a label in the "N Devices" drop-down, a
-    /// new "!" line of its message ring (P90/P91) or an alert at the address in P134 shows a message
-    /// box, and the label goes when the device goes away.
+    /// Devices of the stand-in in the Lab: a found device gets a label in the "N Devices" drop-down,
+    /// a new "!" line of its message ring (P90/P91) shows a message box, the label goes when the
+    /// device goes away, and a parameter file opened in a plugin becomes a file device.
     /// </summary>
-    public class LabAlertTests
+    public class LabDeviceTests
     {
         /// <summary>The message box the Lab shows on its own thread, found by its caption.</summary>
         static Form WaitForMessageBox()
@@ -85,6 +86,36 @@ namespace TALTEDEX.Lab.Tests
             finally
             {
                 sim.Stop();
+            }
+        }
+
+        [Fact]
+        public void OpensAParameterFileFromAPluginAsAFileDevice()
+        {
+            Sim sim = new Sim();
+            int port = sim.StartTcp(0);
+            string file = Path.Combine(Path.GetTempPath(), "lab" + Guid.NewGuid().ToString("N") + ".bpf");
+            try
+            {
+                using (Lab lab = new Lab())
+                {
+                    TALTEDEXParaInterface pi = Field<TALTEDEXParaInterface>(lab, "ParaInterface");
+                    Assert.Equal(1, pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)port, "Sim", 2000));
+                    pi.Devices.Values.Single().WriteToFile(file, null);
+                    ToolStripMain(lab).Items.Cast<ToolStripItem>().Last(i => i.Text == "LabTestPlugin").PerformClick();
+                    LabTestPlugin plugin = (LabTestPlugin)Field<AvailablePlugins>(lab, "colAvailablePlugins").Find("LabTestPlugin").Instance;
+
+                    plugin.LabNotification(plugin, new LabNotificationEventArgs { command = LabNotificationEventArgs.commands.Initialize, filename = file });
+                    Device dev = pi.Devices.Values.Single(d => d.ConnectionType == Device.CommInterfaceType.FILE);
+                    Assert.Contains(Field<ToolStripDropDown>(lab, "DevicesDropDown").Items.Cast<ToolStripItem>(), i => i.Tag == dev);
+                    Assert.Equal("2 Devices", Field<ToolStripDropDownButton>(lab, "DevicesDropDownButton").Text);
+                    pi.ShutDown();
+                }
+            }
+            finally
+            {
+                sim.Stop();
+                File.Delete(file);
             }
         }
     }
