@@ -15,8 +15,9 @@ namespace TALTEDEX.Lab.Tests
 {
     /// <summary>
     /// Devices of the stand-in in the Lab: a found device gets a label in the "N Devices" drop-down,
-    /// a new "!" line of its message ring (P90/P91) shows a message box, the label goes when the
-    /// device goes away, and a parameter file opened in a plugin becomes a file device.
+    /// a new "!" line of its message ring (P90/P91) or an alert at the address in P134 shows a
+    /// message box, the label goes when the device goes away, and a parameter file opened in a
+    /// plugin becomes a file device.
     /// </summary>
     public class LabDeviceTests
     {
@@ -86,6 +87,36 @@ namespace TALTEDEX.Lab.Tests
             finally
             {
                 sim.Stop();
+            }
+        }
+
+        [Fact]
+        public void ShowsTheAlertAtTheAlertAddress()
+        {
+            // A device without the message ring, so that the Lab watches its alert address (P134);
+            // over UDP, since the Lab reads the alert from device memory.
+            string sims = Path.GetDirectoryName(typeof(Sim).Assembly.Location);
+            string dir = Path.Combine(Path.GetTempPath(), "labsim" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "params.csv"), File.ReadAllLines(Path.Combine(sims, "params.csv")).Where(l => !l.StartsWith("90;") && !l.StartsWith("91;")));
+            File.Copy(Path.Combine(sims, "memory.txt"), Path.Combine(dir, "memory.txt"));
+            Sim sim = new Sim(dir);
+            UdpServer server = new UdpServer(sim.Device, 0, 0);
+            sim.Track(server);
+            try
+            {
+                using (Lab lab = new Lab())
+                {
+                    string text = AlertShown(lab, pi => pi.UDPLookForDevices(IPAddress.Loopback, (ushort)server.Port, 500, 3, false, UDPParaInterface.UDP_Parameterinterface_Version_actual),
+                        () => sim.Device.Set(134, 0, "536871168"));
+                    Assert.Contains("Pump pressure too high", text);
+                    Field<TALTEDEXParaInterface>(lab, "ParaInterface").ShutDown();
+                }
+            }
+            finally
+            {
+                sim.Stop();
+                Directory.Delete(dir, true);
             }
         }
 
