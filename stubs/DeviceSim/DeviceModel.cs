@@ -175,6 +175,24 @@ namespace DeviceSim
             return (ushort)n;
         }
 
+        /// <summary>
+        /// The device writes a line into its message ring (P90, times in P93/P94) and moves the ring
+        /// index P91 on; a line starting with "!" is an alert.
+        /// </summary>
+        public void PostMessage(string text)
+        {
+            lock (Sync)
+            {
+                Param ring = Get(90);
+                uint index = BitConverter.ToUInt32(Get(91).Raw, 0) % ring.SubIDs;
+                TimeSpan now = DateTime.UtcNow - new DateTime(2020, 1, 1);
+                ring.Text[index] = text;
+                Set(93, (ushort)index, ((uint)now.TotalSeconds).ToString());
+                Set(94, (ushort)index, now.Milliseconds.ToString());
+                Set(91, 0, ((index + 1) % ring.SubIDs).ToString());
+            }
+        }
+
         /// <summary>Sets one numeric value from text, as the device itself would (no access check).</summary>
         public void Set(ushort id, ushort sub, string value)
         {

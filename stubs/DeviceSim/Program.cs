@@ -2,7 +2,8 @@
 //   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--udp PORT] [--announce PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
 // TCP on 127.0.0.1:47300, UDP on 127.0.0.1:47301 (announced to the Lab's port 47302, 0 = no announcements), the USB-HID bridge
 // on 127.0.0.1:47303 and the CAN bridge on 127.0.0.1:47304 (node 0x120, announcing on 0x700) by default; --mkpty adds the
-// serial protocol on a new pty behind the symlink LINK. It runs until it is ended.
+// serial protocol on a new pty behind the symlink LINK. Each line typed on its console is a message the device posts in
+// its message ring (a line starting with "!" is an alert). It runs until it is ended.
 using System;
 using System.Threading;
 
@@ -40,6 +41,10 @@ namespace DeviceSim
             sim.Track(new DeviceLog(sim.Device, 5000));
             if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
             Console.CancelKeyPress += (s, e) => sim.Stop();
+            // Each line typed on the console is a message that the device posts ("!..." = an alert).
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                sim.Device.PostMessage(line);
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }
