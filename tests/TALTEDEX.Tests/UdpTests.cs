@@ -87,7 +87,7 @@ namespace TALTEDEX.Tests
                 udp.ReadFromDevice(p);
                 Assert.Equal(new object[] { 1u, 2u, 3u, 4u, 5u, 6u }, p.Data);
                 Assert.Single(device.Requests);
-                udp.Close();
+                udp.Dispose();
             }
         }
 
@@ -103,7 +103,7 @@ namespace TALTEDEX.Tests
                 Assert.Equal(2, device.Requests.Count);
                 Assert.Equal(1, device.Requests[1][Parameter_TransferObject.cPositionRetry]);
                 Assert.Equal(device.Requests[0].Skip(2).Take(3), device.Requests[1].Skip(2).Take(3));
-                udp.Close();
+                udp.Dispose();
             }
         }
 
@@ -132,7 +132,7 @@ namespace TALTEDEX.Tests
                 UDPParaInterface udp = new UDPParaInterface(IPAddress.Loopback, device.Port, 1000, 1, 1);
                 UDPErrorException ex = Assert.Throws<UDPErrorException>(() => udp.ReadFromDevice(UInt32Array(1), 0));
                 Assert.Equal("UDP Parameterinterface Error: ParameterID not found", ex.Message);
-                udp.Close();
+                udp.Dispose();
             }
         }
 

@@ -98,14 +98,14 @@ namespace TALTEDEX.Interface
             if (!udp.Transfer.Discover())
             {
                 UDPParaInterface.logger.Info("No UDP Device answers at " + udp.Address);
-                udp.Close();
+                udp.Dispose();
                 return 0;
             }
             Device dev = new Device(this, udp, Device.CommInterfaceType.ComInterfaceUDP);
             udp.Device = dev;
             if (!ReadParameterDescriptions(dev, udp, Licenses) || !AddDevice(dev))
             {
-                udp.Close();
+                udp.Dispose();
                 return 0;
             }
             return 1;

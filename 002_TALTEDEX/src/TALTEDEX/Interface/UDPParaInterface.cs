@@ -13,7 +13,7 @@ namespace TALTEDEX.Interface
     /// The parameter interface of a device reached over UDP. Every request is a transfer object
     /// that UDPParaTransferClass sends and resends; the calls here wait for its answer.
     /// </summary>
-    public class UDPParaInterface : iParaInterface
+    public class UDPParaInterface : iParaInterface, IDisposable
     {
         public static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -230,7 +230,18 @@ namespace TALTEDEX.Interface
             if (DeviceRemoved != null) DeviceRemoved(this, new DeviceEventArg(Device));
         }
 
-        public void Close()
+        /// <summary>
+        /// Memory areas can be read, so the editor may offer a memory dump.
+        /// </summary>
+        public bool MemoryDumpPossible()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Closes the socket (Device.DeviceDisconnect, or a search that found nothing new).
+        /// </summary>
+        public void Dispose()
         {
             Transfer.Close();
         }
