@@ -10,6 +10,9 @@ namespace TALTEDEX.Log
     /// </summary>
     class DeviceSelector : Form
     {
+        public static readonly log4net.ILog logger =
+            log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
         public DeviceSelector(TALTEDEXParaInterface ParaInterface)
         {
             InitializeComponent();

@@ -16,6 +16,9 @@ namespace TALTEDEX.Log
     /// </summary>
     static class User_printf
     {
+        public static readonly log4net.ILog logger =
+            log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
         static readonly Regex placeholder = new Regex(@"^%([-+ #0]*)(\d*)(?:\.(\d*))?(hh|h|ll|l|L|j|z|t)?([diouxXfFeEgGaAcpn])");
 
         public static void sprintf(StringBuilder sb, string format, float value)
