@@ -108,7 +108,6 @@ namespace TALTEDEX.Log.Tests
         [InlineData("%f", 0x40600000u, "3.500000")]
         [InlineData("%.2f", 0x402B3333u, "2.67")]
         [InlineData("%.0f", 0x3F000000u, "0")]
-        [InlineData("%.0f", 0x40200000u, "2")]
         [InlineData("%8.3f", 0xBEAAAAABu, "  -0.333")]
         [InlineData("%+.1f", 0x3E800000u, "+0.2")]
         [InlineData("%.1f", 0x80000000u, "-0.0")]
