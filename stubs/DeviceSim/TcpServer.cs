@@ -171,18 +171,18 @@ namespace DeviceSim
             return b;
         }
 
-        /// <summary>What has arrived, up to max bytes, until nothing more comes for 20 ms.</summary>
+        /// <summary>What has arrived, up to max bytes, until nothing more comes for 5 ms (the client sends each request in one write).</summary>
         static byte[] Drain(NetworkStream s, int max)
         {
             MemoryStream ms = new MemoryStream();
-            DateTime quiet = DateTime.Now.AddMilliseconds(20);
+            DateTime quiet = DateTime.Now.AddMilliseconds(5);
             while (ms.Length < max && DateTime.Now < quiet)
             {
                 if (s.DataAvailable)
                 {
                     byte[] b = new byte[Math.Min(max - (int)ms.Length, 4096)];
                     ms.Write(b, 0, s.Read(b, 0, b.Length));
-                    quiet = DateTime.Now.AddMilliseconds(20);
+                    quiet = DateTime.Now.AddMilliseconds(5);
                 }
                 else Thread.Sleep(1);
             }
