@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.IO.Ports;
+using System.Linq;
 using System.Windows.Forms;
 using Peak.Can.Basic;
 using TALTEDEX.Interface;
@@ -104,17 +105,7 @@ namespace TALTEDEX.Lab
 			checkBoxUpdateChecks.Checked = Properties.Settings.Default.UpdateChecks;
 			comboBoxHelpLanguage.Items.AddRange(OnlineHelp.AvailabeLanguages);
 			comboBoxHelpLanguage.SelectedItem = OnlineHelp.Language;
-			textBoxSerialPorts.Text = String.Join(",", ToArray(Properties.Settings.Default.SelectedSerialPorts));
-		}
-
-		static string[] ToArray(StringCollection collection)
-		{
-			string[] array = new string[collection == null ? 0 : collection.Count];
-			if (collection != null)
-			{
-				collection.CopyTo(array, 0);
-			}
-			return array;
+			textBoxSerialPorts.Text = String.Join(",", Properties.Settings.Default.SelectedSerialPorts.Cast<string>());
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Drawing;
@@ -43,7 +42,7 @@ namespace TALTEDEX.Interface.Forms
             InitializeComponent();
             settings = _settings;
             labelHeader.Text = labelHeader.Text + " " + header;
-            string ports = settings.selectedSerialPorts == null ? "" : String.Join(", ", new List<string>(settings.selectedSerialPorts.Cast<string>()));
+            string ports = settings.selectedSerialPorts == null ? "" : String.Join(", ", settings.selectedSerialPorts.Cast<string>());
             labelPorts.Text = "Ports: " + ports + "  " + settings.baudrate + " Baud, Parity " + settings.parity + (settings.BurstBaudrate != settings.baudrate ? ", Burst " + settings.BurstBaudrate + " Baud" : "");
             refresh_Listbox();
         }
