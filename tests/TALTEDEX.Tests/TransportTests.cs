@@ -59,6 +59,12 @@ namespace TALTEDEX.Tests
                 Assert.Same(dev, found);
                 Assert.Equal("bench", dev.UserName);
                 Assert.Equal(4711u, BitConverter.ToUInt32(sim.Device.Params[110].Raw, 99 * 4));
+
+                // All values at once: the TCP burst read.
+                dev.ReadAllParameterValues(false);
+                Assert.Equal("!Overtemperature on stage 1", dev.Parameters[90].Values[1]);
+                Assert.Equal(-2.25, (double)dev.Parameters[109]._Data[0]);
+                Assert.Equal(4711u, (uint)dev.Parameters[110]._Data[99]);
             }
             finally
             {
