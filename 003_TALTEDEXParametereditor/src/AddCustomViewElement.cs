@@ -73,7 +73,8 @@ namespace TALTEDEX.Parametereditor
         private void listBox_Format(object sender, ListControlConvertEventArgs e)
         {
             Parameter p = (Parameter)e.ListItem;
-            e.Value = p.ParameterID.ToString("0000") + " " + p.Name + (p.Device != null ? " (" + p.Device.Description + ")" : "");
+            // The view may hold parameters of several devices; the device list shows one device.
+            e.Value = p.ParameterID.ToString("0000") + " " + p.Name + (sender == listBoxView && p.Device != null ? " (" + p.Device.Description + ")" : "");
         }
 
         private void buttonAdd_Click(object sender, EventArgs e)

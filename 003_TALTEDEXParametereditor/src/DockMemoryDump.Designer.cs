@@ -27,96 +27,109 @@ namespace TALTEDEX.Parametereditor
         /// </summary>
         private void InitializeComponent()
         {
-            this.toolStrip = new System.Windows.Forms.ToolStrip();
-            this.toolStripLabelAddress = new System.Windows.Forms.ToolStripLabel();
-            this.toolStripTextBoxAddress = new System.Windows.Forms.ToolStripTextBox();
-            this.toolStripLabelLength = new System.Windows.Forms.ToolStripLabel();
-            this.toolStripTextBoxLength = new System.Windows.Forms.ToolStripTextBox();
-            this.toolStripButtonRead = new System.Windows.Forms.ToolStripButton();
+            this.panelRange = new System.Windows.Forms.Panel();
+            this.labelAddress = new System.Windows.Forms.Label();
+            this.textBoxAddress = new System.Windows.Forms.TextBox();
+            this.labelLength = new System.Windows.Forms.Label();
+            this.textBoxLength = new System.Windows.Forms.TextBox();
+            this.buttonRead = new System.Windows.Forms.Button();
             this.textBoxDump = new System.Windows.Forms.TextBox();
-            this.toolStrip.SuspendLayout();
+            this.panelRange.SuspendLayout();
             this.SuspendLayout();
             // 
-            // toolStrip
+            // panelRange
             // 
-            this.toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripLabelAddress,
-            this.toolStripTextBoxAddress,
-            this.toolStripLabelLength,
-            this.toolStripTextBoxLength,
-            this.toolStripButtonRead});
-            this.toolStrip.Location = new System.Drawing.Point(0, 0);
-            this.toolStrip.Name = "toolStrip";
-            this.toolStrip.Size = new System.Drawing.Size(600, 25);
-            this.toolStrip.TabIndex = 0;
+            this.panelRange.Controls.Add(this.labelAddress);
+            this.panelRange.Controls.Add(this.textBoxAddress);
+            this.panelRange.Controls.Add(this.labelLength);
+            this.panelRange.Controls.Add(this.textBoxLength);
+            this.panelRange.Controls.Add(this.buttonRead);
+            this.panelRange.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panelRange.Location = new System.Drawing.Point(0, 0);
+            this.panelRange.Name = "panelRange";
+            this.panelRange.Size = new System.Drawing.Size(600, 30);
+            this.panelRange.TabIndex = 0;
             // 
-            // toolStripLabelAddress
+            // labelAddress
             // 
-            this.toolStripLabelAddress.Name = "toolStripLabelAddress";
-            this.toolStripLabelAddress.Size = new System.Drawing.Size(80, 22);
-            this.toolStripLabelAddress.Text = "Address (hex):";
+            this.labelAddress.AutoSize = true;
+            this.labelAddress.Location = new System.Drawing.Point(3, 8);
+            this.labelAddress.Name = "labelAddress";
+            this.labelAddress.Size = new System.Drawing.Size(76, 13);
+            this.labelAddress.TabIndex = 0;
+            this.labelAddress.Text = "Address (hex):";
             // 
-            // toolStripTextBoxAddress
+            // textBoxAddress
             // 
-            this.toolStripTextBoxAddress.Name = "toolStripTextBoxAddress";
-            this.toolStripTextBoxAddress.Size = new System.Drawing.Size(80, 25);
-            this.toolStripTextBoxAddress.Text = "0";
+            this.textBoxAddress.Location = new System.Drawing.Point(95, 5);
+            this.textBoxAddress.Name = "textBoxAddress";
+            this.textBoxAddress.Size = new System.Drawing.Size(90, 20);
+            this.textBoxAddress.TabIndex = 1;
+            this.textBoxAddress.Text = "0";
             // 
-            // toolStripLabelLength
+            // labelLength
             // 
-            this.toolStripLabelLength.Name = "toolStripLabelLength";
-            this.toolStripLabelLength.Size = new System.Drawing.Size(78, 22);
-            this.toolStripLabelLength.Text = "Length (bytes):";
+            this.labelLength.AutoSize = true;
+            this.labelLength.Location = new System.Drawing.Point(200, 8);
+            this.labelLength.Name = "labelLength";
+            this.labelLength.Size = new System.Drawing.Size(80, 13);
+            this.labelLength.TabIndex = 2;
+            this.labelLength.Text = "Length (bytes):";
             // 
-            // toolStripTextBoxLength
+            // textBoxLength
             // 
-            this.toolStripTextBoxLength.Name = "toolStripTextBoxLength";
-            this.toolStripTextBoxLength.Size = new System.Drawing.Size(60, 25);
-            this.toolStripTextBoxLength.Text = "256";
+            this.textBoxLength.Location = new System.Drawing.Point(295, 5);
+            this.textBoxLength.Name = "textBoxLength";
+            this.textBoxLength.Size = new System.Drawing.Size(60, 20);
+            this.textBoxLength.TabIndex = 3;
+            this.textBoxLength.Text = "256";
             // 
-            // toolStripButtonRead
+            // buttonRead
             // 
-            this.toolStripButtonRead.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.toolStripButtonRead.Name = "toolStripButtonRead";
-            this.toolStripButtonRead.Size = new System.Drawing.Size(37, 22);
-            this.toolStripButtonRead.Text = "Read";
-            this.toolStripButtonRead.Click += new System.EventHandler(this.toolStripButtonRead_Click);
+            this.buttonRead.Location = new System.Drawing.Point(370, 3);
+            this.buttonRead.Name = "buttonRead";
+            this.buttonRead.Size = new System.Drawing.Size(75, 23);
+            this.buttonRead.TabIndex = 4;
+            this.buttonRead.Text = "Read";
+            this.buttonRead.UseVisualStyleBackColor = true;
+            this.buttonRead.Click += new System.EventHandler(this.buttonRead_Click);
             // 
             // textBoxDump
             // 
             this.textBoxDump.Dock = System.Windows.Forms.DockStyle.Fill;
             this.textBoxDump.Font = new System.Drawing.Font("Courier New", 9F);
-            this.textBoxDump.Location = new System.Drawing.Point(0, 25);
+            this.textBoxDump.Location = new System.Drawing.Point(0, 30);
             this.textBoxDump.Multiline = true;
             this.textBoxDump.Name = "textBoxDump";
             this.textBoxDump.ReadOnly = true;
             this.textBoxDump.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-            this.textBoxDump.Size = new System.Drawing.Size(600, 375);
+            this.textBoxDump.Size = new System.Drawing.Size(600, 370);
             this.textBoxDump.TabIndex = 1;
             this.textBoxDump.WordWrap = false;
             // 
             // DockMemoryDump
             // 
+            this.AcceptButton = this.buttonRead;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(600, 400);
             this.Controls.Add(this.textBoxDump);
-            this.Controls.Add(this.toolStrip);
+            this.Controls.Add(this.panelRange);
             this.Name = "DockMemoryDump";
-            this.toolStrip.ResumeLayout(false);
-            this.toolStrip.PerformLayout();
+            this.panelRange.ResumeLayout(false);
+            this.panelRange.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
 
         #endregion
 
-        private System.Windows.Forms.ToolStrip toolStrip;
-        private System.Windows.Forms.ToolStripLabel toolStripLabelAddress;
-        private System.Windows.Forms.ToolStripTextBox toolStripTextBoxAddress;
-        private System.Windows.Forms.ToolStripLabel toolStripLabelLength;
-        private System.Windows.Forms.ToolStripTextBox toolStripTextBoxLength;
-        private System.Windows.Forms.ToolStripButton toolStripButtonRead;
+        private System.Windows.Forms.Panel panelRange;
+        private System.Windows.Forms.Label labelAddress;
+        private System.Windows.Forms.TextBox textBoxAddress;
+        private System.Windows.Forms.Label labelLength;
+        private System.Windows.Forms.TextBox textBoxLength;
+        private System.Windows.Forms.Button buttonRead;
         private System.Windows.Forms.TextBox textBoxDump;
     }
 }

@@ -8,7 +8,7 @@ using TALTEDEX.Interface;
 namespace TALTEDEX.Parametereditor
 {
     /// <summary>
-    /// Docked memory dump of the device: the address range given in the tool strip is read once
+    /// Docked memory dump of the device: the address range given above the dump is read once
     /// through a MemoryArea on the transfer list and shown as hex and text, 16 bytes a line.
     /// </summary>
     public partial class DockMemoryDump : CustomView
@@ -61,14 +61,14 @@ namespace TALTEDEX.Parametereditor
             return sb.ToString();
         }
 
-        private void toolStripButtonRead_Click(object sender, EventArgs e)
+        private void buttonRead_Click(object sender, EventArgs e)
         {
             uint address, length;
-            string adr = toolStripTextBoxAddress.Text.Trim();
+            string adr = textBoxAddress.Text.Trim();
             if (adr.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
                 adr = adr.Substring(2);
             if (!UInt32.TryParse(adr, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out address) ||
-                !UInt32.TryParse(toolStripTextBoxLength.Text.Trim(), out length) || length == 0)
+                !UInt32.TryParse(textBoxLength.Text.Trim(), out length) || length == 0)
             {
                 textBoxDump.Text = "Address (hex) and length (bytes) are needed.";
                 return;

@@ -60,11 +60,11 @@ namespace TALTEDEX.Parametereditor.Tests
             Assert.Equal(1, pi.UDPLookForDevices(IPAddress.Loopback, (ushort)udp.Port, 500, 3, false, UDPParaInterface.UDP_Parameterinterface_Version_actual));
             Device udpDevice = pi.Devices.Values.Single(d => d.ConnectionType == Device.CommInterfaceType.ComInterfaceUDP);
             DockMemoryDump view = new DockMemoryDump(udpDevice, pi);
-            view.CreateControl();
-            Find<ToolStrip>(view, "toolStrip").Items["toolStripTextBoxAddress"].Text = "0x20000120";
-            Find<ToolStrip>(view, "toolStrip").Items["toolStripTextBoxLength"].Text = "22";
+            view.Show();
+            Find<TextBox>(view, "textBoxAddress").Text = "0x20000120";
+            Find<TextBox>(view, "textBoxLength").Text = "22";
 
-            ((ToolStripButton)Find<ToolStrip>(view, "toolStrip").Items["toolStripButtonRead"]).PerformClick();
+            Find<Button>(view, "buttonRead").PerformClick();
 
             TextBox dump = Find<TextBox>(view, "textBoxDump");
             Assert.True(WaitFor(() => dump.Text.StartsWith("20000120")), dump.Text);
