@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -8,6 +10,7 @@ using DeviceSim;
 using TALTEDEX.Interface;
 using TALTEDEX.Parametereditor;
 using TALTEDEX.Parametereditor.Forms;
+using TALTEDEX.PlugIn;
 using Xunit;
 
 namespace TALTEDEX.Parametereditor.Tests
@@ -120,6 +123,42 @@ namespace TALTEDEX.Parametereditor.Tests
             Find<Button>(edit, "buttonRemove").PerformClick();
 
             Assert.Empty(list.Parameters);
+        }
+
+        /// <summary>
+        /// A plugin's dock window that shows the last value of P103 it was handed.
+        /// </summary>
+        class ValueWindow : Dock_template
+        {
+            public string Shown;
+            public ValueWindow(ushort id, Device dev, Parameter p) : base(id, dev) { used_Parameters[p.ParameterID] = p; }
+            public override void Daten_aktualisieren(ParameterEventArg pe) { Shown = pe.Parameter.Value(); }
+        }
+
+        [Fact]
+        public void DockNodeOpensItsTemplateWindowWhichGetsItsParametersValues()
+        {
+            File.Delete(Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "default.desktop"));
+            DockFenster_info info = new DockFenster_info { id = 7, name = "Voltage", tooltip = "P103",
+                del = (id, d) => new ValueWindow(id, d, d.Parameters[103]), delegateDoesSupportDevice = d => true };
+            Parametereditor editor = new Parametereditor((s, e) => { }, new List<DockFenster_info> { info });
+            editor.Init(pi);
+            editor.Show();
+            TreeView tree = (TreeView)typeof(Parametereditor).GetField("TreeViewMain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            Assert.True(WaitFor(() => tree.Nodes.Count == 1 && tree.Nodes[0].Nodes.Count > 0));
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Voltage");
+
+            typeof(Parametereditor).GetMethod("TreeViewMain_NodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor, new object[] { tree, new TreeNodeMouseClickEventArgs(tree.SelectedNode, MouseButtons.Left, 2, 0, 0) });
+            sim.Device.Set(103, 0, "1234");
+
+            ValueWindow window = Application.OpenForms.OfType<ValueWindow>().Single();
+            Assert.Equal("Voltage", window.TabText);
+            Assert.True(WaitFor(() => window.Shown == "123.4 V"), window.Shown);
+            Dock_template unknown = (Dock_template)typeof(Parametereditor).GetMethod("Dock_fenster_auswaehlen", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor, new object[] { (ushort)8, dev });
+            Assert.Equal("Dock_unbekannt", unknown.GetType().Name);
+            editor.Close();
         }
 
         static bool WaitFor(Func<bool> condition)
