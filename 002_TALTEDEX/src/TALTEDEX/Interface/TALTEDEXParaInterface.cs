@@ -67,6 +67,12 @@ namespace TALTEDEX.Interface
         private volatile bool Running = true;
 
         /// <summary>
+        /// Set when parameters join the list during a cycle: that cycle did not read them, so it
+        /// does not report the list as read.
+        /// </summary>
+        private volatile bool ParametersAdded;
+
+        /// <summary>
         /// Pause between two cycles of the transfer list in ms.
         /// </summary>
         private const int TransferCycleTime = 100;
@@ -261,6 +267,7 @@ namespace TALTEDEX.Interface
                     TransferParameters.Add(new TransferEntry { Parameter = p, count = 1 });
                 else
                     entry.count++;
+                ParametersAdded = true;
             }
             TransferWakeUp.Set();
         }
@@ -274,6 +281,7 @@ namespace TALTEDEX.Interface
                     TransferParameters.Add(new TransferEntry { Parameter = p, once = true });
                 else
                     entry.once = true;
+                ParametersAdded = true;
             }
             TransferWakeUp.Set();
         }
@@ -335,6 +343,7 @@ namespace TALTEDEX.Interface
                     TransferParameters.RemoveAll(t => t.count == 0);
                     areas = new List<MemoryArea>(TransferMemoryAreas);
                     TransferMemoryAreas.Clear();
+                    ParametersAdded = false;
                 }
                 if (parameters.Count == 0 && areas.Count == 0)
                 {
@@ -344,7 +353,7 @@ namespace TALTEDEX.Interface
                 ReadParameters(parameters);
                 foreach (MemoryArea area in areas)
                     area.Device.ReadMemoryFromDevice(area);
-                if (ReadParameterListDone != null)
+                if (ReadParameterListDone != null && !ParametersAdded)
                 {
                     try
                     {
