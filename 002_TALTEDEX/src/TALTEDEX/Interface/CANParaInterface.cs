@@ -313,31 +313,11 @@ namespace TALTEDEX.Interface
                 BinaryReader sr = new BinaryReader(mstream);
                 while (mstream.Position < mstream.Length)
                 {
-                    Parameter param = new Parameter(sr.ReadUInt16());
-                    param.GruppenID = sr.ReadUInt16();
-                    param.ParaID = sr.ReadUInt16();
-                    param.Access = sr.ReadUInt16();
-                    if (actual_access_level == 0)
-                        param.WriteProtected = (param.Access & 0x000AA) == 0;
-                    else
-                        param.WriteProtected = (param.Access & (1 << ((actual_access_level * 2) - 1))) == 0;
-                    param.DatenTyp = sr.ReadUInt16();
-                    byte countbezeichnung = sr.ReadByte();
-                    byte countbeschreibung = sr.ReadByte();
-                    byte countScale_unit = sr.ReadByte();
-                    param.Bezeichnung = new string(sr.ReadChars(countbezeichnung));
-                    param.Beschreibung = new string(sr.ReadChars(countbeschreibung));
-                    string scaleunit = new string(sr.ReadChars(countScale_unit));
-                    int unitstart = scaleunit.IndexOf(']');
-                    param.Einheit = scaleunit.Substring(unitstart + 1);
-                    param.Skalierung = unitstart == -1 ? string.Empty : scaleunit.Remove(unitstart).Substring(scaleunit.IndexOf('[') + 1);
-                    Generic.ReadMinMaxDefValueFromStream(param, ref sr);
+                    Parameter param = TALTEDEXParaInterface.ParameterFromRecord(sr, actual_access_level);
+                    if (param == null)
+                        continue;
                     if (list.ContainsKey(param.ParaID))
                         return false;
-                    if (param.ParaID >= 50 && param.ParaID <= 67)
-                        continue;
-                    if (actual_access_level > 0 && (param.Access & (1 << ((actual_access_level - 1) * 2))) == 0)
-                        continue;
                     list[param.ParaID] = param;
                 }
             }

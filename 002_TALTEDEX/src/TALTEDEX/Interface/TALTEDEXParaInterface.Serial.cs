@@ -102,7 +102,7 @@ namespace TALTEDEX.Interface
         /// A parameter from its description record; null for one that the access level hides and
         /// for the description parameters 50-67.
         /// </summary>
-        private static Parameter ParameterFromRecord(BinaryReader sr, ushort actual_access_level)
+        internal static Parameter ParameterFromRecord(BinaryReader sr, ushort actual_access_level)
         {
             ushort sossize = sr.ReadUInt16();
             Parameter param = new Parameter(sossize);
