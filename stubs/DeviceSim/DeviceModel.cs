@@ -151,6 +151,39 @@ namespace DeviceSim
             return p;
         }
 
+        /// <summary>
+        /// One read or write request as the TCP and USB protocols carry it: up to count values from sub, at most maxBytes;
+        /// a string is read in pieces (SubID = sub-value * 256 + byte offset into [length][characters]) and written from
+        /// sent at offset. Returns the Count to answer: values or bytes done, 0xFFFF on error.
+        /// </summary>
+        public ushort Exchange(bool read, ushort id, ushort sub, ushort count, int maxBytes, byte[] sent, int offset, out byte[] data)
+        {
+            data = new byte[0];
+            try
+            {
+                Param p = Get(id);
+                if (read && p.IsString)
+                {
+                    byte[] all = StringBytes(ReadString(id, (ushort)(sub >> 8)));
+                    int start = Math.Min(sub & 0xFF, all.Length);
+                    data = new byte[Math.Min(Math.Min((int)count, maxBytes), all.Length - start)];
+                    Array.Copy(all, start, data, 0, data.Length);
+                    return (ushort)data.Length;
+                }
+                if (read)
+                {
+                    data = ReadValues(id, sub, count, maxBytes, out count);
+                    return count;
+                }
+                if (!p.IsString)
+                    return WriteValues(id, sub, sent, offset, count);
+                WriteString(id, (ushort)(sub >> 8), ParseString(sent, offset));
+                return count;
+            }
+            catch (DeviceError) { data = new byte[0]; return 0xFFFF; }
+            catch (EndOfStreamException) { return 0xFFFF; }
+        }
+
         /// <summary>Up to count values from sub on, at most maxBytes; n tells how many values came.</summary>
         public byte[] ReadValues(ushort id, ushort sub, int count, int maxBytes, out ushort n)
         {

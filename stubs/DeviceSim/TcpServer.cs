@@ -70,29 +70,9 @@ namespace DeviceSim
             BinaryReader r = new BinaryReader(new MemoryStream(ReadExact(s, 14)));
             int cmd = r.ReadInt32(), runId = r.ReadInt32();
             ushort id = r.ReadUInt16(), sub = r.ReadUInt16(), count = r.ReadUInt16();
-            byte[] data = new byte[0];
             byte[] sent = cmd == ReadCmd ? new byte[0] : Drain(s, DataSize);   // the length of written data is in no header field
-            try
-            {
-                Param p = dev.Get(id);
-                if (cmd == ReadCmd && p.IsString)
-                {
-                    // SubID = sub-value * 256 + byte offset into [length][characters]
-                    byte[] all = DeviceModel.StringBytes(dev.ReadString(id, (ushort)(sub >> 8)));
-                    int offset = Math.Min(sub & 0xFF, all.Length);
-                    data = new byte[Math.Min(Math.Min((int)count, DataSize), all.Length - offset)];
-                    Array.Copy(all, offset, data, 0, data.Length);
-                    count = (ushort)data.Length;
-                }
-                else if (cmd == ReadCmd)
-                    data = dev.ReadValues(id, sub, count, DataSize, out count);
-                else if (p.IsString)
-                    dev.WriteString(id, (ushort)(sub >> 8), DeviceModel.ParseString(sent, 0));
-                else
-                    count = dev.WriteValues(id, sub, sent, 0, count);
-            }
-            catch (DeviceError) { count = 0xFFFF; data = new byte[0]; }
-            catch (EndOfStreamException) { count = 0xFFFF; }
+            byte[] data;
+            count = dev.Exchange(cmd == ReadCmd, id, sub, count, DataSize, sent, 0, out data);
             MemoryStream ms = new MemoryStream();
             BinaryWriter w = new BinaryWriter(ms);
             w.Write(Report); w.Write(runId); w.Write(cmd); w.Write(id); w.Write(sub); w.Write(count); w.Write(data);

@@ -55,28 +55,8 @@ namespace DeviceSim
         byte[] Answer(byte[] req)
         {
             ushort id = BitConverter.ToUInt16(req, 3), sub = BitConverter.ToUInt16(req, 5), count = BitConverter.ToUInt16(req, 7);
-            byte[] data = new byte[0];
-            try
-            {
-                Param p = dev.Get(id);
-                if (req[2] == ReadCmd && p.IsString)
-                {
-                    // SubID = sub-value * 256 + byte offset into [length][characters]
-                    byte[] all = DeviceModel.StringBytes(dev.ReadString(id, (ushort)(sub >> 8)));
-                    int offset = Math.Min(sub & 0xFF, all.Length);
-                    data = new byte[Math.Min(Math.Min((int)count, DataSize), all.Length - offset)];
-                    Array.Copy(all, offset, data, 0, data.Length);
-                    count = (ushort)data.Length;
-                }
-                else if (req[2] == ReadCmd)
-                    data = dev.ReadValues(id, sub, count, DataSize, out count);
-                else if (p.IsString)
-                    dev.WriteString(id, (ushort)(sub >> 8), DeviceModel.ParseString(req, 9));
-                else
-                    count = dev.WriteValues(id, sub, req, 9, count);
-            }
-            catch (DeviceError) { count = 0xFFFF; data = new byte[0]; }
-            catch (EndOfStreamException) { count = 0xFFFF; }
+            byte[] data;
+            count = dev.Exchange(req[2] == ReadCmd, id, sub, count, DataSize, req, 9, out data);
             byte[] a = new byte[65];
             a[1] = req[1];
             a[2] = req[2];
