@@ -809,7 +809,7 @@ namespace TALTEDEX.Log
                     }
                     else
                     {
-                        MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + processedLogMessageBufferPosition * 4, _LogMessageBufferSize - newBufferPosition * 4, _device);
+                        MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + processedLogMessageBufferPosition * 4, _LogMessageBufferSize - processedLogMessageBufferPosition * 4, _device);
                         NewMessageBuffer.ReadCompleted += new EventHandler(MessageBufferReadCompleted);
                         ParaInterface.TransferListAddMemoryAreaOnce(NewMessageBuffer);
                         MemoryArea OldMessageBuffer = new MemoryArea(LogMessageBufferStartAdress, newBufferPosition * 4, _device);
@@ -4655,7 +4655,7 @@ namespace TALTEDEX.Log
                 }
                 else
                 {
-                    logmeldung("Cannot load from File " + fd.FileName, newLogDevice);
+                    logmeldung("Cannot load from File " + fd.FileName, null);
                 }
             }
         }

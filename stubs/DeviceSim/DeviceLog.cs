@@ -1,7 +1,8 @@
 // Device stand-in: the device's message ring and error memory as the log window (001) reads them.
 // Puts the error definitions, reactions, sources and their texts into the memory image, writes a few
 // messages and two errors at start, then adds a message every period (every third a debug message with
-// data) and every sixth period switches error 23 between pending and old. Layout: /work/coord/log.md.
+// data) and every sixth period switches error 23 between pending and old; Post adds a line typed on the console.
+// Layout: the README's wire formats.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -51,6 +52,13 @@ namespace DeviceSim
         public void Dispose()
         {
             timer.Dispose();
+        }
+
+        /// <summary>A line typed on the stand-in's console: a message the device writes into its ring.</summary>
+        public void Post(string text)
+        {
+            lock (dev.Sync)
+                Message(text, false);
         }
 
         /// <summary>The address of the definition of an error ID (parameter 341), 0 if there is none.</summary>
@@ -140,7 +148,7 @@ namespace DeviceSim
 
         /// <summary>
         /// Appends a timestamped constant-string record (and a data record for data words) to the ring
-        /// and moves the write position (P132); a full ring starts again at 0 and counts an overflow (P133).
+        /// and moves the write position (P132).
         /// </summary>
         void Message(string text, bool debug, params uint[] data)
         {
@@ -148,11 +156,28 @@ namespace DeviceSim
             uint address = Text(text, out length);
             uint seconds = Value(312);
             uint options = 0x01u | (data.Length > 0 ? 0x02u : 0) | (debug ? 0x08u : 0);
-            Append(length | options << 8 | 0x01u << 16 | 0xAAu << 24, address, seconds, (uint)DateTime.UtcNow.Millisecond * 1000000);
+            Wrap(4 + (data.Length > 0 ? 1 + data.Length : 0));
+            Append(Math.Min(length, 255u) | options << 8 | 0x01u << 16 | 0xAAu << 24, address, seconds, (uint)DateTime.UtcNow.Millisecond * 1000000);
             if (data.Length > 0)
             {
                 Append((uint)data.Length | 0x04u << 16 | 0xAAu << 24);
                 Append(data);
+            }
+        }
+
+        /// <summary>
+        /// A record is never split at the ring's end, since the Log window parses the tail and the head of the ring
+        /// on their own: when the next words do not fit in front of the end (with one word to spare), an Overflow
+        /// record marks where writing stopped, the write position starts again at 0 and P133 counts the overflow.
+        /// </summary>
+        void Wrap(int words)
+        {
+            uint position = Value(132);
+            if ((position + words) * 4 >= RingSize)
+            {
+                Word(Ring + position * 4, 0xFFu << 16 | 0xAAu << 24);
+                dev.Set(132, 0, "0");
+                dev.Set(133, 0, (Value(133) + 1).ToString());
             }
         }
 
@@ -161,11 +186,6 @@ namespace DeviceSim
             foreach (uint word in words)
             {
                 uint position = Value(132);
-                if ((position + 1) * 4 > RingSize)
-                {
-                    position = 0;
-                    dev.Set(133, 0, (Value(133) + 1).ToString());
-                }
                 Word(Ring + position * 4, word);
                 dev.Set(132, 0, (position + 1).ToString());
             }

@@ -2,8 +2,8 @@
 //   mono DeviceSim.exe [--tcp PORT] [--usb PORT] [--can PORT] [--udp PORT] [--announce PORT] [--mkpty LINK [--addr N]] [--dir FOLDER]
 // TCP on 127.0.0.1:47300, UDP on 127.0.0.1:47301 (announced to the Lab's port 47302, 0 = no announcements), the USB-HID bridge
 // on 127.0.0.1:47303 and the CAN bridge on 127.0.0.1:47304 (node 0x120, announcing on 0x700) by default; --mkpty adds the
-// serial protocol on a new pty behind the symlink LINK. Each line typed on its console is a message the device posts in
-// its message ring (a line starting with "!" is an alert). It runs until it is ended.
+// serial protocol on a new pty behind the symlink LINK. Each line typed on its console is a message the device posts: in
+// its parameter ring P90 (a line starting with "!" is an alert for the Lab) and in the memory ring that the Log window reads. It runs until it is ended.
 using System;
 using System.Threading;
 
@@ -38,13 +38,17 @@ namespace DeviceSim
             sim.Track(new UdpServer(sim.Device, udp, announce));
             Console.WriteLine("UDP 127.0.0.1:" + udp + (announce != 0 ? ", announced to 127.0.0.1:" + announce : ""));
             sim.Track(new CanServer(sim.Device, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, can), 0x120, 0x700));
-            sim.Track(new DeviceLog(sim.Device, 5000));
+            DeviceLog log = new DeviceLog(sim.Device, 5000);
+            sim.Track(log);
             if (pty != null) Console.WriteLine("serial address " + addr + " on " + pty + " -> " + sim.StartSerial(pty, addr));
             Console.CancelKeyPress += (s, e) => sim.Stop();
-            // Each line typed on the console is a message that the device posts ("!..." = an alert).
+            // Each line typed on the console is a message that the device posts ("!..." = an alert) and writes into its ring.
             string line;
             while ((line = Console.ReadLine()) != null)
+            {
                 sim.Device.PostMessage(line);
+                log.Post(line);
+            }
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

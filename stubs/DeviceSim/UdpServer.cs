@@ -1,5 +1,5 @@
 // Device stand-in: the device's UDP parameter server, as UDPParaTransferClass talks to it
-// (layouts in /work/coord/udp.md and the README), and its announcements to the Lab's listening port.
+// (layouts in the README), and its announcements to the Lab's listening port.
 using System;
 using System.Collections.Generic;
 using System.IO;

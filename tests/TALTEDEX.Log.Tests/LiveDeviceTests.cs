@@ -20,10 +20,12 @@ namespace TALTEDEX.Log.Tests
         readonly Sim sim = new Sim();
         readonly TALTEDEXParaInterface ParaInterface = new TALTEDEXParaInterface();
         readonly Logfenster window;
+        readonly DeviceLog log;
 
         public LiveDeviceTests()
         {
-            sim.Track(new DeviceLog(sim.Device, 400));
+            log = new DeviceLog(sim.Device, 400);
+            sim.Track(log);
             var udp = new UdpServer(sim.Device, 0, 0);
             sim.Track(udp);
             window = new Logfenster(ParaInterface, null);
@@ -81,6 +83,17 @@ namespace TALTEDEX.Log.Tests
 
             Assert.True(WaitFor(() => Rows(t => t.StartsWith("Temperature ")).Count > shown + 1, 10000));
             Assert.True(WaitFor(() => Rows(t => t == "Supply voltage low").Count == 1, 10000));
+
+            // Lines posted until the ring has wrapped twice: each is shown once, and nothing else is read from the ring.
+            for (int batch = 0; batch < 6; batch++)
+            {
+                for (int i = 0; i < 100; i++)
+                    log.Post("Line " + (batch * 100 + i));
+                Assert.True(WaitFor(() => Rows(t => t == "Line " + (batch * 100 + 99)).Count == 1, 10000));
+            }
+            Assert.True(DeviceValue(133) >= 2);
+            Assert.Equal(Enumerable.Range(0, 600).Select(i => "Line " + i), Rows(t => t.StartsWith("Line ")).Select(r => (string)r.Cells["Text"].Value).OrderBy(t => int.Parse(t.Substring(5))));
+            Assert.All(Rows(t => true), r => Assert.Matches("^(Line|Temperature|Cycle|Device|Self test|Overtemperature|Supply) ", (string)r.Cells["Text"].Value + " "));
         }
 
         [Fact]

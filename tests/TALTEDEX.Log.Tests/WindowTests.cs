@@ -79,6 +79,12 @@ namespace TALTEDEX.Log.Tests
             Assert.Equal(5u, Row("dyn!text").Cells["Count"].Value);
             Assert.Equal("17", Row("Overtemp 95").Cells["ErrorID"].Value.ToString());
             Assert.Equal("SIM: ", Grid("dataGridView2").Rows[1].Cells[0].Value);
+
+            // A damaged file is reported, and the window goes on.
+            string damaged = LgFile.Write(LgFile.Bytes().Take(56).ToArray());
+            Assert.Single(LgFile.AnswerDialogs(() => Menu("&File", "&Open").PerformClick(), damaged));
+            Pump(700);
+            Assert.True(Row("Cannot load from File " + damaged).Visible);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using DeviceSim;
 using TALTEDEX.Interface;
 using Xunit;
@@ -207,6 +208,17 @@ namespace TALTEDEX.Tests
                 // A ping that gets no answer times out.
                 Assert.Throws<ParaInterfaceTimeoutException>(() =>
                     ((SerialParaInterface)dev.PInterfaceHandler).Hardwareport.TransceivePacket(dev, new SerialPacketPing(3, 115200), false));
+
+                // A device that stops answering is dropped by the transfer list's read, and found again once it is back.
+                ManualResetEvent lost = new ManualResetEvent(false);
+                pi.DeviceLost += (s, e) => lost.Set();
+                Assert.True(dev.DeviceInitialize(false, pi.Licenses));
+                sim.Stop();
+                pi.TransferListAddParameter(dev.Parameters[104]);
+                Assert.True(lost.WaitOne(10000));
+                Assert.Empty(pi.Devices);
+                sim.StartSerial(link, 1);
+                Assert.True(pi.SerialLookForDevice(1, 500, 0, link, 115200, Parity.Even, pi.Licenses, 115200));
             }
             finally
             {

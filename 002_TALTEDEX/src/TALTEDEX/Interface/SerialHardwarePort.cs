@@ -50,8 +50,8 @@ namespace TALTEDEX.Interface
 
         /// <summary>
         /// Sends the packet and returns the answer, checked by its setComplete (whose exceptions
-        /// reach the caller). No answer within the timeout is retried; after the last retry it
-        /// throws ParaInterfaceTimeoutException.
+        /// reach the caller). No answer within the timeout is retried; after the last retry, or when
+        /// the port fails, it throws ParaInterfaceTimeoutException.
         /// </summary>
         public SerialReceivePacket TransceivePacket(Device dev, SerialTransmitPacket packet, bool burst)
         {
@@ -64,9 +64,21 @@ namespace TALTEDEX.Interface
                 for (uint attempt = 0; ; attempt++)
                 {
                     byte[] frame = packet.toStream(++RunningCounter).ToArray();
-                    Port.DiscardInBuffer();
-                    Port.Write(frame, 0, frame.Length);
-                    SerialReceivePacket rx = Receive(dev);
+                    SerialReceivePacket rx;
+                    try
+                    {
+                        Port.DiscardInBuffer();
+                        Port.Write(frame, 0, frame.Length);
+                        rx = Receive(dev);
+                    }
+                    catch (IOException ex)
+                    {
+                        // The other end is gone (a pty whose device ended): no answer can come. The port
+                        // is closed, so that the next transfer opens it again.
+                        logger.Warn("No answer from address " + packet.Address.ToString() + " on " + ComPort + ": " + ex.Message);
+                        Port.Close();
+                        throw new ParaInterfaceTimeoutException(dev);
+                    }
                     if (rx != null)
                     {
                         rx.setComplete(RunningCounter);

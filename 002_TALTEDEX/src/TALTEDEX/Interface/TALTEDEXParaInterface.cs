@@ -369,7 +369,8 @@ namespace TALTEDEX.Interface
         }
 
         /// <summary>
-        /// Reads the parameters device by device; a parameter that fails is logged and skipped.
+        /// Reads the parameters device by device; a parameter that fails is logged and skipped, a
+        /// device that no longer answers is dropped.
         /// </summary>
         private void ReadParameters(List<Parameter> parameters)
         {
@@ -381,6 +382,11 @@ namespace TALTEDEX.Interface
                     if (pi.ReadFromDeviceBurst(device.ToList()))
                         continue;
                 }
+                catch (ParaInterfaceTimeoutException)
+                {
+                    DropDevice(device.Key);
+                    continue;
+                }
                 catch (Exception ex)
                 {
                     logger.Warn("Burst read failed on " + device.Key.Description, ex);
@@ -390,6 +396,11 @@ namespace TALTEDEX.Interface
                     try
                     {
                         pi.ReadFromDevice(p);
+                    }
+                    catch (ParaInterfaceTimeoutException)
+                    {
+                        DropDevice(device.Key);
+                        break;
                     }
                     catch (Exception ex)
                     {
