@@ -209,7 +209,7 @@ namespace TALTEDEX.Tests
                 Assert.Throws<ParaInterfaceTimeoutException>(() =>
                     ((SerialParaInterface)dev.PInterfaceHandler).Hardwareport.TransceivePacket(dev, new SerialPacketPing(3, 115200), false));
 
-                // A device that stops answering is dropped by the transfer list's read, and found again once it is back.
+                // A device that stops answering is lost in the transfer list's read, goes offline, and is found again once it is back.
                 ManualResetEvent lost = new ManualResetEvent(false);
                 pi.DeviceLost += (s, e) => lost.Set();
                 Assert.True(dev.DeviceInitialize(false, pi.Licenses));
@@ -217,6 +217,8 @@ namespace TALTEDEX.Tests
                 pi.TransferListAddParameter(dev.Parameters[104]);
                 Assert.True(lost.WaitOne(10000));
                 Assert.Empty(pi.Devices);
+                pi.RemoveOfflineDevices();
+                Assert.Equal(Device.CommInterfaceType.Offline, dev.ConnectionType);
                 sim.StartSerial(link, 1);
                 Assert.True(pi.SerialLookForDevice(1, 500, 0, link, 115200, Parity.Even, pi.Licenses, 115200));
             }

@@ -370,7 +370,7 @@ namespace TALTEDEX.Interface
 
         /// <summary>
         /// Reads the parameters device by device; a parameter that fails is logged and skipped, a
-        /// device that no longer answers is dropped.
+        /// device that no longer answers is lost, as when its interface reports it removed.
         /// </summary>
         private void ReadParameters(List<Parameter> parameters)
         {
@@ -384,7 +384,7 @@ namespace TALTEDEX.Interface
                 }
                 catch (ParaInterfaceTimeoutException)
                 {
-                    DropDevice(device.Key);
+                    Interface_DeviceRemoved(pi, EventArgs.Empty);
                     continue;
                 }
                 catch (Exception ex)
@@ -399,7 +399,7 @@ namespace TALTEDEX.Interface
                     }
                     catch (ParaInterfaceTimeoutException)
                     {
-                        DropDevice(device.Key);
+                        Interface_DeviceRemoved(pi, EventArgs.Empty);
                         break;
                     }
                     catch (Exception ex)
