@@ -3,7 +3,8 @@
 // TCP on 127.0.0.1:47300, UDP on 127.0.0.1:47301 (announced to the Lab's port 47302, 0 = no announcements), the USB-HID bridge
 // on 127.0.0.1:47303 and the CAN bridge on 127.0.0.1:47304 (node 0x120, announcing on 0x700) by default; --mkpty adds the
 // serial protocol on a new pty behind the symlink LINK. Each line typed on its console is a message the device posts: in
-// its parameter ring P90 (a line starting with "!" is an alert for the Lab) and in the memory ring that the Log window reads. It runs until it is ended.
+// its parameter ring P90 (a line starting with "!" is an alert for the Lab) and in the memory ring that the Log window
+// reads. It runs until it is ended.
 using System;
 using System.Threading;
 
