@@ -129,9 +129,9 @@ namespace TALTEDEX.Interface
             Device dev = Devices.Values.FirstOrDefault(d => d.PInterfaceHandler == sender);
             if (dev == null)
                 return;
-            RemoveDevice(dev);
             lock (LostDevices)
                 LostDevices.Add(dev);
+            RemoveDevice(dev);
         }
 
         private void Interface_ParameterRead(object sender, EventArgs e)
