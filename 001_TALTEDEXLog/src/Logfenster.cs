@@ -4632,9 +4632,9 @@ namespace TALTEDEX.Log
                     int j = 0;
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
-                        if (item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
+                        if (item.Index > 0 && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
                                 .CompareTo(newLogDevice.DeviceZeile()[0].ToString()) > 0
-                           ) // Checked that first Value is not empty
+                           ) // Checked that first Value is not empty; row 0 is the "all Devices" row
                         {
                             break;
                         }

@@ -49,7 +49,7 @@ namespace TALTEDEX.Log.Tests
             };
         }
 
-        public static byte[] Bytes(int version = 2, uint[] ring = null)
+        public static byte[] Bytes(int version = 2, uint[] ring = null, string name = "SIM")
         {
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream, Encoding.GetEncoding(28591));
@@ -63,8 +63,8 @@ namespace TALTEDEX.Log.Tests
             w.Write((uint)strings.Length);
             foreach (uint[] block in new[] { new[] { Sources, 12u }, new[] { Reactions, 40u }, new[] { Definitions, 32u } })
                 block.ToList().ForEach(w.Write);
-            w.Write(3u);
-            w.Write("SIM".ToCharArray());
+            w.Write((uint)name.Length);
+            w.Write(name.ToCharArray());
             w.Write(strings);
             foreach (uint word in sources.Concat(reactions).Concat(definitions).Concat(ring ?? Ring()))
                 w.Write(word);

@@ -85,6 +85,12 @@ namespace TALTEDEX.Log.Tests
             Assert.Single(LgFile.AnswerDialogs(() => Menu("&File", "&Open").PerformClick(), damaged));
             Pump(700);
             Assert.True(Row("Cannot load from File " + damaged).Visible);
+
+            // A device whose name sorts before the "all Devices" row goes below that row.
+            LgFile.AnswerDialogs(() => Menu("&File", "&Open").PerformClick(), LgFile.Write(LgFile.Bytes(name: "ABC")));
+            Pump(700);
+            Assert.Equal("all Devices", Grid("dataGridView2").Rows[0].Cells[0].Value);
+            Assert.Equal("ABC: ", Grid("dataGridView2").Rows[1].Cells[0].Value);
         }
 
         [Fact]
