@@ -4734,7 +4734,7 @@ namespace TALTEDEX.Log
                          dev.ParameterExists(307))
                 {
                     // Firmware v4.00 changed 307 from SubIndex 0 to 1
-                    dev.Parameters[307].WriteToDevice<byte>(3, 0); // 0x01 feheler, 0x02 meldung, 3 fehler und meldungen
+                    dev.Parameters[307].WriteToDevice<byte>(3, 1); // 0x01 feheler, 0x02 meldung, 3 fehler und meldungen
                 }
                 else if (dev.ParameterExists(1038)) // OpenSIB
                 {

@@ -106,6 +106,13 @@ namespace TALTEDEX.Log.Tests
 
             Assert.Equal(0u, DeviceValue(319));
             Assert.True(WaitFor(() => !Rows(t => t == "Overtemperature 95 C")[0].Visible, 10000));
+
+            // A firmware v4 device (no version in parameter 40, several sub-IDs in parameter 2) takes the reset at sub-index 1.
+            lock (sim.Device.Sync)
+                sim.Device.Set(40, 0, "0");
+            Menu("Error &Reset").PerformClick();
+            lock (sim.Device.Sync)
+                Assert.Equal(3, sim.Device.Get(307).Raw[1]);
         }
 
         [Fact]
