@@ -2236,8 +2236,8 @@ namespace TALTEDEX.Log
                         return;
                     MemoryArea ActionedMemArea = (MemoryArea)sender;
 
-                    // A failed read sets ErrorID 1 and error texts so the definition counts as
-                    // read, but only the on-error reaction is filled in.
+                    // A failed read sets ErrorID 1, error texts and fixed reactions so the
+                    // definition counts as read and complete.
                     ErrorID = 1;
                     DataCount = 0;
                     _Flags = 0;
@@ -2250,6 +2250,7 @@ namespace TALTEDEX.Log
                     Description = "Error: Cannot read Error from Device on Address 0x" + ActionedMemArea.MemoryAddress.ToString("x8");
                     HelpText = "Error: Cannot read Error from Device on Address 0x" + ActionedMemArea.MemoryAddress.ToString("x8");
                     _OnError = new ErrorReaction(this._DevEntry);
+                    _OnErrorReset = new ErrorReaction(this._DevEntry);
                 }
 
                 /// <summary>

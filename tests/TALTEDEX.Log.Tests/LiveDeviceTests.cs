@@ -94,6 +94,17 @@ namespace TALTEDEX.Log.Tests
             Assert.True(DeviceValue(133) >= 2);
             Assert.Equal(Enumerable.Range(0, 600).Select(i => "Line " + i), Rows(t => t.StartsWith("Line ")).Select(r => (string)r.Cells["Text"].Value).OrderBy(t => int.Parse(t.Substring(5))));
             Assert.All(Rows(t => true), r => Assert.Matches("^(Line|Temperature|Cycle|Device|Self test|Overtemperature|Supply) ", (string)r.Cells["Text"].Value + " "));
+
+            // An error whose definition the device cannot give is shown with the failed read as its text.
+            lock (sim.Device.Sync)
+            {
+                uint[] slot = { 0x30000000, DeviceLog.Sources, 100, 0, 100, 0, 1, 0 };
+                for (int i = 0; i < slot.Length; i++)
+                    BitConverter.GetBytes(slot[i]).CopyTo(sim.Device.Memory, (int)(DeviceLog.Errors + 2 * 32 + i * 4 - DeviceModel.MemoryBase));
+                sim.Device.Set(319, 0, (DeviceValue(319) | 4).ToString());
+                sim.Device.Set(315, 0, (DeviceValue(315) + 1).ToString());
+            }
+            Assert.True(WaitFor(() => Rows(t => t == "Error: Cannot read Error from Device on Address 0x30000000").Count == 1, 10000));
         }
 
         [Fact]
