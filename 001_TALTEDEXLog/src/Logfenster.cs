@@ -893,7 +893,8 @@ namespace TALTEDEX.Log
                             case (byte)MessageType.ConstString:
                                 // A timestamped constant string is four words (header, string
                                 // address, seconds, nanoseconds); without a timestamp it is only
-                                // header and string address, two words.
+                                // header and string address, two words, and the array's timestamp
+                                // slots stay 0, so data words always follow from index 5.
                                 if ((options & (byte)Options.Timestamp) > 0)
                                 {
                                     if (!HasBytes(Data, actualPosition, 16))
@@ -916,7 +917,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, 8))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[3];
+                                    MessageArea = new uint[5];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     MessageArea[1] = BitConverter.ToUInt32(Data, actualPosition);
                                     MessageArea[2] = BitConverter.ToUInt32(Data, actualPosition + 4);

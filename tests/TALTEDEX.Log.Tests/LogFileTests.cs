@@ -53,8 +53,8 @@ namespace TALTEDEX.Log.Tests
 
         /// <summary>
         /// Ring rules: a word that is no record is skipped, an unknown message type is skipped,
-        /// a message without timestamp continues the previous one, and nothing after an overflow
-        /// record or a record cut off by the end of the data is read.
+        /// a message without timestamp continues the previous one (with its data), and nothing
+        /// after an overflow record or a record cut off by the end of the data is read.
         /// </summary>
         [Fact]
         public void LgFile_RingSkipsUnknownWordsAndStopsAtOverflowOrCutRecord()
@@ -65,6 +65,7 @@ namespace TALTEDEX.Log.Tests
                 0x12345678, LgFile.Word(0, 0, 0x7F, 0xAA),
                 LgFile.Word(9, 0x01, 0x01, 0xAA), boot, 10, 0,
                 LgFile.Word(9, 0x00, 0x01, 0xAA), boot,
+                LgFile.Word(24, 0x02, 0x01, 0xAA), LgFile.Text(0), LgFile.Word(2, 0, 0x04, 0xAA), 42, BitConverter.ToUInt32(BitConverter.GetBytes(3.5f), 0),
                 LgFile.Word(0, 0, 0xFF, 0xAA),
                 LgFile.Word(9, 0x01, 0x01, 0xAA), boot, 20, 0,
             };
@@ -75,8 +76,8 @@ namespace TALTEDEX.Log.Tests
 
             string csv = Path.GetTempFileName();
             afterOverflow.SaveToCSV(csv);
-            Assert.Single(File.ReadAllLines(csv), l => l.Contains("; Boot done Boot done; "));
-            Assert.Equal(2u, afterOverflow.actualMessageCount);
+            Assert.Single(File.ReadAllLines(csv), l => l.Contains("; Boot done Boot done Temperature 42 C, 3.50 V; "));
+            Assert.Equal(3u, afterOverflow.actualMessageCount);
             Assert.Equal(1u, cutOff.actualMessageCount);
         }
 
