@@ -4079,13 +4079,15 @@ namespace TALTEDEX.Log
         void logmeldung(string meldung, DeviceEntry devE)
         {
             var newLogline = new LogLineSystem(meldung, devE);
-            newColumns.Add(newLogline);
+            lock (newColumns)
+                newColumns.Add(newLogline);
             save_row(newLogline, false);
         }
 
         void logmeldung(LogLine Entry)
         {
-            newColumns.Add(Entry);
+            lock (newColumns)
+                newColumns.Add(Entry);
             save_row(Entry, true);
         }
         #endregion
@@ -4103,8 +4105,12 @@ namespace TALTEDEX.Log
             this.dataGridView1.SuspendLayout();
             while (newColumns.Count > 0)
             {
-                LogLine Row = newColumns.First();
-                newColumns.Remove(Row);
+                LogLine Row;
+                lock (newColumns)
+                {
+                    Row = newColumns.First();
+                    newColumns.Remove(Row);
+                }
 
                 if (Row != null)
                 {
