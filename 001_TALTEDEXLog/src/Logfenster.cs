@@ -793,7 +793,7 @@ namespace TALTEDEX.Log
                         else
                         {
                             parentLogfenster.logmeldung("Message Memory full -> old Messages lost", this);
-                            MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + (newBufferPosition + 1) * 4, _LogMessageBufferSize - newBufferPosition * 4, _device);
+                            MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + (newBufferPosition + 1) * 4, _LogMessageBufferSize - (newBufferPosition + 1) * 4, _device);
                             NewMessageBuffer.ReadCompleted += new EventHandler(MessageBufferReadCompleted);
                             ParaInterface.TransferListAddMemoryAreaOnce(NewMessageBuffer);
                             MemoryArea OldMessageBuffer = new MemoryArea(LogMessageBufferStartAdress, newBufferPosition * 4, _device);
@@ -3407,7 +3407,7 @@ namespace TALTEDEX.Log
 
             public string ToStringNanoseconds()
             {
-                return ToString() + "," + NanoSeconds.ToString("D9");
+                return ToString() + "," + (NanoSeconds % 1000000000).ToString("D9");
             }
 
             /// <summary>
