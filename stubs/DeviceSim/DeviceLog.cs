@@ -2,7 +2,7 @@
 // Puts the error definitions, reactions, sources and their texts into the memory image, writes a few
 // messages and two errors at start, then adds a message every period (every third a debug message with
 // data) and every sixth period switches error 23 between pending and old; Post adds a line typed on the console.
-// Layout: the README's wire formats.
+// Layout: the README's wire formats; the ring ends where the memory image ends.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,7 +12,7 @@ namespace DeviceSim
 {
     public class DeviceLog : IDisposable
     {
-        public const uint Ring = 0x20001000, RingSize = 0x1000, Errors = 0x20002000, Definitions = 0x20003000,
+        public const uint Ring = 0x2000F000, RingSize = 0x1000, Errors = 0x20002000, Definitions = 0x20003000,
             Reactions = 0x20003100, Sources = 0x20003200, Data = 0x20003300, Texts = 0x20003400;
         public const ushort Overtemperature = 17, SupplyLow = 23;
 
