@@ -793,7 +793,7 @@ namespace TALTEDEX.Log
                         else
                         {
                             parentLogfenster.logmeldung("Message Memory full -> old Messages lost", this);
-                            MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + (newBufferPosition + 1) * 4, _LogMessageBufferSize - newBufferPosition * 4, _device);
+                            MemoryArea NewMessageBuffer = new MemoryArea(LogMessageBufferStartAdress + (newBufferPosition + 1) * 4, _LogMessageBufferSize - (newBufferPosition + 1) * 4, _device);
                             NewMessageBuffer.ReadCompleted += new EventHandler(MessageBufferReadCompleted);
                             ParaInterface.TransferListAddMemoryAreaOnce(NewMessageBuffer);
                             MemoryArea OldMessageBuffer = new MemoryArea(LogMessageBufferStartAdress, newBufferPosition * 4, _device);
@@ -893,7 +893,8 @@ namespace TALTEDEX.Log
                             case (byte)MessageType.ConstString:
                                 // A timestamped constant string is four words (header, string
                                 // address, seconds, nanoseconds); without a timestamp it is only
-                                // header and string address, two words.
+                                // header and string address, two words, and the array's timestamp
+                                // slots stay 0, so data words always follow from index 5.
                                 if ((options & (byte)Options.Timestamp) > 0)
                                 {
                                     if (!HasBytes(Data, actualPosition, 16))
@@ -916,7 +917,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, 8))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[3];
+                                    MessageArea = new uint[5];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     MessageArea[1] = BitConverter.ToUInt32(Data, actualPosition);
                                     MessageArea[2] = BitConverter.ToUInt32(Data, actualPosition + 4);
@@ -2236,8 +2237,8 @@ namespace TALTEDEX.Log
                         return;
                     MemoryArea ActionedMemArea = (MemoryArea)sender;
 
-                    // A failed read sets ErrorID 1 and error texts so the definition counts as
-                    // read, but only the on-error reaction is filled in.
+                    // A failed read sets ErrorID 1, error texts and fixed reactions so the
+                    // definition counts as read and complete.
                     ErrorID = 1;
                     DataCount = 0;
                     _Flags = 0;
@@ -2250,6 +2251,7 @@ namespace TALTEDEX.Log
                     Description = "Error: Cannot read Error from Device on Address 0x" + ActionedMemArea.MemoryAddress.ToString("x8");
                     HelpText = "Error: Cannot read Error from Device on Address 0x" + ActionedMemArea.MemoryAddress.ToString("x8");
                     _OnError = new ErrorReaction(this._DevEntry);
+                    _OnErrorReset = new ErrorReaction(this._DevEntry);
                 }
 
                 /// <summary>
@@ -3405,7 +3407,7 @@ namespace TALTEDEX.Log
 
             public string ToStringNanoseconds()
             {
-                return ToString() + "," + NanoSeconds.ToString("D9");
+                return ToString() + "," + (NanoSeconds % 1000000000).ToString("D9");
             }
 
             /// <summary>
@@ -4077,13 +4079,15 @@ namespace TALTEDEX.Log
         void logmeldung(string meldung, DeviceEntry devE)
         {
             var newLogline = new LogLineSystem(meldung, devE);
-            newColumns.Add(newLogline);
+            lock (newColumns)
+                newColumns.Add(newLogline);
             save_row(newLogline, false);
         }
 
         void logmeldung(LogLine Entry)
         {
-            newColumns.Add(Entry);
+            lock (newColumns)
+                newColumns.Add(Entry);
             save_row(Entry, true);
         }
         #endregion
@@ -4101,8 +4105,12 @@ namespace TALTEDEX.Log
             this.dataGridView1.SuspendLayout();
             while (newColumns.Count > 0)
             {
-                LogLine Row = newColumns.First();
-                newColumns.Remove(Row);
+                LogLine Row;
+                lock (newColumns)
+                {
+                    Row = newColumns.First();
+                    newColumns.Remove(Row);
+                }
 
                 if (Row != null)
                 {
@@ -4632,9 +4640,9 @@ namespace TALTEDEX.Log
                     int j = 0;
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
-                        if (item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
+                        if (item.Index > 0 && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
                                 .CompareTo(newLogDevice.DeviceZeile()[0].ToString()) > 0
-                           ) // Checked that first Value is not empty
+                           ) // Checked that first Value is not empty; row 0 is the "all Devices" row
                         {
                             break;
                         }
@@ -4734,7 +4742,7 @@ namespace TALTEDEX.Log
                          dev.ParameterExists(307))
                 {
                     // Firmware v4.00 changed 307 from SubIndex 0 to 1
-                    dev.Parameters[307].WriteToDevice<byte>(3, 0); // 0x01 feheler, 0x02 meldung, 3 fehler und meldungen
+                    dev.Parameters[307].WriteToDevice<byte>(3, 1); // 0x01 feheler, 0x02 meldung, 3 fehler und meldungen
                 }
                 else if (dev.ParameterExists(1038)) // OpenSIB
                 {
