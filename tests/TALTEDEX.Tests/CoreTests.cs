@@ -100,5 +100,22 @@ namespace TALTEDEX.Tests
             Assert.True(dev.DeviceInitialize(false, pi.Licenses));
             Assert.Equal(0, dev.Access_Level);
         }
+
+        [Fact]
+        public void ParameterCopiedToAnotherDeviceKeepsItsLimitsAndSkipsUnreadValues()
+        {
+            Parameter source = CoreTestDevice.Create(null, null).Parameters[100];
+            source._Data[1] = null;
+            TestInterface iface = new TestInterface();
+            int written = 0;
+            iface.ParameterWritten += (s, e) => written++;
+
+            Parameter copy = source.CopyParameterToDevice(new Device(null, iface, Device.CommInterfaceType.ComInterfaceEthernet));
+
+            Assert.Equal(2, written);
+            Assert.Equal(1000, copy._MaxValue);
+            // Parameters that belong to no device compare by their own fields.
+            Assert.Equal(new Parameter(), new Parameter());
+        }
     }
 }

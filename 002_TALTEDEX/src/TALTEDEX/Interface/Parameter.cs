@@ -387,7 +387,7 @@ namespace TALTEDEX.Interface
         /// <returns></returns>
         public string RawValue(ushort SubID, bool SubstitutionalTextIfAvailable, ushort SubstitutionGroup = 0)
         {
-            if (SubID > SubIDCount)
+            if (SubID >= SubIDCount)
             {
                 throw (new SubIdNotExistException(this.ParaID, SubID));
             }
@@ -864,15 +864,19 @@ namespace TALTEDEX.Interface
 
         public Parameter CopyParameterToDevice(Device dev)
         {
-            // Copies only the definition. Limits, flags, Tag and substitution data are not carried
-            // over. Each value goes through the new device's write path as display text.
+            // Copies the definition and the limits. Flags, Tag and substitution data are not
+            // carried over. Each value that has been read goes through the new device's write path
+            // as display text; unread values are skipped.
             Parameter p = new Parameter(dev, this.GroupID, this.ParameterID,
                 this.Name, this.Description, this.Unit, this.Scaling, this.SubIDCount,
                 this.DataType, this.Access, string.Empty);
+            p._MinValue = this._MinValue;
+            p._MaxValue = this._MaxValue;
 
             for (ushort i = 0; i < this.SubIDCount; i++)
             {
-                p.WriteToDevice(this.Value(i), i);
+                if (this._Data[i] != null)
+                    p.WriteToDevice(this.Value(i), i);
             }
             return p;
         }
@@ -1098,7 +1102,7 @@ namespace TALTEDEX.Interface
                 return false;
             // Equality covers the identity fields and the device description, never the values.
             // Hashing on ParaID alone stays consistent with this.
-            if (item.Dev.Description != this.Dev.Description)
+            if (item.Dev?.Description != this.Dev?.Description)
                 return false;
 
             return true;
@@ -1121,7 +1125,7 @@ namespace TALTEDEX.Interface
 
         public T ReadFromDevice<T>(ushort SubID)
         {
-            if (SubID > this.SubIDCount)
+            if (SubID >= this.SubIDCount)
             {
                 throw (new SubIdNotExistException(this.ParaID, SubID));
             }
