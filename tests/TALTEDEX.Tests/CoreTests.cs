@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using TALTEDEX.Interface;
+using TALTEDEX.Interface.Forms;
 using Xunit;
 
 namespace TALTEDEX.Tests
@@ -116,6 +117,15 @@ namespace TALTEDEX.Tests
             Assert.Equal(1000, copy._MaxValue);
             // Parameters that belong to no device compare by their own fields.
             Assert.Equal(new Parameter(), new Parameter());
+        }
+
+        [Fact]
+        public void CanDeviceWhoseNameHoldsAColonIsReadBackFromItsStoredForm()
+        {
+            CAN_Device device = new CAN_Device(new CAN_Device(0x120, "Pump:2", true, 3).speichern());
+
+            Assert.Equal("288:Pump:2:True:3", device.speichern());
+            Assert.Equal("Pump:2 0x120", device.ToString());
         }
     }
 }

@@ -458,16 +458,16 @@ namespace TALTEDEX.Interface.Forms
 
         /// <summary>
         /// Parses the form written by speichern, "address:name:encrypted:version" with a decimal
-        /// address, such as "42:Pump:False:0". A name containing ':' shifts the fields, so the
-        /// conversions fail or read the wrong value.
+        /// address, such as "42:Pump:False:0". The name is everything between the first and the
+        /// last two fields, so a name containing ':' is kept whole.
         /// </summary>
         public CAN_Device(string str)
         {
             string[] parts = str.Split(':');
             _Address = Convert.ToUInt16(parts[0]);
-            _name = parts[1];
-            _encrypted = Convert.ToBoolean(parts[2]);
-            _Version = Convert.ToByte(parts[3]);
+            _name = string.Join(":", parts, 1, parts.Length - 3);
+            _encrypted = Convert.ToBoolean(parts[parts.Length - 2]);
+            _Version = Convert.ToByte(parts[parts.Length - 1]);
         }
 
         public CAN_Device(ushort Address, byte version)
