@@ -127,5 +127,15 @@ namespace TALTEDEX.Tests
             Assert.Equal("288:Pump:2:True:3", device.speichern());
             Assert.Equal("Pump:2 0x120", device.ToString());
         }
+
+        [Fact]
+        public void FileThatIsNoParameterFileIsNamedInTheMessage()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "core_" + Guid.NewGuid().ToString("N") + ".bpf");
+            File.WriteAllText(file, "no parameters here");
+
+            Exception ex = Assert.ThrowsAny<Exception>(() => Device.ReadFromFile(file, null));
+            Assert.Equal("Generic Data Error: " + file + " is no parameter file", ex.Message);
+        }
     }
 }

@@ -3,7 +3,8 @@ using System;
 namespace TALTEDEX.Interface
 {
     /// <summary>
-    /// Holds an error code chosen at construction, which ErrorCode() returns, and a prefixed text.
+    /// Holds an error code chosen at construction, which ErrorCode() returns, and a prefixed text,
+    /// which Message returns as well.
     /// </summary>
     public class GenericDataException : Exception
     {
@@ -18,7 +19,7 @@ namespace TALTEDEX.Interface
             unknownError
         }
 
-        public GenericDataException(tErrorCode code, string Message)
+        public GenericDataException(tErrorCode code, string Message) : base("Generic Data Error: " + Message)
         {
             Code = code;
             Text = "Generic Data Error: " + Message;

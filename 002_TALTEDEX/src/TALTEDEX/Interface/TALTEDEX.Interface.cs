@@ -17,35 +17,35 @@ namespace TALTEDEX.Interface {
 
     class ParameterNotExistException : ParameterException {
         /// <summary>
-        /// This field hides ParameterException.Text. The constructor writes here, so reading Text
-        /// through a ParameterException reference still yields the generic base message.
+        /// This field hides ParameterException.Text. The constructor writes both, so reading Text
+        /// through a ParameterException reference yields this message as well.
         /// </summary>
         public string Text;
         public ParameterNotExistException(ushort ParaID) {
-            Text = "There is no Parameter with ParaID=" + ParaID.ToString();
+            base.Text = Text = "There is no Parameter with ParaID=" + ParaID.ToString();
         }
     }
 
     class SubIdNotExistException : ParameterException {
         /// <summary>
-        /// Hides the base Text as well. Only a SubIdNotExistException reference sees the SubID
-        /// message.
+        /// Hides the base Text as well. The constructor writes both, so a ParameterException
+        /// reference sees the SubID message too.
         /// </summary>
         public string Text;
         public SubIdNotExistException(ushort ParaID, ushort SubID) {
-            Text = "There is no SubID with index=" + SubID.ToString() +
+            base.Text = Text = "There is no SubID with index=" + SubID.ToString() +
                    " on Parameter with ID=" + ParaID.ToString();
         }
     }
 
     class ParameterWrongDatatypeException : ParameterException {
         /// <summary>
-        /// Hides the base Text as well. Only a ParameterWrongDatatypeException reference sees the
-        /// data-type message.
+        /// Hides the base Text as well. The constructor writes both, so a ParameterException
+        /// reference sees the data-type message too.
         /// </summary>
         public string Text;
         public ParameterWrongDatatypeException(ushort ParaID) {
-            Text = "The Parameter with ID=" + ParaID.ToString() +
+            base.Text = Text = "The Parameter with ID=" + ParaID.ToString() +
                    " is of wrong Data Type";
         }
     }
