@@ -168,9 +168,12 @@ public class Wertersatztexte
     {
         if (dev.Name == DeviceName)
         {
-            // A file applies only when the names match exactly and its "V{high}.{low}" text does
-            // not sort after dev.Version.
-            if (("V" + DeviceVersionHigh + "." + DeviceVersionLow).CompareTo(dev.Version) > 0) { return false; }
+            // A file applies only when the names match exactly and its version {high}.{low} is
+            // not above dev.Version "V{high}.{low}", compared as numbers, so V9.0 is below V10.0.
+            // A device version that is no such number takes no file.
+            Version version;
+            if (!Version.TryParse((dev.Version ?? "").TrimStart('V'), out version)) { return false; }
+            if (DeviceVersionHigh > version.Major || (DeviceVersionHigh == version.Major && DeviceVersionLow > version.Minor)) { return false; }
             return true;
 
         }

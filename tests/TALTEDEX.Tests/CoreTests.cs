@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml.Serialization;
 using TALTEDEX.Interface;
@@ -49,6 +50,14 @@ namespace TALTEDEX.Tests
             Assert.Equal("Stop", p.Value(0));
             Assert.Equal("Run", p.Value(1));
             Assert.Equal("30", p.Value(2));
+
+            // A texts file applies to its device up to the device's version, compared as numbers.
+            MethodInfo supported = typeof(Wertersatztexte).GetMethod("DeviceSupported", BindingFlags.NonPublic | BindingFlags.Instance);
+            Wertersatztexte file = new Wertersatztexte { DeviceName = "Pump", DeviceVersionHigh = 9, DeviceVersionLow = 0 };
+            dev.Version = "V10.0";
+            Assert.True((bool)supported.Invoke(file, new object[] { dev }));
+            dev.Version = "V4.1";
+            Assert.False((bool)supported.Invoke(file, new object[] { dev }));
         }
 
         [Theory]
