@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Xml.Serialization;
 using TALTEDEX.Interface;
 using TALTEDEX.Interface.Forms;
@@ -145,6 +148,31 @@ namespace TALTEDEX.Tests
 
             Exception ex = Assert.ThrowsAny<Exception>(() => Device.ReadFromFile(file, null));
             Assert.Equal("Generic Data Error: " + file + " is no parameter file", ex.Message);
+        }
+
+        [Fact]
+        public void WiresharkClientThatDropsAtOnceIsLetGoAndTheNextOneIsServed()
+        {
+            new WiresharkDebugInterface();
+            byte[] header = new byte[24];
+            TcpClient first = new TcpClient();
+            first.Connect(IPAddress.Loopback, 19000);
+            first.ReceiveTimeout = 5000;
+            Assert.Equal(24, first.GetStream().Read(header, 0, 24));
+            // A client that resets its connection waits until the first one leaves.
+            using (Socket dropped = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                dropped.LingerState = new LingerOption(true, 0);
+                dropped.Connect(IPAddress.Loopback, 19000);
+            }
+            Thread.Sleep(100);
+            first.Close();
+
+            TcpClient next = new TcpClient();
+            next.Connect(IPAddress.Loopback, 19000);
+            next.ReceiveTimeout = 5000;
+            Assert.Equal(24, next.GetStream().Read(header, 0, 24));
+            next.Close();
         }
     }
 }

@@ -115,17 +115,32 @@ namespace TALTEDEX.Interface
         {
             // Get the socket that handles the client request.   
             Socket listener = (Socket)ar.AsyncState;
-            handler = listener.EndAccept(ar);
-            // The snap length is 65535. 147 is the first user-defined pcap link type, so the
-            // analyzer needs a dissector assigned to it.
-            pcap_hdr_g g = new pcap_hdr_g(65535, 147);
-            byte[] data = g.ToByteArray();
-            handler.Send(data);
-            // Create the state object.   
-            StateObject state = new StateObject();
-            state.workSocket = handler;
-            handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
-                new AsyncCallback(ReadCallback), state);
+            try
+            {
+                handler = listener.EndAccept(ar);
+                // The snap length is 65535. 147 is the first user-defined pcap link type, so the
+                // analyzer needs a dissector assigned to it.
+                pcap_hdr_g g = new pcap_hdr_g(65535, 147);
+                byte[] data = g.ToByteArray();
+                handler.Send(data);
+                // Create the state object.   
+                StateObject state = new StateObject();
+                state.workSocket = handler;
+                handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
+                    new AsyncCallback(ReadCallback), state);
+            }
+            catch (SocketException e)
+            {
+                // A client that drops at once is let go like one that leaves, and the next one is
+                // accepted; on this thread-pool callback the exception would end the process.
+                logger.Warn("Wireshark debug client dropped", e);
+                listener.BeginAccept(new AsyncCallback(WiresharkAcceptCallback), listener);
+            }
+            catch (ObjectDisposedException e)
+            {
+                // The listener was closed, so no further client is accepted.
+                logger.Warn("Wireshark debug interface closed", e);
+            }
         }
         void ReadCallback(IAsyncResult ar)
         {
@@ -154,7 +169,7 @@ namespace TALTEDEX.Interface
 
         private uint DateTimeToUnixTimestamp(DateTime dateTime)
         {
-            return (uint)(dateTime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds;
+            return (uint)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
         }
 
         /// <summary>
