@@ -50,8 +50,8 @@ namespace TALTEDEX.Interface
         {
             if (fileStream == null)
             {
-                // The file is opened lazily and kept open across calls; it is released only when a
-                // read fails.
+                // The file is opened for each read or write and closed again when it is done, so
+                // it is not kept locked.
                 fileStream = File.Open(_filename, FileMode.Open);
             }
 
@@ -73,8 +73,8 @@ namespace TALTEDEX.Interface
                 }
                 else
                 {
-                    // A missing ParaID makes the dictionary throw KeyNotFoundException; the catch
-                    // below swallows it and returns the unchanged values.
+                    // A missing ParaID makes the dictionary throw KeyNotFoundException, which
+                    // reaches the caller.
                     fileStream.Seek(ParaDataPositions[p.ParaID], SeekOrigin.Begin);
                     BinaryReader br = new BinaryReader(fileStream);
                     p.UpdateParameterFromStream(br, 0, p.SubIDCount);
@@ -84,10 +84,10 @@ namespace TALTEDEX.Interface
                     ParameterRead(this, new ParameterEventArg(p));
             }
 
-            catch
+            finally
             {
-                // On any failure the stream is closed and set to null, so the next call reopens
-                // the file.
+                // The stream is closed and set to null, so the next call reopens the file. A
+                // failure reaches the caller instead of the unchanged values.
                 if (fileStream != null)
                 {
                     fileStream.Close();
@@ -137,6 +137,8 @@ namespace TALTEDEX.Interface
             // The checksum is recomputed after every single sub-value write, so the file is
             // consistent after each call.
             writeCRC(fileStream);
+            fileStream.Close();
+            fileStream = null;
             return true;
         }
 

@@ -145,20 +145,26 @@ namespace TALTEDEX.Interface
 			int i = 0;
 			ParameterInfoLesenProgressEventArg args = new ParameterInfoLesenProgressEventArg();
 			args.Maximum = ParaList.Count;
-			foreach (Parameter p in this.ParaList.Values)
+			try
 			{
-				// Parameters are read one after another; an exception here ends the job without
-				// hiding the box or raising the done event.
-				p.ReadFromDevice();
-				// args.Value lags one behind the box's progress value because of the
-				// post-increment.
-				if (show) { args.Value = i++; }
-				if (show) { infobox.ProgressValue = i; infobox.Update(); }
-				// Yields the rest of the time slice to other ready threads between reads.
-				System.Threading.Thread.Sleep(0);
+				foreach (Parameter p in this.ParaList.Values)
+				{
+					// Parameters are read one after another; an exception here ends the job without
+					// raising the done event, but the box is still hidden and disposed.
+					p.ReadFromDevice();
+					// args.Value lags one behind the box's progress value because of the
+					// post-increment.
+					if (show) { args.Value = i++; }
+					if (show) { infobox.ProgressValue = i; infobox.Update(); }
+					// Yields the rest of the time slice to other ready threads between reads.
+					System.Threading.Thread.Sleep(0);
+				}
 			}
-			if (show) { infobox.Hide(); }
-			infobox.Dispose();
+			finally
+			{
+				if (show) { infobox.Hide(); }
+				infobox.Dispose();
+			}
 			// Raised on whichever thread ran the job, which is a worker thread when thread is
 			// true.
 			if (this.ReadGroupParameterDone != null)
