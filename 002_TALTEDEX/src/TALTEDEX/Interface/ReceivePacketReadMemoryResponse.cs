@@ -38,10 +38,6 @@ namespace TALTEDEX.Interface
                 ushort Responce_RunningCounter = BitConverter.ToUInt16(receiveBuffer, SERIAL_POSITION_Data + (int)_Datalength);
                 if (Responce_RunningCounter == ExpectedRunningCounter )
                 {
-                    // complete is set before the length check, so it stays true if that check
-                    // throws.
-                    complete = true;
-
                     // Data plus eight header and length bytes.
                     UInt32 ExpectedMessageLength = _Datalength + 1/*Datatype*/ + 1/*calltype*/ + 2/*parameterid*/ + 2/*Subid*/+2/*datalengthbyte*/;
                     if (receiveBufferPosition != ExpectedMessageLength)
@@ -50,6 +46,9 @@ namespace TALTEDEX.Interface
                         throw new SerialParaInterfaceException_WrongDataLength((uint)receiveBufferPosition, ExpectedMessageLength);
                     }
 
+                    // complete is set only after the length check, so a packet of the wrong length
+                    // stays incomplete.
+                    complete = true;
                 }
                 else
                 {

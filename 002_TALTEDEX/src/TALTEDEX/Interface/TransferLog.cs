@@ -68,7 +68,7 @@ namespace TALTEDEX.Interface
         private void listViewTransmission_DrawSubItem(object sender, DrawListViewSubItemEventArgs e)
         {
             // Selection colouring is applied per sub-item by hand because owner drawing replaces
-            // the built-in highlight. Rows keep their last colour while nothing is selected.
+            // the built-in highlight. Every row is white while nothing is selected.
             if (this.listViewTransmission.SelectedItems.Count > 0)
             {
                 if (e.Item == this.listViewTransmission.SelectedItems[0])
@@ -80,8 +80,13 @@ namespace TALTEDEX.Interface
                     e.SubItem.BackColor = Color.White;
                 }
             }
+            else
+            {
+                e.SubItem.BackColor = Color.White;
+            }
 
-            // The first column shows two icons side by side: image 2, then image 1 to its right.
+            // The first column shows two icons side by side: image 2, then the row's own image
+            // (0 OK, 1 not OK) to its right.
             // Each is at most half the cell wide and no wider than image 2. For example, a
             // 65-pixel column with a 16-pixel icon gives two 16-pixel slots at X and X+16.
             if (e.ColumnIndex == 0)
@@ -96,7 +101,7 @@ namespace TALTEDEX.Interface
                 secondRect.X += secondRect.Width;
 
                 e.Graphics.DrawImage(this.IconImageList.Images[2], imgRect);
-                e.Graphics.DrawImage(this.IconImageList.Images[1], secondRect);
+                e.Graphics.DrawImage(this.IconImageList.Images[e.Item.ImageIndex], secondRect);
             }
             else
             {
