@@ -1,9 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Xml.Serialization;
 using TALTEDEX.Interface;
+using TALTEDEX.Interface.Forms;
 using Xunit;
 
 namespace TALTEDEX.Tests
@@ -48,6 +53,14 @@ namespace TALTEDEX.Tests
             Assert.Equal("Stop", p.Value(0));
             Assert.Equal("Run", p.Value(1));
             Assert.Equal("30", p.Value(2));
+
+            // A texts file applies to its device up to the device's version, compared as numbers.
+            MethodInfo supported = typeof(Wertersatztexte).GetMethod("DeviceSupported", BindingFlags.NonPublic | BindingFlags.Instance);
+            Wertersatztexte file = new Wertersatztexte { DeviceName = "Pump", DeviceVersionHigh = 9, DeviceVersionLow = 0 };
+            dev.Version = "V10.0";
+            Assert.True((bool)supported.Invoke(file, new object[] { dev }));
+            dev.Version = "V4.1";
+            Assert.False((bool)supported.Invoke(file, new object[] { dev }));
         }
 
         [Theory]
@@ -99,6 +112,67 @@ namespace TALTEDEX.Tests
             Device dev = CoreTestDevice.Create(pi, null);
             Assert.True(dev.DeviceInitialize(false, pi.Licenses));
             Assert.Equal(0, dev.Access_Level);
+        }
+
+        [Fact]
+        public void ParameterCopiedToAnotherDeviceKeepsItsLimitsAndSkipsUnreadValues()
+        {
+            Parameter source = CoreTestDevice.Create(null, null).Parameters[100];
+            source._Data[1] = null;
+            TestInterface iface = new TestInterface();
+            int written = 0;
+            iface.ParameterWritten += (s, e) => written++;
+
+            Parameter copy = source.CopyParameterToDevice(new Device(null, iface, Device.CommInterfaceType.ComInterfaceEthernet));
+
+            Assert.Equal(2, written);
+            Assert.Equal(1000, copy._MaxValue);
+            // Parameters that belong to no device compare by their own fields.
+            Assert.Equal(new Parameter(), new Parameter());
+        }
+
+        [Fact]
+        public void CanDeviceWhoseNameHoldsAColonIsReadBackFromItsStoredForm()
+        {
+            CAN_Device device = new CAN_Device(new CAN_Device(0x120, "Pump:2", true, 3).speichern());
+
+            Assert.Equal("288:Pump:2:True:3", device.speichern());
+            Assert.Equal("Pump:2 0x120", device.ToString());
+        }
+
+        [Fact]
+        public void FileThatIsNoParameterFileIsNamedInTheMessage()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "core_" + Guid.NewGuid().ToString("N") + ".bpf");
+            File.WriteAllText(file, "no parameters here");
+
+            Exception ex = Assert.ThrowsAny<Exception>(() => Device.ReadFromFile(file, null));
+            Assert.Equal("Generic Data Error: " + file + " is no parameter file", ex.Message);
+        }
+
+        [Fact]
+        public void WiresharkClientThatDropsAtOnceIsLetGoAndTheNextOneIsServed()
+        {
+            new WiresharkDebugInterface();
+            byte[] header = new byte[24];
+            TcpClient first = new TcpClient();
+            first.Connect(IPAddress.Loopback, 19000);
+            first.ReceiveTimeout = 5000;
+            Assert.Equal(24, first.GetStream().Read(header, 0, 24));
+            // A client that resets its connection waits until the first one leaves.
+            using (Socket dropped = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                dropped.LingerState = new LingerOption(true, 0);
+                dropped.Connect(IPAddress.Loopback, 19000);
+            }
+            Thread.Sleep(100);
+            first.Close();
+
+            TcpClient next = new TcpClient();
+            next.Connect(IPAddress.Loopback, 19000);
+            next.ReceiveTimeout = 5000;
+            Assert.Equal(24, next.GetStream().Read(header, 0, 24));
+            next.Close();
         }
     }
 }
