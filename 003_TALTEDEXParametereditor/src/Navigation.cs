@@ -34,7 +34,7 @@ namespace TALTEDEX.Parametereditor
 
         public Parameter NavigateTo(int Index)
         {
-            if ((Index <= 0) || (Index > Nav.Count - 1)) return null;
+            if ((Index < 0) || (Index > Nav.Count - 1)) return null;
 
             _Index = Index;
             return this.Nav[Index];
@@ -95,7 +95,7 @@ namespace TALTEDEX.Parametereditor
                 List<ToolStripMenuItem> l = new List<ToolStripMenuItem>();
 
                 if (Nav.Count <= 0) return null;
-                for (int i = 0; i < _Index - 1; i++)
+                for (int i = 0; i < _Index; i++)
                 {
                     if (Nav[i] != null)
                     {
