@@ -361,7 +361,7 @@ namespace TALTEDEX.Parametereditor
 
             if (NeedsRightAxis)
             {
-                pane.AddY2Axis("Value Right");
+                pane.Y2Axis.Title.Text = "Value Right";
                 pane.Y2Axis.IsVisible = true;
             }
             else
@@ -620,8 +620,8 @@ namespace TALTEDEX.Parametereditor
         private void WriteCsvDataToStream(TextWriter writer)
         {
             // Hole alle Messwerte ein und sortiere nach der Zeit
-            SortedDictionary<string, List<double>> sortierteMesswerteNachZeit =
-                new SortedDictionary<string, List<double>>();
+            SortedDictionary<DateTime, List<double>> sortierteMesswerteNachZeit =
+                new SortedDictionary<DateTime, List<double>>();
             // The count is read before the loop because every new row needs one slot for each
             // curve, including curves not reached yet.
             int curveCount = Graph.GraphPane.CurveList.Count;
@@ -642,11 +642,10 @@ namespace TALTEDEX.Parametereditor
 
                     List<double> value;
                     XDate xd = new XDate(x);
-                    // The key is built from the local short date and long time text, so all
-                    // samples of one curve that fall in the same second share a row and the last
-                    // one wins. Rows are ordered by this string, not by time, so the order only
-                    // follows time where the date and time formats sort as text.
-                    string key = xd.DateTime.ToShortDateString() + ";" + xd.DateTime.ToLongTimeString();
+                    // The key is the time cut to whole seconds, so all samples of one curve that
+                    // fall in the same second share a row and the last one wins. Rows are ordered
+                    // by time and written as the local short date and long time text.
+                    DateTime key = xd.DateTime.AddTicks(-(xd.DateTime.Ticks % TimeSpan.TicksPerSecond));
                     if (sortierteMesswerteNachZeit.TryGetValue(key, out value) == false)
                     {
                         value = new List<double>();
@@ -670,9 +669,9 @@ namespace TALTEDEX.Parametereditor
             writer.WriteLine(header);
 
             // Messwerte in die Datei schreiben
-            foreach (string key in sortierteMesswerteNachZeit.Keys)
+            foreach (DateTime key in sortierteMesswerteNachZeit.Keys)
             {
-                writer.Write(key + ";");
+                writer.Write(key.ToShortDateString() + ";" + key.ToLongTimeString() + ";");
                 foreach (double value in sortierteMesswerteNachZeit[key])
                 {
                     // Values use the current culture's number format, so the decimal mark may be a
