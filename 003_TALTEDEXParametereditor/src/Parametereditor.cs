@@ -191,9 +191,9 @@ namespace TALTEDEX.Parametereditor
             set
             {
                 //ActualParameterset value changed
-                if (SelectedDevice != value && SelectedDevice != null && SelectedDevice.ParameterExists((ushort)86))
+                if (SelectedDevice != null && SelectedDevice.ParameterExists((ushort)86))
                 {
-                    ParaInterface.TransferListAddParameter(SelectedDevice.Parameters[(ushort)86]);
+                    ParaInterface.TransferListRemoveParameter(SelectedDevice.Parameters[(ushort)86]);
                     SelectedDevice.Parameters[(ushort)86].ParameterValueChanged -= new EventHandler(Parametereditor_ActualParametersetValueChanged);
                 }
 
@@ -1730,7 +1730,8 @@ namespace TALTEDEX.Parametereditor
             else
                 return;
 
-            foreach (ParameterPointPairList paraList in GraphParaList)
+            // A copy is walked, because graphs are added and closed on the UI thread meanwhile.
+            foreach (ParameterPointPairList paraList in GraphParaList.ToArray())
             {
                 if (paraList.Parameter != null)
                 {
@@ -2988,6 +2989,7 @@ namespace TALTEDEX.Parametereditor
                     {
                         ListViews.Remove(view);
                     }
+                    ParaInterface.DeviceLost -= view.ListViewNameChanged;
                     if (CustomViews.Contains(view as CustomView))
                     {
                         ToolStripMenuItem tb = ((ToolStripMenuItem)(view as Control).Tag);
@@ -3447,7 +3449,8 @@ namespace TALTEDEX.Parametereditor
             SaveFileDialog saveFile = new SaveFileDialog();
             saveFile.DefaultExt = "desktop";
             saveFile.Filter = "Desktop file (*.desktop)|*.desktop";
-            saveFile.FileName = SelectedDevice.FileNameSuggestion + ".desktop";
+            if (SelectedDevice != null)
+                saveFile.FileName = SelectedDevice.FileNameSuggestion + ".desktop";
             if (Properties.Settings.Default.desktop_initaldir != "NULL")
                 saveFile.InitialDirectory = Properties.Settings.Default.desktop_initaldir;
 
