@@ -575,12 +575,12 @@ namespace TALTEDEX.Parametereditor
 
         public void RecalculateHeaderWidth()
         {
-            // tmp counts through the visible columns in the same order ColumnHeaderAnlegen adds
-            // them.
-            int tmp = 0;
+            // tmp counts through the columns after the ParaID column, which ColumnHeaderAnlegen
+            // always adds first, in the same order ColumnHeaderAnlegen adds them.
+            int tmp = 1;
             if (this._ShowParaID)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID;
+                Columns[0].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID;
             }
             if (this._ShowDevice)
             {
@@ -615,10 +615,10 @@ namespace TALTEDEX.Parametereditor
                 return;
             }
 
-            int tmp = 0;
+            int tmp = 1;
             if (this._ShowParaID)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID = Columns[0].Width;
             }
             if (this._ShowDevice)
             {
@@ -875,6 +875,7 @@ namespace TALTEDEX.Parametereditor
         public void ParameterListeAnzeigen(TALTEDEX.Interface.Parameter[] PList, bool showInvisible)
         {
             this.ItemDictionary.Clear();
+            this.LinkerFileParameterDictionary.Clear();
 
             this.BeginUpdate();
             this.Clear();
@@ -1222,7 +1223,7 @@ namespace TALTEDEX.Parametereditor
                                     {
                                         lvi.SubItems[i].Text = entry.Key.Value();
                                         this.Invalidate(lvi.Bounds);
-                                        return;
+                                        break;
                                     }
                                 }
 
@@ -1400,8 +1401,8 @@ namespace TALTEDEX.Parametereditor
         {
             foreach (ListViewItem lvi in Items)
             {
-                ParameterListViewItemInfo info = (ParameterListViewItemInfo)lvi.Tag;
-                if (info.Parameter.ParameterID == paraID)
+                ParameterListViewItemInfo info = lvi.Tag as ParameterListViewItemInfo;
+                if (info != null && info.Parameter.ParameterID == paraID)
                 {
                     this.SelectedItems.Clear();
                     lvi.Selected = true;
