@@ -194,10 +194,10 @@ namespace TALTEDEX.Parametereditor
                 switch (mt.Groups[2].Value)
                 {
                     case "1":
-                        ShowDescription("en");
+                        ShowDescription("en").ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
                         break;
                     case "2":
-                        ShowDescription("de");
+                        ShowDescription("de").ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
                         break;
                 }
 
@@ -402,7 +402,7 @@ namespace TALTEDEX.Parametereditor
                     language = "en";
                     break;
             }
-            ShowDescription(language);
+            ShowDescription(language).ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
         }
 
       async Task ShowDescription(string TwoLetterLanguageName)
@@ -423,6 +423,9 @@ namespace TALTEDEX.Parametereditor
                 case "en":
                 default:
                     Header = "DOC_E";
+                    // Help pages exist in English and German only; any other language gets the
+                    // English page.
+                    TwoLetterLanguageName = "en";
                     break;
             }
             Description = "";
@@ -446,7 +449,7 @@ namespace TALTEDEX.Parametereditor
             ProcessParameters(ref Description);
             ProcessError(ref Description);
             
-            string htmlCode = File.ReadAllText(".\\help\\" + TwoLetterLanguageName + "\\Parameter.html");
+            string htmlCode = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help", TwoLetterLanguageName, "Parameter.html"));
             // Relative CSS url( references are rewritten to absolute paths under the help folder,
             // because a page loaded with NavigateToString has no base location.
             htmlCode = htmlCode.Replace("url(", "url(" + AppDomain.CurrentDomain.BaseDirectory.Replace(@"\", "/") + @"help/" + TwoLetterLanguageName + "/");
@@ -569,8 +572,8 @@ namespace TALTEDEX.Parametereditor
 
         void cleanUp()
         {
-            // Nothing is subscribed until ProcessParameters has run once. The list is not cleared
-            // here, because ProcessParameters replaces it.
+            // Nothing is subscribed until ProcessParameters has run once. The list is dropped
+            // here, so a second call does not release the same parameters again.
             if (Parameters == null) return;
             foreach (ushort pID in Parameters)
             {
@@ -578,6 +581,7 @@ namespace TALTEDEX.Parametereditor
                 p1.ParameterValueChanged -= P_ParameterValueChanged;
                 ParaInterface.TransferListRemoveParameter(p1);
             }
+            Parameters = null;
         }
         ~ParaDescription()
         {

@@ -151,6 +151,7 @@ namespace TALTEDEX.Parametereditor.Forms
                 case "en":
                 default:
                     lang = "DOC_E";
+                    TwoLetterLanguageName = "en";
                     break;
             }
             String ParaDesc = "";
@@ -165,7 +166,7 @@ namespace TALTEDEX.Parametereditor.Forms
             ProsessParameters(ref ParaDesc);
 
             // Dokument mit Replacements laden
-            string HtmlStr = File.ReadAllText(@".\help\" + TwoLetterLanguageName + @"\Parameter.html");
+            string HtmlStr = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help", TwoLetterLanguageName, "Parameter.html"));
 
             HtmlStr = HtmlStr.Replace("url(", "url(" + AppDomain.CurrentDomain.BaseDirectory.Replace(@"\", @"/") + @"help/" + TwoLetterLanguageName + @"/");
 
@@ -286,6 +287,7 @@ namespace TALTEDEX.Parametereditor.Forms
 
         private void ParaDescription_FormClosing(object sender, FormClosingEventArgs e)
         {
+            cleanUp();
             TALTEDEX.Parametereditor.Properties.Settings.Default.ParaDescriptionState = WindowState;
 
             if (WindowState == FormWindowState.Normal)
@@ -311,6 +313,7 @@ namespace TALTEDEX.Parametereditor.Forms
                 p.ParameterValueChanged -= new EventHandler(P_ParameterValueChanged);
                 ParaInterface.TransferListRemoveParameter(p);
             }
+            Parameters = null;
         }
 
         private void ParaDescription_KeyDown(object sender, KeyEventArgs e)
