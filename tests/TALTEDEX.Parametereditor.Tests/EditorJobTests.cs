@@ -5,12 +5,14 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using TALTEDEX.Interface;
 using TALTEDEX.Interface.Forms;
 using TALTEDEX.PlugIn;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
+using ZedGraph;
 
 namespace TALTEDEX.Parametereditor.Tests
 {
@@ -289,6 +291,20 @@ namespace TALTEDEX.Parametereditor.Tests
             string[] lines = csv.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             Assert.StartsWith("Datum;Uhrzeit;", lines[0]);
             Assert.True(lines.Length >= 3);
+
+            // Also on the right axis, redrawn twice: one right axis. Rows over a year's end come out in time order.
+            scope.SelectParameter(series.Parameter, series.SubID, true);
+            ParameterPointPairList days = new ParameterPointPairList(series.Parameter, series.SubID, new PointPairList(), System.Drawing.Color.Red);
+            days.PointPairList.Add(new XDate(2023, 12, 31, 23, 0, 0), 1);
+            days.PointPairList.Add(new XDate(2024, 1, 1, 1, 0, 0), 2);
+            scope.UpdateGraph(new List<ParameterPointPairList> { days });
+            scope.UpdateGraph(new List<ParameterPointPairList> { days });
+            Assert.Single(Field<ZedGraphControl>(scope, "Graph").GraphPane.Y2AxisList);
+            csv = new StringWriter();
+            Call(scope, "WriteCsvDataToStream", csv);
+            lines = csv.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.StartsWith(new DateTime(2023, 12, 31).ToShortDateString() + ";", lines[1]);
+            Assert.StartsWith(new DateTime(2024, 1, 1).ToShortDateString() + ";", lines[2]);
         }
 
         [Fact]
@@ -308,6 +324,14 @@ namespace TALTEDEX.Parametereditor.Tests
         [Fact]
         public void DesktopLayoutSavedAndRestored()
         {
+            // Save Current Desktop with no device selected shows its dialog, here cancelled.
+            Assert.Null(typeof(Parametereditor).GetProperty("SelectedDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+            using (System.Windows.Forms.Timer cancel = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                cancel.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
+                cancel.Start();
+                Call(editor, "saveCurrentDesktopToolStripMenuItem_Click", null, EventArgs.Empty);
+            }
             OpenGroupOf(101);
             DockPanel panel = Field<DockPanel>(editor, "DockPanelMain");
             string file = Path.Combine(Path.GetTempPath(), "pe-test.desktop");
@@ -330,6 +354,67 @@ namespace TALTEDEX.Parametereditor.Tests
             plugin.Initialize(pi, (s, e) => { }, new AvailablePlugins());
             Parametereditor reopened = Field<Parametereditor>(plugin, "editor");
             Assert.Equal(3, Field<List<DockParaListView>>(reopened, "ListViews").Single().Group.GroupID);
+        }
+
+        [Fact]
+        public void BackListOffersEveryEarlierParameterAndOpensTheOldest()
+        {
+            editor.Nav.Add(dev.Parameters[312]);
+            editor.Nav.Add(dev.Parameters[86]);
+            editor.Nav.Add(dev.Parameters[101]);
+            Call(editor, "toolStripButtonBack_DropDownOpening", null, EventArgs.Empty);
+            ToolStripSplitButton back = Field<ToolStripSplitButton>(editor, "toolStripButtonBack");
+            Assert.Equal(2, back.DropDownItems.Count);
+            back.DropDownItems[0].PerformClick();
+            Assert.Equal(5, ListViews.Single().Group.GroupID);
+        }
+
+        [Fact]
+        public void ParameterSetIsNoLongerReadOnceAnotherDeviceIsSelected()
+        {
+            DeviceSim.Sim sim2 = new DeviceSim.Sim();
+            try
+            {
+                Device dev2 = Connect(sim2);
+                WaitFor(() => Tree.Nodes.Count == 2);
+                TreeNode root = Tree.Nodes.Cast<TreeNode>().First(n => ((TreeNodeInfo)n.Tag).Device == dev);
+                Tree.SelectedNode = root;
+                Tree.SelectedNode = root.Nodes[0];
+                Tree.SelectedNode = Tree.Nodes.Cast<TreeNode>().First(n => ((TreeNodeInfo)n.Tag).Device == dev2);
+                System.Collections.IList transfers = Field<System.Collections.IList>(pi, "TransferParameters");
+                Assert.DoesNotContain(transfers.Cast<object>(), t => Field<Parameter>(t, "Parameter") == dev.Parameters[86]);
+            }
+            finally
+            {
+                sim2.Stop();
+            }
+        }
+
+        [Fact]
+        public void HelpPageIsReadBesideTheProgramAndInEnglishForOtherLanguages()
+        {
+            string help = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help");
+            Directory.CreateDirectory(Path.Combine(help, "en"));
+            File.WriteAllText(Path.Combine(help, "en", "Parameter.html"), "<h1>{Header}</h1>{Description}");
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                // The working directory is elsewhere, as after a file dialog; without WebView2 the page then fails
+                // at the browser, not at the file.
+                Environment.CurrentDirectory = Path.GetTempPath();
+                typeof(ParaDescription).GetField("p", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor.ParameterDescription, dev.Parameters[101]);
+                foreach (string language in new[] { "en", "fr" })
+                {
+                    Task shown = (Task)Call(editor.ParameterDescription, "ShowDescription", language);
+                    WaitFor(() => shown.IsCompleted);
+                    Assert.False(shown.Exception != null && shown.Exception.InnerException is IOException, language + ": " + shown.Exception);
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                Directory.Delete(help, true);
+            }
         }
 
         [Fact]

@@ -125,6 +125,28 @@ namespace TALTEDEX.Parametereditor.Tests
             Assert.Empty(list.Parameters);
         }
 
+        [Fact]
+        public void LinkerFileRowsSharingAnAreaAllShowItsValueAndLeaveParameterSelection()
+        {
+            ParameterListView list = new ParameterListView(false) { ShowValue = true };
+            Form form = new Form();
+            form.Controls.Add(list);
+            form.Show();
+            list.ParameterAnzeigen(dev.Parameters[101]);
+            MemoryArea area = new MemoryArea(0x20000120, 2, dev);
+            list.LinkerFileParameterAnzeigen(new LinkerFileParameter { Name = "a", MemArea = area });
+            list.LinkerFileParameterAnzeigen(new LinkerFileParameter { Name = "b", MemArea = area });
+            area.Data = new byte[] { 0x12, 0x34 };
+
+            list.LinkerFileParameterAktualisieren(area, EventArgs.Empty);
+            list.SelectParameter(101);
+
+            Assert.Equal(new[] { "12-34", "12-34" }, list.Items.Cast<ListViewItem>()
+                .Where(i => i.Tag is ParameterListView.LinkerFileParameterListViewItemInfo).Select(i => i.SubItems[1].Text));
+            Assert.Equal(101, list.SelectedParameter.ParameterID);
+            form.Close();
+        }
+
         /// <summary>
         /// A plugin's dock window that shows the last value of P103 it was handed.
         /// </summary>
