@@ -274,8 +274,8 @@ namespace TALTEDEX.Parametereditor
             ParaEditor.Nav.Add(null);
             if (ParaEditor.webView2Control.InvokeRequired)
             {
-                // Every call adds a null entry to Nav, including the call made here on the wrong
-                // thread and its repeat on the UI thread.
+                // The call here on the wrong thread adds a null entry to Nav; its repeat on the UI
+                // thread adds none, because Nav.Add leaves a repeat of the current entry out.
                 ParaEditor.webView2Control.BeginInvoke(new showErrorHelpDelegate(showErrorHelp), sender, e);
                 return;
             }

@@ -39,9 +39,9 @@ namespace TALTEDEX.Interface
             {
                 language = Properties.Settings.Default.HelpLanguage;
             }
-            // The path is relative, so it resolves against the current working directory, e.g.
-            // "help\de\manual.pdf".
-            string document = path + "\\" + language + "\\" + Document;
+            // A relative path resolves against the program's folder, not the current working
+            // directory, which a file dialog may have changed, e.g. "<program>\help\de\manual.pdf".
+            string document = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, path, language, Document);
             // A missing document for the chosen language is ignored silently; nothing falls back
             // to another language.
             if (File.Exists(document))
@@ -59,7 +59,7 @@ namespace TALTEDEX.Interface
                 // subfolders.
                 List<string> underlength = new List<string>();
                 underlength.Add("Auto");
-                DirectoryInfo directoryInfo = new DirectoryInfo("help");
+                DirectoryInfo directoryInfo = new DirectoryInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "help"));
                 if (directoryInfo.Exists)
                 {
                     DirectoryInfo[] directoryInfos = directoryInfo.GetDirectories("*", System.IO.SearchOption.TopDirectoryOnly);
