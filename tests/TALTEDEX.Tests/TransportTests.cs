@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using DeviceSim;
 using TALTEDEX.Interface;
 using Xunit;
@@ -66,6 +68,44 @@ namespace TALTEDEX.Tests
                 Assert.Equal("!Overtemperature on stage 1", dev.Parameters[90].Values[1]);
                 Assert.Equal(-2.25, (double)dev.Parameters[109]._Data[0]);
                 Assert.Equal(4711u, (uint)dev.Parameters[110]._Data[99]);
+            }
+            finally
+            {
+                pi.ShutDown();
+                sim.Stop();
+            }
+        }
+
+        [Fact]
+        public void TcpDeviceThatStopsAnsweringOrAnswersLateIsNotTakenAsRead()
+        {
+            Sim sim = new Sim();
+            TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+            try
+            {
+                int port = sim.StartTcp(0);
+                Assert.Equal(1, pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)port, "", 300));
+                Device dev = pi.Devices.Values.Single();
+
+                // The device sends one parameter record fewer than its count tells: the list read times out.
+                Param gone = sim.Device.Params[100];
+                lock (sim.Device.Sync)
+                    sim.Device.Params.Remove(100);
+                Task<bool> init = Task.Run(() => dev.DeviceInitialize(false, pi.Licenses));
+                Assert.True(init.Wait(5000));
+                Assert.False(init.Result);
+                lock (sim.Device.Sync)
+                    sim.Device.Params[100] = gone;
+                Assert.True(dev.DeviceInitialize(false, pi.Licenses));
+
+                // A busy device answers a burst read after its timeout; that answer, with the old run ID,
+                // is what the next burst read gets, so that one has read nothing.
+                List<Parameter> list = new List<Parameter> { dev.Parameters[104] };
+                lock (sim.Device.Sync)
+                    Assert.False(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.False(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.True(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.Equal(-70000, (int)dev.Parameters[104]._Data[0]);
             }
             finally
             {

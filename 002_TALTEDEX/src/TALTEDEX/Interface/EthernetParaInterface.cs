@@ -265,7 +265,7 @@ namespace TALTEDEX.Interface
                                         {
                                             Thread.Sleep(50);
                                             while (DevStream.DataAvailable) DevStream.ReadByte();
-                                            return true;
+                                            return false;
                                         }
                                         PacketNumber = sr.ReadUInt16();
                                         sr.ReadUInt16();
@@ -274,7 +274,7 @@ namespace TALTEDEX.Interface
                                         {
                                             Thread.Sleep(50);
                                             while (DevStream.DataAvailable) DevStream.ReadByte();
-                                            return true;
+                                            return false;
                                         }
                                     }
                                     // Daten aus puffer entnehmen
@@ -385,7 +385,7 @@ namespace TALTEDEX.Interface
                             {
                                 BinaryReader sr = new BinaryReader(mstream);
                                 int identifier = sr.ReadInt32();
-                                TimeoutStopwatch.Reset();
+                                TimeoutStopwatch.Restart();
                                 if ((identifier != 0x56AAAFFD) || (datain != 6))  // falsche Paket-ID oder falsche Runid
                                 {
                                     Thread.Sleep(MAX_ETH_DATA_SIZE);
