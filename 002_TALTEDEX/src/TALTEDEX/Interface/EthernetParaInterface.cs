@@ -797,6 +797,7 @@ namespace TALTEDEX.Interface
                     DevStream.Dispose();
                     return true;
                 }
+                DevClient.Close();      // the remote side dropped the connection: release the socket all the same
 
             }
             return false;
@@ -1018,7 +1019,7 @@ namespace TALTEDEX.Interface
                             BinaryReader reader = new BinaryReader(packet);
                             Parameter_InfoHeader Header = new Parameter_InfoHeader();
                             Header.ParaID = p.ParaID;
-                            Header.Count = (ushort)((sub_count > p.SubIDCount) ? p.SubIDCount : sub_count);
+                            Header.Count = (ushort)Math.Min(sub_count, p.SubIDCount - i * sub_count);
                             Header.SubID = (ushort)(i * sub_count);
                             byte[] data = reader.ReadBytes(packet_length);
                             if ((ETH_ReportAustauschen((int)PARA_CMD.WRITE_PARAMETER_DATA, ref Header, ref data, Convert.ToByte(packet_length), req_size)) == false)
@@ -1054,9 +1055,9 @@ namespace TALTEDEX.Interface
                 {
                     bool success = true;
                     ushort req_size = 256;
-                    if (val.Length > 247)
+                    if (val.Length > ETH_DATA_SIZE - 2)      // the length prefix takes 2 bytes from 128 characters on
                     {
-                        val = val.Substring(0, (int)ETH_DATA_SIZE);
+                        val = val.Substring(0, ETH_DATA_SIZE - 2);
                     }
                     int string_lenght = val.Length + 1;                                         // Terminierungsstring muss mit gesendet werden hier + 1
                     int sub_count = ETH_DATA_SIZE;
@@ -1229,6 +1230,7 @@ namespace TALTEDEX.Interface
                     }
                     else
                     {
+                        tcpclient.Close();
                         throw socketexception;
                     }
                 }
