@@ -123,7 +123,20 @@ namespace TALTEDEX.Tests
             {
                 Environment.SetEnvironmentVariable("TALTEDEX_USB_BRIDGE", "127.0.0.1:" + sim.StartUsb(0));
                 Assert.Equal(0, pi.UsbLookForDevices(0x1cbf, -1, pi.Licenses));
-                CheckFoundDevice(pi, sim, pi.UsbLookForDevices(0x1cbe, -1, pi.Licenses));
+                Device dev = CheckFoundDevice(pi, sim, pi.UsbLookForDevices(0x1cbe, -1, pi.Licenses));
+
+                // A string that takes three 56-byte replies.
+                string text = String.Concat(Enumerable.Range(0, 150).Select(i => (char)('a' + i % 26)));
+                lock (sim.Device.Sync)
+                    sim.Device.Params[111].Text[0] = text;
+                dev.ReadFromDevice(111);
+                Assert.Equal(text, dev.Parameters[111].Values[0]);
+
+                // Unplugged: the first write fails, and the port can't be opened for the next ones.
+                sim.Stop();
+                Assert.False(dev.PInterfaceHandler.WriteToDevice(dev.Parameters[110], new[] { "1" }));
+                Assert.False(dev.PInterfaceHandler.WriteToDevice(dev.Parameters[110], new[] { "1" }));
+                Assert.False(dev.Parameters[104].WriteToDevice<int>(5, 0));
             }
             finally
             {

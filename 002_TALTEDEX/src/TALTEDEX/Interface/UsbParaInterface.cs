@@ -424,9 +424,9 @@ namespace TALTEDEX.Interface
                     {
                         do
                         {
-                            // The start offset accumulates across replies so the next request
+                            // The start offset is the bytes received so far, so the next request
                             // continues where the previous bytes ended.
-                            header.SubID += Convert.ToUInt16(j);/* Start SubID der zu ueberschreibenden Werte */
+                            header.SubID = (UInt16)(SubID * 256 + j);/* Start SubID der zu ueberschreibenden Werte */
                             if (!USB_ReportLesen((byte)PARA_CMD.READ_PARAMETER_DATA, ref header, ref buffer))
                             {
                                 return;
@@ -508,6 +508,8 @@ namespace TALTEDEX.Interface
                         }
                     }
                 }
+                else
+                    return false;
                 if (ParameterWritten != null)
                     ParameterWritten(this, new ParameterEventArg(p));
 
@@ -552,6 +554,8 @@ namespace TALTEDEX.Interface
                         }
                     }
                 }
+                else
+                    return false;
                 if (ParameterWritten != null)
                     ParameterWritten(this, new ParameterEventArg(p));
 
@@ -617,6 +621,8 @@ namespace TALTEDEX.Interface
                         }
                     }
                 }
+                else
+                    return false;
                 return ret;
             }
         }
@@ -653,6 +659,8 @@ namespace TALTEDEX.Interface
 
                     }
                 }
+                else
+                    return false;
                 return ret;
 
             }
@@ -710,6 +718,8 @@ namespace TALTEDEX.Interface
                         }
                     }
                 }
+                else
+                    return false;
                 return ret;
 
             }
