@@ -191,8 +191,8 @@ namespace TALTEDEX.Interface
             Int32 tries = 10;
             byte thisrunID = this.runID;
             this.runID++;
-            // Shared across all retries: at most 10 reply reads in total for this request, not 10
-            // per attempt.
+            // Shared across all retries: 10 reply reads in total for this request, not 10 per
+            // attempt; once they are used up, each retry reads one reply.
             Int32 tries_rec = 10;
 
             byte[] sendeBuffer = new byte[65];
@@ -228,7 +228,7 @@ namespace TALTEDEX.Interface
                                 throw new Exception();
                             }
                             tries_rec--;
-                        } while (empfangsBuffer[1] != thisrunID && tries_rec != 0);
+                        } while (empfangsBuffer[1] != thisrunID && tries_rec > 0);
                         if (empfangsBuffer[1] != thisrunID)
                         {
                             throw new Exception();
@@ -495,7 +495,7 @@ namespace TALTEDEX.Interface
                             BinaryReader reader = new BinaryReader(memStream);
                             Parameter_InfoHeader header = new Parameter_InfoHeader();
                             header.ParaID = p.ParaID;
-                            header.Count = (UInt16)(ValuesPerTransfer > p.SubIDCount ? p.SubIDCount : ValuesPerTransfer); /* Anzahl zu schreibender Parameterwerte in USB_MESS_DATA */
+                            header.Count = (UInt16)Math.Min(ValuesPerTransfer, p.SubIDCount - j * ValuesPerTransfer); /* Anzahl zu schreibender Parameterwerte in USB_MESS_DATA */
                             header.SubID = (UInt16)(j * ValuesPerTransfer); /* Start SubID der zu ueberschreibenden Werte */
 
                             byte[] buf = reader.ReadBytes(Length);
@@ -667,8 +667,8 @@ namespace TALTEDEX.Interface
         }
 
         /// <summary>
-        /// Writes at most AnzahlWerte values from vals, packed into whole reports. Every report
-        /// claims a full ValuesPerTransfer count, with zero padding after the last value.
+        /// Writes at most AnzahlWerte values from vals, packed into whole reports. The last report
+        /// claims only the values left, with zero padding after the last value.
         /// </summary>
         private Boolean USB_ParameterSchreiben<T>(Parameter p, T[] vals)
         {
@@ -704,7 +704,7 @@ namespace TALTEDEX.Interface
                             Parameter_InfoHeader header = new Parameter_InfoHeader();
                             BinaryReader reader = new BinaryReader(memStream);
                             header.ParaID = p.ParaID;
-                            header.Count = (UInt16)ValuesPerTransfer; /* Anzahl zu schreibender Parameterwerte in USB_MESS_DATA */
+                            header.Count = (UInt16)Math.Min(ValuesPerTransfer, valCount - j * ValuesPerTransfer); /* Anzahl zu schreibender Parameterwerte in USB_MESS_DATA */
                             header.SubID = (UInt16)(j * ValuesPerTransfer); /* Start SubID der zu ueberschreibenden Werte */
 
                             byte[] data = new byte[USB_DATA_SIZE];
@@ -822,19 +822,20 @@ namespace TALTEDEX.Interface
         }
 
         /// <summary>
-        /// Strings are written one SubID per element, and the individual results are not combined,
-        /// so this branch always returns true.
+        /// Strings are written one SubID per element; this branch returns false when one of them
+        /// fails.
         /// </summary>
         public bool WriteToDevice(Parameter p, string[] values)
         {
             if (p.DataType == Parameter.DataTypes.TYPE_string)
             {
                 Int32 index = 0;
+                Boolean ret = true;
                 foreach (string val in values)
                 {
-                    USB_StringParameterSchreiben(p, (UInt16)(index++), val);
+                    ret &= USB_StringParameterSchreiben(p, (UInt16)(index++), val);
                 }
-                return true;
+                return ret;
             }
             return USB_ParameterSchreiben(p, values);
 
