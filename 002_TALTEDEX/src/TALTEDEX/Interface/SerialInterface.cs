@@ -506,8 +506,8 @@ namespace TALTEDEX.Interface
         {
             SerialTransmitPelroro_UniversalIO TxPacket = new SerialTransmitPelroro_UniversalIO(_DeviceAddress, cmd, subcmd, outputbits);
             SerialReceivePacket RxPacket = _HardwarePort.TransceivePacket(Device, TxPacket, false);
-            // The raw buffer is returned without any type check, and the call throws a
-            // NullReferenceException if no packet was received.
+            // The raw buffer is returned without any type check; when no packet is received,
+            // TransceivePacket throws ParaInterfaceTimeoutException.
             return RxPacket.receiveBuffer;
         }
 
