@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using DeviceSim;
 using TALTEDEX.Interface;
 using Xunit;
@@ -75,6 +77,44 @@ namespace TALTEDEX.Tests
         }
 
         [Fact]
+        public void TcpDeviceThatStopsAnsweringOrAnswersLateIsNotTakenAsRead()
+        {
+            Sim sim = new Sim();
+            TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
+            try
+            {
+                int port = sim.StartTcp(0);
+                Assert.Equal(1, pi.EthernetLookForDevices(IPAddress.Loopback, (ushort)port, "", 300));
+                Device dev = pi.Devices.Values.Single();
+
+                // The device sends one parameter record fewer than its count tells: the list read times out.
+                Param gone = sim.Device.Params[100];
+                lock (sim.Device.Sync)
+                    sim.Device.Params.Remove(100);
+                Task<bool> init = Task.Run(() => dev.DeviceInitialize(false, pi.Licenses));
+                Assert.True(init.Wait(5000));
+                Assert.False(init.Result);
+                lock (sim.Device.Sync)
+                    sim.Device.Params[100] = gone;
+                Assert.True(dev.DeviceInitialize(false, pi.Licenses));
+
+                // A busy device answers a burst read after its timeout; that answer, with the old run ID,
+                // is what the next burst read gets, so that one has read nothing.
+                List<Parameter> list = new List<Parameter> { dev.Parameters[104] };
+                lock (sim.Device.Sync)
+                    Assert.False(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.False(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.True(dev.PInterfaceHandler.ReadFromDeviceBurst(list));
+                Assert.Equal(-70000, (int)dev.Parameters[104]._Data[0]);
+            }
+            finally
+            {
+                pi.ShutDown();
+                sim.Stop();
+            }
+        }
+
+        [Fact]
         public void UsbSearchFindsTheDeviceThatReadsAndWrites()
         {
             Sim sim = new Sim();
@@ -83,7 +123,20 @@ namespace TALTEDEX.Tests
             {
                 Environment.SetEnvironmentVariable("TALTEDEX_USB_BRIDGE", "127.0.0.1:" + sim.StartUsb(0));
                 Assert.Equal(0, pi.UsbLookForDevices(0x1cbf, -1, pi.Licenses));
-                CheckFoundDevice(pi, sim, pi.UsbLookForDevices(0x1cbe, -1, pi.Licenses));
+                Device dev = CheckFoundDevice(pi, sim, pi.UsbLookForDevices(0x1cbe, -1, pi.Licenses));
+
+                // A string that takes three 56-byte replies.
+                string text = String.Concat(Enumerable.Range(0, 150).Select(i => (char)('a' + i % 26)));
+                lock (sim.Device.Sync)
+                    sim.Device.Params[111].Text[0] = text;
+                dev.ReadFromDevice(111);
+                Assert.Equal(text, dev.Parameters[111].Values[0]);
+
+                // Unplugged: the first write fails, and the port can't be opened for the next ones.
+                sim.Stop();
+                Assert.False(dev.PInterfaceHandler.WriteToDevice(dev.Parameters[110], new[] { "1" }));
+                Assert.False(dev.PInterfaceHandler.WriteToDevice(dev.Parameters[110], new[] { "1" }));
+                Assert.False(dev.Parameters[104].WriteToDevice<int>(5, 0));
             }
             finally
             {
