@@ -893,8 +893,20 @@ namespace TALTEDEX.Lab
 									new SendOrPostCallback(this.CANLookForDeviceCompleted);
 								CANWorkerEventHandler workerDelegate = new CANWorkerEventHandler(this.CANLookForDeviceAsyncWorker);
 								// The delegate's BeginInvoke runs the search on a thread-pool
-								// thread and is available on .NET Framework.
-								workerDelegate.BeginInvoke(LEA.CANAddress, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout, asyncOp, null, null);
+								// thread and is available on .NET Framework. EndInvoke gets an
+								// exception of the search, which then posts the completion itself.
+								workerDelegate.BeginInvoke(LEA.CANAddress, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout, asyncOp, delegate (IAsyncResult result)
+								{
+									try
+									{
+										workerDelegate.EndInvoke(result);
+									}
+									catch (Exception ex)
+									{
+										logger.Error("Exception while connecting CAN device " + LEA.CANAddress, ex);
+										asyncOp.PostOperationCompleted(this.CANonCompletedDelegate, LEA.CANAddress);
+									}
+								}, null);
 							}
 						} 
                     }
@@ -906,15 +918,20 @@ namespace TALTEDEX.Lab
 		{
 			if (ParaInterface.CANLookForDevice(DeviceAddress, licenses, timeout))
 			{
-				foreach (Device dev in ParaInterface.Devices.Values)
+				// The devices are initialized and get their labels on the UI thread, which owns the
+				// drop-down and the initialization's info box.
+				this.Invoke((VoidInvoke)delegate ()
 				{
-					if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
+					foreach (Device dev in ParaInterface.Devices.Values)
 					{
-						ToolStripLabel temp = new ToolStripLabel(dev.Description);
-						temp.Tag = dev;
-						DevicesDropDown.Items.Add(temp);
+						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
+						{
+							ToolStripLabel temp = new ToolStripLabel(dev.Description);
+							temp.Tag = dev;
+							DevicesDropDown.Items.Add(temp);
+						}
 					}
-				}
+				});
 			}
 			// The posted state is the address, as a boxed ushort, which the completion handler
 			// checks before removing the address from the list.

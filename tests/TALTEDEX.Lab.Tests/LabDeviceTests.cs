@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -6,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DeviceSim;
+using Peak.Can.Basic;
 using TALTEDEX.Interface;
 using TALTEDEX.PlugIn;
 using Xunit;
@@ -41,6 +44,16 @@ namespace TALTEDEX.Lab.Tests
         {
             for (int i = 0; i < 200 && !condition(); i++)
                 Thread.Sleep(50);
+        }
+
+        /// <summary>Waits as Until does while the calling thread handles its window messages.</summary>
+        static void Pump(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
         }
 
         /// <summary>
@@ -117,6 +130,87 @@ namespace TALTEDEX.Lab.Tests
             {
                 sim.Stop();
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// With CAN auto-connect the Lab connects a device that announces itself. Switched off while
+        /// its parameter list is read, it is connected again when it announces again, and every
+        /// label is added on the Lab's thread; back after a loss, it refuses to read its message
+        /// index (P91), and after its next loss it is still searched and connected again.
+        /// </summary>
+        [Fact]
+        public void ConnectsAnAnnouncedCanDeviceAgainAfterAFailedConnect()
+        {
+            Sim sim = new Sim();
+            CanServer node = new CanServer(sim.Device, new IPEndPoint(IPAddress.Loopback, 0), 0x120, 0x700);
+            IPEndPoint bridge = new IPEndPoint(IPAddress.Loopback, node.Port);
+            sim.Track(node);
+            Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", bridge.ToString());
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Lab).Assembly.GetType("TALTEDEX.Lab.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["CANAutoFind"] = true;
+            settings["CANAutoConnect"] = true;
+            try
+            {
+                using (Lab lab = new Lab())
+                {
+                    // the Lab's window, so that device events come to this thread
+                    Assert.NotEqual(IntPtr.Zero, lab.Handle);
+                    TALTEDEXParaInterface pi = Field<TALTEDEXParaInterface>(lab, "ParaInterface");
+                    List<int> labelThreads = new List<int>();
+                    bool refuseAtLabel = false;
+                    Field<ToolStripDropDown>(lab, "DevicesDropDown").ItemAdded += (s, e) =>
+                    {
+                        lock (labelThreads)
+                            labelThreads.Add(Thread.CurrentThread.ManagedThreadId);
+                        if (refuseAtLabel)
+                        {
+                            refuseAtLabel = false;
+                            lock (sim.Device.Sync)
+                                sim.Device.Params.Remove(91);
+                        }
+                    };
+                    pi.InitCANInterface(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS3, 0, 0), Field<EventHandler>(lab, "PlugInNotificationEvent"), 1000, 0x700, true);
+
+                    // found (the receive loop reads its first frame about 10 s after connect); the
+                    // Lab's thread reads its list only once the device is switched off
+                    Until(() => pi.Devices.Count == 1);
+                    node.Dispose();
+                    Pump(() => pi.Devices.Count == 0);
+                    node = new CanServer(sim.Device, bridge, 0x120, 0x700);
+                    sim.Track(node);
+                    Pump(() => pi.Devices.Count == 1 && pi.Devices.Values.Single().isInitialized);
+                    Assert.True(pi.Devices.Values.Single().isInitialized);
+                    lock (labelThreads)
+                        Assert.All(labelThreads, t => Assert.Equal(Thread.CurrentThread.ManagedThreadId, t));
+
+                    // lost on a read, back, P91 refused as its label is added
+                    node.Dispose();
+                    pi.Devices.Values.Single().ReadFromDevice(40);
+                    Assert.Empty(pi.Devices);
+                    Param p91 = sim.Device.Get(91);
+                    refuseAtLabel = true;
+                    node = new CanServer(sim.Device, bridge, 0x120, 0x700);
+                    sim.Track(node);
+                    Pump(() => !refuseAtLabel && pi.Devices.Count == 1);
+
+                    // P91 answers again; lost while the Lab reads P91 in the background, then back
+                    lock (sim.Device.Sync)
+                        sim.Device.Params[91] = p91;
+                    node.Dispose();
+                    Pump(() => pi.Devices.Count == 0);
+                    node = new CanServer(sim.Device, bridge, 0x120, 0x700);
+                    sim.Track(node);
+                    Pump(() => pi.Devices.Count == 1);
+                    Assert.Single(pi.Devices);
+                    pi.ShutDown();
+                }
+            }
+            finally
+            {
+                settings["CANAutoFind"] = false;
+                settings["CANAutoConnect"] = false;
+                sim.Stop();
             }
         }
 
