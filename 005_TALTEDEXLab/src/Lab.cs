@@ -66,7 +66,6 @@ namespace TALTEDEX.Lab
 			InitializeComponent();
 
 			this.ParaInterface = new TALTEDEXParaInterface();
-			this.ParaInterface._LabSettings = GetLabSettings();
 			colAvailablePlugins = new AvailablePlugins();
 			ActualSystemCode = GetSystemCode();
 			// The Settings Upgrade runs once, after a version change, to carry the user's settings
@@ -77,17 +76,21 @@ namespace TALTEDEX.Lab
 				Properties.Settings.Default.needSettingsUpdate = false;
 				Properties.Settings.Default.Save();
 			}
+			this.ParaInterface._LabSettings = GetLabSettings();
 
 
 			this.StartPosition = FormStartPosition.Manual;
 			// The saved position is used only if it still overlaps the working area of some
-			// screen; otherwise the toolbar is centred at the top of the primary screen.
+			// screen; otherwise the toolbar is centred at the top of the primary screen, once its
+			// width is set below.
+			bool centred = false;
 			if(Properties.Settings.Default.WindowPosition != Rectangle.Empty && IsVisibleOnAnyScreen(Properties.Settings.Default.WindowPosition))
 			{
 				Location = new Point(Properties.Settings.Default.WindowPosition.X, Properties.Settings.Default.WindowPosition.Y);
 			}
 			else
 			{
+				centred = true;
 				Location = new Point(Screen.PrimaryScreen.Bounds.Width / 2, Screen.PrimaryScreen.Bounds.Top);
             }
 
@@ -197,6 +200,10 @@ namespace TALTEDEX.Lab
 
 			// Each plugin button is counted as 28 pixels, plus 225 pixels for the fixed items.
 			Width = colAvailablePlugins.Count * 28 + 225;
+			if (centred)
+			{
+				Left -= Width / 2;
+			}
 
 			ToolStripMain.Items.Add(trennlinie);
 			ToolStripMain.Items.Add(DevicesDropDownButton);
