@@ -121,15 +121,16 @@ namespace TALTEDEX.Scope
                 myMaxFFTAdd.YAxisIndex = 0;
             }
 
+            // The new curves are created without symbols, so the flag is reset to match the
+            // chart.
+            this.MarkDataPoints = false;
+
             // Without a zoom the axes rescale to the new data. X starts one minor step below zero
             // so the 0 Hz point does not sit on the axis edge.
             if (this.zedGraphScope.GraphPane.IsZoomed == false)
             {
                 this.zedGraphScope.GraphPane.XAxis.Scale.Min = -this.zedGraphScope.GraphPane.XAxis.Scale.MinorStep;
 
-                // The new curves are created without symbols, so the flag is reset to match the
-                // chart.
-                this.MarkDataPoints = false;
                 this.zedGraphScope.AxisChange();
                 this.zedGraphScope.Invalidate();
             }
