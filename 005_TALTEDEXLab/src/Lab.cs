@@ -66,7 +66,6 @@ namespace TALTEDEX.Lab
 			InitializeComponent();
 
 			this.ParaInterface = new TALTEDEXParaInterface();
-			this.ParaInterface._LabSettings = GetLabSettings();
 			colAvailablePlugins = new AvailablePlugins();
 			ActualSystemCode = GetSystemCode();
 			// The Settings Upgrade runs once, after a version change, to carry the user's settings
@@ -77,17 +76,21 @@ namespace TALTEDEX.Lab
 				Properties.Settings.Default.needSettingsUpdate = false;
 				Properties.Settings.Default.Save();
 			}
+			this.ParaInterface._LabSettings = GetLabSettings();
 
 
 			this.StartPosition = FormStartPosition.Manual;
 			// The saved position is used only if it still overlaps the working area of some
-			// screen; otherwise the toolbar is centred at the top of the primary screen.
+			// screen; otherwise the toolbar is centred at the top of the primary screen, once its
+			// width is set below.
+			bool centred = false;
 			if(Properties.Settings.Default.WindowPosition != Rectangle.Empty && IsVisibleOnAnyScreen(Properties.Settings.Default.WindowPosition))
 			{
 				Location = new Point(Properties.Settings.Default.WindowPosition.X, Properties.Settings.Default.WindowPosition.Y);
 			}
 			else
 			{
+				centred = true;
 				Location = new Point(Screen.PrimaryScreen.Bounds.Width / 2, Screen.PrimaryScreen.Bounds.Top);
             }
 
@@ -197,6 +200,10 @@ namespace TALTEDEX.Lab
 
 			// Each plugin button is counted as 28 pixels, plus 225 pixels for the fixed items.
 			Width = colAvailablePlugins.Count * 28 + 225;
+			if (centred)
+			{
+				Left -= Width / 2;
+			}
 
 			ToolStripMain.Items.Add(trennlinie);
 			ToolStripMain.Items.Add(DevicesDropDownButton);
@@ -893,8 +900,20 @@ namespace TALTEDEX.Lab
 									new SendOrPostCallback(this.CANLookForDeviceCompleted);
 								CANWorkerEventHandler workerDelegate = new CANWorkerEventHandler(this.CANLookForDeviceAsyncWorker);
 								// The delegate's BeginInvoke runs the search on a thread-pool
-								// thread and is available on .NET Framework.
-								workerDelegate.BeginInvoke(LEA.CANAddress, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout, asyncOp, null, null);
+								// thread and is available on .NET Framework. EndInvoke gets an
+								// exception of the search, which then posts the completion itself.
+								workerDelegate.BeginInvoke(LEA.CANAddress, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout, asyncOp, delegate (IAsyncResult result)
+								{
+									try
+									{
+										workerDelegate.EndInvoke(result);
+									}
+									catch (Exception ex)
+									{
+										logger.Error("Exception while connecting CAN device " + LEA.CANAddress, ex);
+										asyncOp.PostOperationCompleted(this.CANonCompletedDelegate, LEA.CANAddress);
+									}
+								}, null);
 							}
 						} 
                     }
@@ -906,15 +925,20 @@ namespace TALTEDEX.Lab
 		{
 			if (ParaInterface.CANLookForDevice(DeviceAddress, licenses, timeout))
 			{
-				foreach (Device dev in ParaInterface.Devices.Values)
+				// The devices are initialized and get their labels on the UI thread, which owns the
+				// drop-down and the initialization's info box.
+				this.Invoke((VoidInvoke)delegate ()
 				{
-					if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
+					foreach (Device dev in ParaInterface.Devices.Values)
 					{
-						ToolStripLabel temp = new ToolStripLabel(dev.Description);
-						temp.Tag = dev;
-						DevicesDropDown.Items.Add(temp);
+						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
+						{
+							ToolStripLabel temp = new ToolStripLabel(dev.Description);
+							temp.Tag = dev;
+							DevicesDropDown.Items.Add(temp);
+						}
 					}
-				}
+				});
 			}
 			// The posted state is the address, as a boxed ushort, which the completion handler
 			// checks before removing the address from the list.
