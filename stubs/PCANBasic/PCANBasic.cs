@@ -143,6 +143,10 @@ namespace Peak.Can.Basic
                 channels.Remove(Channel);
                 ch.socket.Close();
             }
+            // a released channel forgets its settings, such as the receive event
+            lock (numericValues)
+                foreach (TPCANParameter parameter in Enum.GetValues(typeof(TPCANParameter)))
+                    numericValues.Remove(Channel << 8 | (byte)parameter);
             return TPCANStatus.PCAN_ERROR_OK;
         }
 
@@ -172,8 +176,9 @@ namespace Peak.Can.Basic
 
         /// <summary>
         /// The receive event can't be signalled from here (the handle is a 32-bit value), so Read
-        /// waits for the next frame as long as the channel is open, and gives PCAN_ERROR_QRCVEMPTY
-        /// once it is released. DATA is always a new byte[8].
+        /// waits for the next frame as long as the channel is open, and gives PCAN_ERROR_INITIALIZE
+        /// once it is released, as the driver does for a channel that is not initialized. DATA is
+        /// always a new byte[8].
         /// </summary>
         public static TPCANStatus Read(byte Channel, out TPCANMsg MessageBuffer)
         {
@@ -184,7 +189,7 @@ namespace Peak.Can.Basic
             {
                 Channel ch = GetChannel(Channel);
                 if (ch == null)
-                    return TPCANStatus.PCAN_ERROR_QRCVEMPTY;
+                    return TPCANStatus.PCAN_ERROR_INITIALIZE;
                 try
                 {
                     // the bridge learns that the channel is still on the bus

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Peak.Can.Basic;
 using DeviceSim;
@@ -141,6 +142,70 @@ namespace TALTEDEX.Tests
                 write = Task.Run(() => iface.WriteToDevice<uint>(p, 0, 7u));
                 Answer(bus, iface, 2, Frame(0x300, 0xFF, (byte)CANMessages.INVALID_DATA, 0xF4, 0x01, 0, 0));
                 Assert.False(write.Result);
+            }
+        }
+
+        private static bool ReceiveEventRegistered(byte handle)
+        {
+            uint value = 0;
+            for (int i = 0; i < 50 && value == 0; i++, Thread.Sleep(20))
+                PCANBasic.GetValue(handle, TPCANParameter.PCAN_RECEIVE_EVENT, out value, sizeof(uint));
+            return value != 0;
+        }
+
+        [Fact]
+        public void Receiver_OutlivesAHandlerError_PausesOutsideTheHandler_AndWaitsOnAFailedChannel()
+        {
+            using (UdpClient bus = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                bus.Client.ReceiveTimeout = 5000;
+                Environment.SetEnvironmentVariable("TALTEDEX_CAN_BRIDGE", "127.0.0.1:" + ((IPEndPoint)bus.Client.LocalEndPoint).Port);
+                CAN_Hardwareadapter adapter = new CAN_Hardwareadapter(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS3, 0, 0));
+                CAN_Hardwareadapter failed = new CAN_Hardwareadapter(new CAN_HardwareSettings(TPCANType.PCAN_NONE, TPCANBaudrate.PCAN_BAUD_500K, PCANBasic.PCAN_USBBUS4, 0, 0));
+                BlockingCollection<uint> received = new BlockingCollection<uint>();
+                object handlerLock = new object();
+                adapter.CAN_Message_Receive += msg =>
+                {
+                    lock (handlerLock)
+                    {
+                        received.Add(msg.ID);
+                        if (msg.ID == 1)
+                            throw new InvalidOperationException("handler error");
+                        Thread.Sleep(300);
+                    }
+                };
+                Assert.True(adapter.connect());
+                IPEndPoint channel = null;
+                bus.Receive(ref channel);
+                Stopwatch sinceConnect = Stopwatch.StartNew();
+                Assert.True(failed.connect());
+                Assert.True(ReceiveEventRegistered(PCANBasic.PCAN_USBBUS4));
+                // a second connect fails and releases the channel under its running receiver
+                Assert.False(failed.connect());
+
+                // the receive loop reads its first frame about 10 s after connect; a handler's
+                // error does not end it
+                foreach (uint id in new uint[] { 1, 2 })
+                    bus.Send(BitConverter.GetBytes(id).Concat(new byte[10]).ToArray(), 14, channel);
+                uint taken;
+                Assert.True(received.TryTake(out taken, 15000));
+                Assert.Equal(1u, taken);
+                Assert.True(received.TryTake(out taken, 2000));
+                Assert.Equal(2u, taken);
+                // disconnect while the handler holds its lock: the handler still ends
+                adapter.disconnect();
+                Assert.True(Monitor.TryEnter(handlerLock, 2000));
+                Monitor.Exit(handlerLock);
+                Assert.True(adapter.connect());
+                Assert.True(ReceiveEventRegistered(PCANBasic.PCAN_USBBUS3));
+
+                // the released channel's receiver has read once and waits for the next signal
+                while (sinceConnect.ElapsedMilliseconds < 10500)
+                    Thread.Sleep(50);
+                for (int i = 0; i < 5; i++, Thread.Sleep(100))
+                    Assert.True((failed.Receiver_Worker.ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0);
+                adapter.disconnect();
+                failed.disconnect();
             }
         }
     }

@@ -19,6 +19,7 @@ namespace TALTEDEX.Interface
         public Boolean is_initalized;
        
         private AutoResetEvent m_ReceiveEvent;
+        private ManualResetEvent m_ConnectedEvent;
 
         public Thread Receiver_Worker;
         public CAN_Message_Receive_delegate CAN_Message_Receive;
@@ -27,6 +28,7 @@ namespace TALTEDEX.Interface
         {
             settings = _settings;
             m_ReceiveEvent = new AutoResetEvent(false);
+            m_ConnectedEvent = new ManualResetEvent(false);
             CAN_Message_Receive = null;
             Receiver_Worker = null;
             connected_devices = 0;
@@ -139,9 +141,10 @@ namespace TALTEDEX.Interface
                 iBuffer = 0x00;
                 PCANBasic.SetValue(PCANBasic.PCAN_NONEBUS, TPCANParameter.PCAN_LOG_CONFIGURE, ref iBuffer, 4);
 
-                // The receiver thread is created once; later connects resume the thread that
-                // disconnect suspended.
-                if (Receiver_Worker == null)
+                // The receiver thread is created once (again only if it has ended); later
+                // connects register the receive event with the new channel and let the thread
+                // that disconnect paused continue.
+                if (Receiver_Worker == null || !Receiver_Worker.IsAlive)
                 {
                     Receiver_Worker = new Thread(Receiver);
                     Receiver_Worker.Start();
@@ -150,7 +153,11 @@ namespace TALTEDEX.Interface
                     Receiver_Worker.IsBackground = true;
                 }
                 else
-                    Receiver_Worker.Resume();
+                {
+                    iBuffer = unchecked((UInt32)m_ReceiveEvent.SafeWaitHandle.DangerousGetHandle().ToInt64());
+                    PCANBasic.SetValue(settings.CANHandle, TPCANParameter.PCAN_RECEIVE_EVENT, ref iBuffer, sizeof(UInt32));
+                }
+                m_ConnectedEvent.Set();
 
                 logger.Info("CAN Device Connected:" + stsResult);
                 return true;
@@ -164,9 +171,9 @@ namespace TALTEDEX.Interface
 
             if (Receiver_Worker != null && Receiver_Worker.IsAlive)
             {
-                // The thread is suspended, not ended, so its receive loop continues from where it
-                // paused on the next connect.
-                Receiver_Worker.Suspend();
+                // The thread is paused, not ended: it waits at the top of its receive loop, where
+                // it holds no lock, and continues from there on the next connect.
+                m_ConnectedEvent.Reset();
             }
 
             PCANBasic.Reset(settings.CANHandle);  // Releases a PCAN Channel
@@ -208,10 +215,10 @@ namespace TALTEDEX.Interface
 
                 if (stsResult != TPCANStatus.PCAN_ERROR_OK)
                 {
-                    // If the event cannot be registered, an error box is shown and the thread ends
-                    // without receiving anything.
+                    // If the event cannot be registered, an error box is shown until it is closed
+                    // and the thread ends without receiving anything.
                     Forms.InfoBox errorbox = new Forms.InfoBox("Error!", CANParaInterface.GetFormatedError(stsResult), "", "", Forms.InfoBox.InfoBoxButtons.OK, Forms.InfoBox.InfoBoxIcons.ERROR);
-                    errorbox.Show();
+                    errorbox.ShowDialog();
                     logger.Error("CAN-Error on Receive: " + CANParaInterface.GetFormatedError(stsResult));
                 }
                 else
@@ -219,11 +226,14 @@ namespace TALTEDEX.Interface
                     while (true)
                     {
                         MessagesReadSuccessfully = true;
+                        // While disconnected the thread waits here until connect lets it continue.
+                        m_ConnectedEvent.WaitOne();
                         // The 10 second timeout makes the queue be polled even if a signal is
                         // missed.
                         m_ReceiveEvent.WaitOne(10000);
                         // Reading continues until the queue reports empty, since one signal can
-                        // stand for several queued messages.
+                        // stand for several queued messages; any other error also ends it until
+                        // the next signal.
                         while (MessagesReadSuccessfully)
                         {
                             stsResult = PCANBasic.Read(settings.CANHandle, out CANMsg);
@@ -240,8 +250,16 @@ namespace TALTEDEX.Interface
                                 if ((CANMsg.ID != 0) && CAN_Message_Receive != null)
                                 {
                                     // The handler runs on the receiver thread at highest priority,
-                                    // so slow handlers delay reading the bus.
-                                    CAN_Message_Receive(CANMsg);
+                                    // so slow handlers delay reading the bus; a handler's error is
+                                    // logged and the next message is read.
+                                    try
+                                    {
+                                        CAN_Message_Receive(CANMsg);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        logger.Error("CAN-Error in receive handler: ", e);
+                                    }
                                 }
 
                             }
@@ -255,6 +273,7 @@ namespace TALTEDEX.Interface
                             if (CANMsg.MSGTYPE == TPCANMessageType.PCAN_MESSAGE_STATUS)
                             {
                                 logger.Warn("CAN Bus Status Message: " + stsResult);
+                                MessagesReadSuccessfully = false;
                             }
 
                             else
@@ -262,10 +281,8 @@ namespace TALTEDEX.Interface
                                 logger.DebugFormat("CAN Receive\t{0:X4} {1:D}:\t{2:X2}{3:X2}{4:X2}{5:X2} {6:X2}{7:X2}{8:X2}{9:X2} " + stsResult, CANMsg.ID, CANMsg.LEN,
                                     CANMsg.DATA[0], CANMsg.DATA[1], CANMsg.DATA[2], CANMsg.DATA[3],
                                     CANMsg.DATA[4], CANMsg.DATA[5], CANMsg.DATA[6], CANMsg.DATA[7]);
-                                if ((CANMsg.ID != 0) && CAN_Message_Receive != null)
-                                {
-                                    CAN_Message_Receive(CANMsg);
-                                }
+                                // A message from a failed read is not forwarded.
+                                MessagesReadSuccessfully = false;
                             }
                         }
                     }
