@@ -2,9 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Peak.Can.Basic;
@@ -206,6 +208,101 @@ namespace TALTEDEX.Tests
                     Assert.True((failed.Receiver_Worker.ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0);
                 adapter.disconnect();
                 failed.disconnect();
+            }
+        }
+
+        [DllImport("libc")] static extern int posix_openpt(int flags);
+        [DllImport("libc")] static extern int grantpt(int fd);
+        [DllImport("libc")] static extern int unlockpt(int fd);
+        [DllImport("libc")] static extern IntPtr ptsname(int fd);
+        [DllImport("libc")] static extern int read(int fd, byte[] buf, IntPtr n);
+        [DllImport("libc")] static extern int write(int fd, byte[] buf, IntPtr n);
+        [DllImport("libc")] static extern int close(int fd);
+
+        /// <summary>
+        /// Mono's SerialPort opens a pty only with stubs/ptyshim preloaded: without it the test runs
+        /// again in a child mono process with LD_PRELOAD set, as in TransportTests.
+        /// </summary>
+        static bool RanInPreloadedChild(string method)
+        {
+            if ((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("ptyshim"))
+                return false;
+            ProcessStartInfo start = new ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" -noshadow -method \"{2}.{3}\"",
+                Environment.GetCommandLineArgs()[0], typeof(CanTests).Assembly.Location, typeof(CanTests).FullName, method));
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.EnvironmentVariables["LD_PRELOAD"] = Environment.GetEnvironmentVariable("TALTEDEX_PTYSHIM");
+            using (Process child = Process.Start(start))
+            {
+                string output = child.StandardOutput.ReadToEnd();
+                child.WaitForExit();
+                Assert.True(child.ExitCode == 0 && output.Contains("Total: 1,"), output);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Plays a HESP device on the pty's master side: it refuses each write with NAK twice,
+        /// acknowledges the third attempt and notes the sub-id it acknowledged.
+        /// </summary>
+        static void HespDevice(int pty, List<ushort> written)
+        {
+            Dictionary<uint, int> attempts = new Dictionary<uint, int>();
+            List<byte> frame = new List<byte>();
+            byte[] one = new byte[1];
+            Func<int> next = () => read(pty, one, (IntPtr)1) == 1 ? one[0] : -1;
+            int b;
+            while ((b = next()) >= 0)
+            {
+                if (b == HespInterface.HespSerialPort.EOT)
+                    frame.Clear();
+                else if (b == HespInterface.HespSerialPort.EMPTY)
+                    frame.Add((byte)~next());
+                else if (b != HespInterface.HespSerialPort.ENQ)
+                    frame.Add((byte)b);
+                else
+                {
+                    HespInterface.HespPacket request = HespInterface.HespPacket.FromStream(new BinaryReader(new MemoryStream(frame.ToArray())));
+                    uint key = (uint)request.ParaId << 16 | request.SubId;
+                    attempts[key] = attempts.ContainsKey(key) ? attempts[key] + 1 : 1;
+                    HespInterface.HespPacket answer = new HespInterface.HespPacket();
+                    answer.Type = attempts[key] < 3 ? HespInterface.HespPacket.PacketType.NAK : HespInterface.HespPacket.PacketType.WRITE_ACK;
+                    answer.SenderAdr = request.ReceiverAdr;
+                    answer.ParaId = request.ParaId;
+                    answer.SubId = request.SubId;
+                    if (attempts[key] == 3)
+                        written.Add(request.SubId);
+                    List<byte> reply = new List<byte> { HespInterface.HespSerialPort.EOT };
+                    foreach (byte x in answer.ToStream().ToArray())
+                        reply.AddRange(x == HespInterface.HespSerialPort.EOT || x == HespInterface.HespSerialPort.ENQ || x == HespInterface.HespSerialPort.EMPTY ? new byte[] { HespInterface.HespSerialPort.EMPTY, (byte)~x } : new byte[] { x });
+                    reply.Add(HespInterface.HespSerialPort.ENQ);
+                    write(pty, reply.ToArray(), (IntPtr)reply.Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void Hesp_AWriteAcknowledgedOnItsThirdAttemptSucceeds_AndAStringGoesToItsSubValue()
+        {
+            if (RanInPreloadedChild(nameof(Hesp_AWriteAcknowledgedOnItsThirdAttemptSucceeds_AndAStringGoesToItsSubValue)))
+                return;
+            int master = posix_openpt(2 | 0x100);   // O_RDWR | O_NOCTTY
+            Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
+            HespInterface.HespSerialPort port = new HespInterface.HespSerialPort(Marshal.PtrToStringAnsi(ptsname(master)), 115200);
+            try
+            {
+                List<ushort> written = new List<ushort>();
+                Task.Run(() => HespDevice(master, written));
+                HespInterface hesp = new HespInterface(port, 1);
+                Assert.True(hesp.WriteToDevice<ushort>(new Parameter(null, 0, 7, "Value", "", "", "", 1, Parameter.DataTypes.TYPE_uint16, 0, ""), 0, 5));
+                // sub-value 1 of a string parameter: its characters and terminator from sub-id 0x101 on
+                Assert.True(hesp.WriteToDevice(new Parameter(null, 0, 8, "Texts", "", "", "", 2, Parameter.DataTypes.TYPE_string, 0, ""), 1, "A"));
+                Assert.Equal(new ushort[] { 0, 0x101, 0x102 }, written);
+            }
+            finally
+            {
+                port.ShutDown();
+                close(master);
             }
         }
     }

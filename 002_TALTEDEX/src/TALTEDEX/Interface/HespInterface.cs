@@ -142,15 +142,17 @@ namespace TALTEDEX.Interface
                         {
                             try
                             {
-                                // If no byte arrives within 500 ms while a reply is expected and
-                                // nothing is buffered, the waiter is released anyway, with
-                                // NextReceivePacketAvailable still false so it sees a failure, and
-                                // whatever sits in the buffer is decoded.
+                                // If no byte arrives within 500 ms while a reply is expected since
+                                // before the wait and nothing is buffered, the waiter is released
+                                // anyway, with NextReceivePacketAvailable still false so it sees a
+                                // failure, and whatever sits in the buffer is decoded.
+                                bool replyExpected = ReceiverCopyNextPacket;
                                 if (!DataReceivedEvent.WaitOne(500))
                                 {
-                                    if (ReceiverCopyNextPacket && (SerialPort.BytesToRead == 0))
+                                    if (replyExpected && ReceiverCopyNextPacket && (SerialPort.BytesToRead == 0))
                                     {
                                         LastReceiveLength = Stream.Position;
+                                        ReceiverCopyNextPacket = false;
                                         WaitingForNextPaketEvent.Set();
                                     }
                                     Stream.Seek(0, SeekOrigin.Begin);
@@ -205,7 +207,7 @@ namespace TALTEDEX.Interface
             /// </summary>
             private void Transmitter(object sender, DoWorkEventArgs e)
             {
-                while (true)
+                while (SerialPort.IsOpen)
                 {
                     try
                     {
@@ -908,7 +910,7 @@ namespace TALTEDEX.Interface
                     if (SerialPort.LastReceivedPacket.Type == HespPacket.PacketType.Error)
                         return false;
                     retries--;
-                    if (retries == 0) return false;
+                    if (!answerCorrect && retries == 0) return false;
                 }
             }
             return true;
@@ -964,9 +966,10 @@ namespace TALTEDEX.Interface
             ushort DevAdr = (arg as HespEventArg).Packet.SenderAdr;
         }
         /// <summary>
-        /// Sends the string one character per WRITE packet, with SubId i+1 for character i, and
-        /// ends with a Data value of 0 as the terminator. For example, "AB" takes three packets.
-        /// Each packet gets up to 3 attempts.
+        /// Sends the string one character per WRITE packet, with SubId SubID * 0x100 + i + 1 for
+        /// character i (the block that ReadStringParameter reads for the sub-value), and ends with
+        /// a Data value of 0 as the terminator. For example, "AB" takes three packets. Each packet
+        /// gets up to 3 attempts.
         /// </summary>
         private bool WriteStringParameter(Parameter p, ushort SubID, string value)
         {
@@ -982,7 +985,7 @@ namespace TALTEDEX.Interface
                     while (!answerCorrect)
                     {
 
-                        this.GenerateTransmitPacket(p, (ushort)(i + 1), HespPacket.PacketType.WRITE);
+                        this.GenerateTransmitPacket(p, (ushort)(SubID * 0x100 + i + 1), HespPacket.PacketType.WRITE);
                         if (i == value.Length)
                             SerialPort.NextTransmitPacket.Data = 0;
                         else
@@ -999,7 +1002,7 @@ namespace TALTEDEX.Interface
                         if (SerialPort.LastReceivedPacket.Type == HespPacket.PacketType.Error)
                             return false;
                         retries--;
-                        if (retries == 0) return false;
+                        if (!answerCorrect && retries == 0) return false;
 
                     }
                 }
@@ -1175,11 +1178,11 @@ namespace TALTEDEX.Interface
         private void TransmitPacket()
         {
             SerialPort.SerialPort.DiscardInBuffer();
-            SerialPort.NextTransmitPacketAvailable = true;
-            SerialPort.NextTransmitPacketAvailableEvent.Set();
             SerialPort.WaitingForNextResponsePacket = true;
             SerialPort.NextReceivePacketAvailable = false;
             SerialPort.WaitingForNextPaketEvent.Reset();
+            SerialPort.NextTransmitPacketAvailable = true;
+            SerialPort.NextTransmitPacketAvailableEvent.Set();
         }
 
         #endregion
