@@ -281,7 +281,17 @@ namespace TALTEDEX.Interface
                                 logger.DebugFormat("CAN Receive\t{0:X4} {1:D}:\t{2:X2}{3:X2}{4:X2}{5:X2} {6:X2}{7:X2}{8:X2}{9:X2} " + stsResult, CANMsg.ID, CANMsg.LEN,
                                     CANMsg.DATA[0], CANMsg.DATA[1], CANMsg.DATA[2], CANMsg.DATA[3],
                                     CANMsg.DATA[4], CANMsg.DATA[5], CANMsg.DATA[6], CANMsg.DATA[7]);
-                                // A message from a failed read is not forwarded.
+                                if ((CANMsg.ID != 0) && CAN_Message_Receive != null)
+                                {
+                                    try
+                                    {
+                                        CAN_Message_Receive(CANMsg);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        logger.Error("CAN-Error in receive handler: ", e);
+                                    }
+                                }
                                 MessagesReadSuccessfully = false;
                             }
                         }
