@@ -220,28 +220,6 @@ namespace TALTEDEX.Tests
         [DllImport("libc")] static extern int close(int fd);
 
         /// <summary>
-        /// Mono's SerialPort opens a pty only with stubs/ptyshim preloaded: without it the test runs
-        /// again in a child mono process with LD_PRELOAD set, as in TransportTests.
-        /// </summary>
-        static bool RanInPreloadedChild(string method)
-        {
-            if ((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("ptyshim"))
-                return false;
-            ProcessStartInfo start = new ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" -noshadow -method \"{2}.{3}\"",
-                Environment.GetCommandLineArgs()[0], typeof(CanTests).Assembly.Location, typeof(CanTests).FullName, method));
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            start.EnvironmentVariables["LD_PRELOAD"] = Environment.GetEnvironmentVariable("TALTEDEX_PTYSHIM");
-            using (Process child = Process.Start(start))
-            {
-                string output = child.StandardOutput.ReadToEnd();
-                child.WaitForExit();
-                Assert.True(child.ExitCode == 0 && output.Contains("Total: 1,"), output);
-            }
-            return true;
-        }
-
-        /// <summary>
         /// Plays a HESP device on the pty's master side: it refuses each write with NAK twice,
         /// acknowledges the third attempt and notes the sub-id it acknowledged.
         /// </summary>
@@ -284,7 +262,7 @@ namespace TALTEDEX.Tests
         [Fact]
         public void Hesp_AWriteAcknowledgedOnItsThirdAttemptSucceeds_AndAStringGoesToItsSubValue()
         {
-            if (RanInPreloadedChild(nameof(Hesp_AWriteAcknowledgedOnItsThirdAttemptSucceeds_AndAStringGoesToItsSubValue)))
+            if (TransportTests.RanInPreloadedChild(typeof(CanTests), nameof(Hesp_AWriteAcknowledgedOnItsThirdAttemptSucceeds_AndAStringGoesToItsSubValue)))
                 return;
             int master = posix_openpt(2 | 0x100);   // O_RDWR | O_NOCTTY
             Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);

@@ -181,14 +181,14 @@ namespace TALTEDEX.Tests
         /// names it in TALTEDEX_PTYSHIM). A serial test in a process without it runs again in a child
         /// mono process with LD_PRELOAD set, and passes when the child passes.
         /// </summary>
-        static bool RanInPreloadedChild(string method)
+        internal static bool RanInPreloadedChild(Type test, string method)
         {
             if ((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("ptyshim"))
                 return false;
             string shim = Environment.GetEnvironmentVariable("TALTEDEX_PTYSHIM");
             Assert.True(File.Exists(shim ?? ""), "TALTEDEX_PTYSHIM must name stubs/ptyshim/libptyshim.so (tests/run.sh builds it)");
             ProcessStartInfo start = new ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" -noshadow -method \"{2}.{3}\"",
-                Environment.GetCommandLineArgs()[0], typeof(TransportTests).Assembly.Location, typeof(TransportTests).FullName, method));
+                Environment.GetCommandLineArgs()[0], test.Assembly.Location, test.FullName, method));
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.EnvironmentVariables["LD_PRELOAD"] = shim;
@@ -204,7 +204,7 @@ namespace TALTEDEX.Tests
         [Fact]
         public void SerialSearchFindsTheDeviceThatReadsWritesAndReadsMemory()
         {
-            if (RanInPreloadedChild(nameof(SerialSearchFindsTheDeviceThatReadsWritesAndReadsMemory)))
+            if (RanInPreloadedChild(typeof(TransportTests), nameof(SerialSearchFindsTheDeviceThatReadsWritesAndReadsMemory)))
                 return;
             Sim sim = new Sim();
             TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
@@ -238,7 +238,7 @@ namespace TALTEDEX.Tests
         [Fact]
         public void SerialDeviceErrorAnswerAndSilenceReachTheCaller()
         {
-            if (RanInPreloadedChild(nameof(SerialDeviceErrorAnswerAndSilenceReachTheCaller)))
+            if (RanInPreloadedChild(typeof(TransportTests), nameof(SerialDeviceErrorAnswerAndSilenceReachTheCaller)))
                 return;
             Sim sim = new Sim();
             TALTEDEXParaInterface pi = new TALTEDEXParaInterface();
