@@ -194,10 +194,10 @@ namespace TALTEDEX.Parametereditor
                 switch (mt.Groups[2].Value)
                 {
                     case "1":
-                        ShowDescription("en").ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
+                        ShowDescription("en").ContinueWith(ReportNotShown, TaskContinuationOptions.OnlyOnFaulted);
                         break;
                     case "2":
-                        ShowDescription("de").ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
+                        ShowDescription("de").ContinueWith(ReportNotShown, TaskContinuationOptions.OnlyOnFaulted);
                         break;
                 }
 
@@ -402,8 +402,11 @@ namespace TALTEDEX.Parametereditor
                     language = "en";
                     break;
             }
-            ShowDescription(language).ContinueWith(t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
+            ShowDescription(language).ContinueWith(ReportNotShown, TaskContinuationOptions.OnlyOnFaulted);
         }
+
+        // A description that can't be shown is told in the Events list instead of being lost with its task.
+        static readonly Action<Task> ReportNotShown = t => Console.WriteLine("Parameter description not shown: " + t.Exception.InnerException.Message);
 
       async Task ShowDescription(string TwoLetterLanguageName)
         {
