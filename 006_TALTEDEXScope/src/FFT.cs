@@ -101,20 +101,19 @@ namespace TALTEDEX.Scope
             }
             else
             {
-                var dictFFT = new Dictionary<double, PointPair>();
                 // The old peaks are keyed by frequency. The lookup below expects the new set to
                 // have the same X values, which holds while the sample time stays the same.
                 // ToDictionary throws if X values repeat.
-                dictFFT = MaxFFTDataPoints.ToDictionary<PointPair, double>(i => i.X);
+                var dictFFT = MaxFFTDataPoints.ToDictionary<PointPair, double>(i => i.X);
 
                 // Starts from a copy of the new set and raises each point to the old peak where
                 // that was higher.
                 this.MaxFFTDataPoints = new PointPairList(FFTAdd);
                 foreach (var p in MaxFFTDataPoints)
                 {
-                    double fft = dictFFT[p.X].Y;
-                    if (p.Y < fft)
-                    { p.Y = fft; }
+                    double oldPeak = dictFFT[p.X].Y;
+                    if (p.Y < oldPeak)
+                    { p.Y = oldPeak; }
                 }
 
                 LineItem myMaxFFTAdd = this.zedGraphScope.GraphPane.AddCurve(name + " max", MaxFFTDataPoints, Color.Red, SymbolType.None);
@@ -198,11 +197,11 @@ namespace TALTEDEX.Scope
             menuStrip.Items.RemoveAt(1);  // Remove Copy
 
             //Save As...
-            ToolStripMenuItem Save_As_ = new ToolStripMenuItem();
-            Save_As_.Name = "Save As...";
-            Save_As_.Text = "Save As...";
-            Save_As_.Click += (this.ShowSave);
-            menuStrip.Items.Insert(1, Save_As_);
+            ToolStripMenuItem Save_As = new ToolStripMenuItem();
+            Save_As.Name = "Save As...";
+            Save_As.Text = "Save As...";
+            Save_As.Click += this.ShowSave;
+            menuStrip.Items.Insert(1, Save_As);
 
             //Mark data points
             ToolStripMenuItem Mark_data_points = new ToolStripMenuItem();
@@ -276,14 +275,14 @@ namespace TALTEDEX.Scope
             this.zedGraphScope.Refresh();
         }
 
-        private string CheckCSVString(string _string)
+        private string CheckCSVString(string field)
         {
-            string checkedString = _string;
+            string checkedString = field;
             // A field that contains a quote, comma or line break is wrapped in quotes, and its
             // inner quotes are doubled. For example, a"b becomes "a""b".
-            if (_string.IndexOfAny("\",\n\r".ToCharArray()) > -1)
+            if (field.IndexOfAny("\",\n\r".ToCharArray()) > -1)
             {
-                checkedString = "\"" + _string.Replace("\"", "\"\"") + "\"";
+                checkedString = "\"" + field.Replace("\"", "\"\"") + "\"";
             }
             return checkedString;
         }

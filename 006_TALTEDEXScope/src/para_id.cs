@@ -6,7 +6,7 @@ using System.Net.NetworkInformation;
 namespace TALTEDEX.Scope
 {
  /// <summary>
- /// Parameter IDs are ushort, so each fits in 16 bits.
+ /// The IDs of the parameters the scope reads and writes.
  /// </summary>
  internal class para_id
     {
