@@ -1172,12 +1172,12 @@ namespace TALTEDEX.Log
 
                 // The header word is split into bytes again here: byte 2 is the message type and
                 // byte 1 the option flags (0x01 timestamp, 0x02 data, 0x08 debug).
-                byte[] timestamp = BitConverter.GetBytes(Message[1]);
+                byte[] header = BitConverter.GetBytes(Message[1]);
 
-                switch (timestamp[2])
+                switch (header[2])
                 {
                     case (byte)MessageType.ConstString:
-                        if ((timestamp[1] & 0x02) > 0 /* Has Additional Data */)
+                        if ((header[1] & 0x02) > 0 /* Has Additional Data */)
                         {
                             // Argument words start at index 5: offset, header, string address,
                             // seconds, nanoseconds come first. Example: a 7-element array yields 8
@@ -1198,9 +1198,9 @@ namespace TALTEDEX.Log
                         // A message without a timestamp is treated as a continuation line and
                         // appended to the previous timestamped entry; with no previous entry it is
                         // dropped but still counted.
-                        if ((timestamp[1] & 0x01) > 0 /* has timestamp*/)
+                        if ((header[1] & 0x01) > 0 /* has timestamp*/)
                         {
-                            LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[3], Message[4], Message[0], IsDebugMessage(timestamp[1]));
+                            LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[3], Message[4], Message[0], IsDebugMessage(header[1]));
                             lastMessageEntry = NewMessage;
                             if (parentLogfenster != null)
                             {
@@ -1243,7 +1243,7 @@ namespace TALTEDEX.Log
                         if ((Message[1] & 0x0100) > 0 /* has timestamp*/)
                         {
                             LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[(int)TimestampStart],
-                                Message[TimestampStart + 1], Message[0], IsDebugMessage(timestamp[1]));
+                                Message[TimestampStart + 1], Message[0], IsDebugMessage(header[1]));
                             lastMessageEntry = NewMessage;
                             if (parentLogfenster != null)
                             {
@@ -1290,8 +1290,8 @@ namespace TALTEDEX.Log
             /// <returns>false if Adress is known and data is the Messagedata</returns>
             private bool RetrieveMessageDataIfNeccessary(uint[] Message)
             {
-                byte[] timestamp = BitConverter.GetBytes(Message[1]);
-                if (timestamp[2] == (uint)MessageType.ConstString)
+                byte[] header = BitConverter.GetBytes(Message[1]);
+                if (header[2] == (uint)MessageType.ConstString)
                 {
                     if (knownMessageStrings.ContainsKey(Message[2]) == false)
                     {
@@ -1305,7 +1305,7 @@ namespace TALTEDEX.Log
                             RequestedMessageAdresses.Add(Message[2]);
                             // Byte 0 of the header holds the string length in bytes for
                             // constant-string records.
-                            MemoryArea StringData = new MemoryArea(Message[2], timestamp[0], _device);
+                            MemoryArea StringData = new MemoryArea(Message[2], header[0], _device);
                             StringData.ReadCompleted += new EventHandler(StringDataReadCompleted);
                             StringData.ReadError += new EventHandler(StringDataReadError);
                             ParaInterface.TransferListAddMemoryAreaOnce(StringData);
@@ -1581,10 +1581,10 @@ namespace TALTEDEX.Log
                     file.WriteLine(errorLine.ExportText());
                 }
 
-                foreach (LogLineMessage errorLine in this.OfflineLogLineMessageList)
+                foreach (LogLineMessage messageLine in this.OfflineLogLineMessageList)
                 {
                     file.Write("W; ");
-                    file.WriteLine(errorLine.ExportText());
+                    file.WriteLine(messageLine.ExportText());
                 }
                 file.Close();
             }
@@ -1713,12 +1713,12 @@ namespace TALTEDEX.Log
             {
                 bool changed1 = false;
 
-                int elementCount = 0;
+                int waitingIndex = 0;
                 // The index only advances over entries that stay; removing an entry at the current
                 // index moves the next one into its place.
-                while (ErrorsWaitingForData.Count > elementCount)
+                while (ErrorsWaitingForData.Count > waitingIndex)
                 {
-                    var entry = ErrorsWaitingForData[elementCount];
+                    var entry = ErrorsWaitingForData[waitingIndex];
                     // if the entry is complete, display if it's new
                     if (entry.IsComplete == true)
                     {
@@ -1800,7 +1800,7 @@ namespace TALTEDEX.Log
                     }
                     else
                     {
-                        elementCount++;
+                        waitingIndex++;
                     }
                 }
 
@@ -2259,7 +2259,7 @@ namespace TALTEDEX.Log
                 /// otherwise they are decoded as Latin-1 (code page 28591), which accepts any byte.
                 /// A four-byte sequence therefore falls back to Latin-1.
                 /// </summary>
-                private static Encoding IsUtf8(byte[] bytes)
+                private static Encoding DetectEncoding(byte[] bytes)
                 {
                     var i = 0;
                     while (i < bytes.Length)
@@ -2309,7 +2309,7 @@ namespace TALTEDEX.Log
                     if (sender.GetType() != typeof(MemoryArea))
                         return;
                     MemoryArea ActionedMemArea = (MemoryArea)sender;
-                    string meldung = IsUtf8(ActionedMemArea.Data).GetString(ActionedMemArea.Data);
+                    string meldung = DetectEncoding(ActionedMemArea.Data).GetString(ActionedMemArea.Data);
                     if (_DevEntry.knownMessageStrings.ContainsKey(ActionedMemArea.MemoryAddress) == false)
                     {
                         _DevEntry.knownMessageStrings.Add(ActionedMemArea.MemoryAddress, meldung);
@@ -2829,9 +2829,9 @@ namespace TALTEDEX.Log
                     {
                         _ErrorPointer = Data[1];
                         _SourcePointer = Data[2];
-                        byte[] time = BitConverter.GetBytes(Data[0]);
-                        _TSFirst = new TimeStamp(Data[3], Data[4], (uint)time[1]);
-                        _StackPosition = time[1];
+                        byte[] header = BitConverter.GetBytes(Data[0]);
+                        _TSFirst = new TimeStamp(Data[3], Data[4], (uint)header[1]);
+                        _StackPosition = header[1];
                         // Now, new errors are pending
                         _IsPending = true;
 
@@ -3491,7 +3491,7 @@ namespace TALTEDEX.Log
         #region Member-Variables
         public TALTEDEXParaInterface ParaInterface;
         List<DeviceEntry> LogDevices;
-        List<LogLine> newColumns;
+        List<LogLine> newLines;
         private enum ScrollPos
         {
             Manual = 0,
@@ -3552,22 +3552,22 @@ namespace TALTEDEX.Log
             this.ParaInterface.DeviceReconnect += this.ParaInterface_DeviceReconnect;
             ParaInterface.ReadParameterListDone += ParaInterface_BackgroundReadDone;
             ParaInterface.OfflineDevicesRemoved += ParaInterface_OfflineRemoved;
-            foreach (DataGridViewColumn columns in this.dataGridView1.Columns)
+            foreach (DataGridViewColumn column in this.dataGridView1.Columns)
             {
-                if (columns.HeaderText != "")
+                if (column.HeaderText != "")
                 {
                     System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem();
                     item.Size = new System.Drawing.Size(122, 22);
                     item.CheckOnClick = true;
-                    item.Checked = columns.Visible;
-                    item.Text = columns.HeaderText;
-                    item.Tag = columns.Index;
+                    item.Checked = column.Visible;
+                    item.Text = column.HeaderText;
+                    item.Tag = column.Index;
                     item.CheckedChanged += Item_CheckedChanged;
                     ColumnsToolStripMenuItem.DropDownItems.Add(item);
                 }
             }
 
-            this.newColumns = new List<LogLine>();
+            this.newLines = new List<LogLine>();
 
             this.dataGridView2.Rows.Add("all Devices", Properties.Settings.Default.ShowErrors, 0,
                 Properties.Settings.Default.ShowMessages, 0, null);
@@ -4079,15 +4079,15 @@ namespace TALTEDEX.Log
         void logmeldung(string meldung, DeviceEntry devE)
         {
             var newLogline = new LogLineSystem(meldung, devE);
-            lock (newColumns)
-                newColumns.Add(newLogline);
+            lock (newLines)
+                newLines.Add(newLogline);
             save_row(newLogline, false);
         }
 
         void logmeldung(LogLine Entry)
         {
-            lock (newColumns)
-                newColumns.Add(Entry);
+            lock (newLines)
+                newLines.Add(Entry);
             save_row(Entry, true);
         }
         #endregion
@@ -4103,20 +4103,20 @@ namespace TALTEDEX.Log
             ScrollPos AutoScroll = ScrollPosition();
             int newRow = 0;
             this.dataGridView1.SuspendLayout();
-            while (newColumns.Count > 0)
+            while (newLines.Count > 0)
             {
-                LogLine Row;
-                lock (newColumns)
+                LogLine line;
+                lock (newLines)
                 {
-                    Row = newColumns.First();
-                    newColumns.Remove(Row);
+                    line = newLines.First();
+                    newLines.Remove(line);
                 }
 
-                if (Row != null)
+                if (line != null)
                 {
-                    var Columns = Row.GetRow();
+                    var Columns = line.GetRow();
                     newRow = dataGridView1.Rows.Add(Columns);
-                    Row.Row = dataGridView1.Rows[newRow];
+                    line.Row = dataGridView1.Rows[newRow];
                     NachrichtFiltern(dataGridView1.Rows[newRow]);
                     ChangedList = true;
                 }
@@ -4935,41 +4935,41 @@ namespace TALTEDEX.Log
             TimeDiffNanoSec = TimeDiffNanoSec % (1000L);
             string Str = "";
 
-            bool rundungGemacht = false;
+            bool largerUnitShown = false;
             if (days != 0)
             {
                 Str += days.ToString() + "d ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (hours != 0 || rundungGemacht)
+            if (hours != 0 || largerUnitShown)
             {
                 Str += hours.ToString() + "h ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (minutes != 0 || rundungGemacht)
+            if (minutes != 0 || largerUnitShown)
             {
                 Str += minutes.ToString() + "min ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (seconds != 0 || rundungGemacht)
+            if (seconds != 0 || largerUnitShown)
             {
                 Str += seconds.ToString() + "s ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (millis != 0 || rundungGemacht)
+            if (millis != 0 || largerUnitShown)
             {
                 Str += millis.ToString() + "ms ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (micros != 0 || rundungGemacht)
+            if (micros != 0 || largerUnitShown)
             {
                 Str += micros.ToString() + "µs ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
             Str += TimeDiffNanoSec.ToString() + "ns";
