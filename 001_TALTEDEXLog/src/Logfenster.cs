@@ -997,22 +997,22 @@ namespace TALTEDEX.Log
                                 // A Data record is a header word followed by as many argument
                                 // words as byte 0 says; the arguments are appended to the waiting
                                 // message's array so AddMessage finds them from index 5 onwards.
-                                int additionalDataPackages2 = Data[actualPosition];
+                                int dataPackages = Data[actualPosition];
                                 if (waitingMessageWithData == null)
                                 {
                                     // With no waiting message the record's payload is skipped by
                                     // its declared length so parsing continues behind it.
-                                    actualPosition += (4 + additionalDataPackages2 * 4);
+                                    actualPosition += (4 + dataPackages * 4);
                                     // keine WaitingMessage vorhanden !?!
                                 }
                                 else
                                 {
-                                    if (!HasBytes(Data, actualPosition, 4 + (long)additionalDataPackages2 * 4))
+                                    if (!HasBytes(Data, actualPosition, 4 + (long)dataPackages * 4))
                                         return NewMessageAdded;
                                     int actualMessageSize = waitingMessageWithData.Length;
                                     actualPosition += 4;
-                                    Array.Resize<uint>(ref waitingMessageWithData, waitingMessageWithData.Length + additionalDataPackages2);
-                                    for (int i = 0; i < additionalDataPackages2; i++)
+                                    Array.Resize<uint>(ref waitingMessageWithData, waitingMessageWithData.Length + dataPackages);
+                                    for (int i = 0; i < dataPackages; i++)
                                     {
                                         waitingMessageWithData[actualMessageSize + i] = BitConverter.ToUInt32(Data, actualPosition);
                                         actualPosition += 4;
@@ -1096,11 +1096,11 @@ namespace TALTEDEX.Log
                                 // in header byte 1 together with the definition pointer in word 1;
                                 // word 2 and 3 are the time of the last occurrence and word 4 the
                                 // occurrence count.
-                                int StackPosition2 = BitConverter.GetBytes(MessageArea[0])[1];
+                                int stackPosition = BitConverter.GetBytes(MessageArea[0])[1];
                                 //look for errors with this stack position
                                 foreach (LogLineError entry in ErrorsDisplayedPending)
                                 {
-                                    if (entry.StackPosition == StackPosition2 && entry.ErrorPointer == MessageArea[1])
+                                    if (entry.StackPosition == stackPosition && entry.ErrorPointer == MessageArea[1])
                                     {
                                         entry.UpdatePending(false);
                                         ErrorsDisplayedPending.Remove(entry);
@@ -1111,10 +1111,10 @@ namespace TALTEDEX.Log
                                 }
                                 foreach (LogLineError entry in ErrorsWaitingForData)
                                 {
-                                    if (entry.StackPosition == StackPosition2 && entry.ErrorPointer == MessageArea[1])
+                                    if (entry.StackPosition == stackPosition && entry.ErrorPointer == MessageArea[1])
                                     {
                                         entry.UpdatePending(false);
-                                        entry.UpdateTSLast(new TimeStamp(MessageArea[2], MessageArea[3], (uint)StackPosition2));
+                                        entry.UpdateTSLast(new TimeStamp(MessageArea[2], MessageArea[3], (uint)stackPosition));
                                         entry.UpdateCount(MessageArea[4]);
                                         NewMessageAdded = true;
                                         break;
@@ -1711,7 +1711,7 @@ namespace TALTEDEX.Log
             /// </summary>
             bool UpdateErrorList()
             {
-                bool changed1 = false;
+                bool changed = false;
 
                 int waitingIndex = 0;
                 // The index only advances over entries that stay; removing an entry at the current
@@ -1733,12 +1733,12 @@ namespace TALTEDEX.Log
                             {
                                 found = true;
                                 if (listEntry.UpdateError(entry, ErrorsPending))
-                                    changed1 = true;
+                                    changed = true;
                                 if (!listEntry.IsPending)
                                 {
                                     ErrorsDisplayedPending.Remove(listEntry);
                                     ErrorsDisplayedNotPending.Add(listEntry);
-                                    changed1 = true;
+                                    changed = true;
                                 }
 
                                 break;
@@ -1750,7 +1750,7 @@ namespace TALTEDEX.Log
                                 listEntry.UpdatePending(false);
                                 ErrorsDisplayedPending.Remove(listEntry);
                                 ErrorsDisplayedNotPending.Add(listEntry);
-                                changed1 = true;
+                                changed = true;
                                 break;
                             }
                         }
@@ -1769,7 +1769,7 @@ namespace TALTEDEX.Log
                                         listEntry.UpdateError(entry, ErrorsPending);
                                         ErrorsDisplayedNotPending.Remove(listEntry);
                                         ErrorsDisplayedPending.Add(listEntry);
-                                        changed1 = true;
+                                        changed = true;
                                     }
 
                                     break;
@@ -1791,7 +1791,7 @@ namespace TALTEDEX.Log
                                 ErrorsDisplayedNotPending.Add(entry);
                             }
 
-                            changed1 = true;
+                            changed = true;
                         }
 
                         // Every complete entry leaves the waiting list, whether new, merged into a
@@ -1804,7 +1804,7 @@ namespace TALTEDEX.Log
                     }
                 }
 
-                return changed1;
+                return changed;
             }
 
             public override int getErrorCount()
@@ -2162,10 +2162,10 @@ namespace TALTEDEX.Log
                     _OnErrorResetPointer = BitConverter.ToUInt32(Data, start + 28);
                     if (_DevEntry.knownMessageStrings.ContainsKey(_DescriptionPointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_DescriptionPointer, _DescriptionLength, _DevEntry.device);
-                        StringData2.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(ErrorStringReadError);
-                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_DescriptionPointer, _DescriptionLength, _DevEntry.device);
+                        StringData.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
+                        StringData.ReadError += new EventHandler(ErrorStringReadError);
+                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2174,10 +2174,10 @@ namespace TALTEDEX.Log
 
                     if (_DevEntry.knownMessageStrings.ContainsKey(_HelpPointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_HelpPointer, _HelpLength, _DevEntry.device);
-                        StringData2.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(ErrorStringReadError);
-                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_HelpPointer, _HelpLength, _DevEntry.device);
+                        StringData.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
+                        StringData.ReadError += new EventHandler(ErrorStringReadError);
+                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2213,10 +2213,10 @@ namespace TALTEDEX.Log
                         //retrieve Data
                         foreach (LogLineError entry in this.usedinErrorEntries)
                         {
-                            MemoryArea Data2 = new MemoryArea(entry.DataPointer, (uint)DataCount * 4, _DevEntry.device);
-                            Data2.ReadCompleted += new EventHandler(entry.DataReadCompleted);
-                            Data2.ReadError += new EventHandler(entry.DataReadError);
-                            _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                            MemoryArea DataArea = new MemoryArea(entry.DataPointer, (uint)DataCount * 4, _DevEntry.device);
+                            DataArea.ReadCompleted += new EventHandler(entry.DataReadCompleted);
+                            DataArea.ReadError += new EventHandler(entry.DataReadError);
+                            _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
                         }
                     }
                 }
@@ -2472,10 +2472,10 @@ namespace TALTEDEX.Log
                     _FileLength = BitConverter.ToUInt32(Data, start + 8);
                     if (parent.knownMessageStrings.ContainsKey(_FilePointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_FilePointer, _FileLength, parent.device);
-                        StringData2.ReadCompleted += new EventHandler(FilenameStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(FilenameStringReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_FilePointer, _FileLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(FilenameStringReadCompleted);
+                        StringData.ReadError += new EventHandler(FilenameStringReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2630,10 +2630,10 @@ namespace TALTEDEX.Log
 
                     if (parent.knownMessageStrings.ContainsKey(_NamePointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_NamePointer, _NameLength, parent.device);
-                        StringData2.ReadCompleted += new EventHandler(StringsReadCompleted);
-                        StringData2.ReadError += new EventHandler(StringsReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_NamePointer, _NameLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(StringsReadCompleted);
+                        StringData.ReadError += new EventHandler(StringsReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2642,10 +2642,10 @@ namespace TALTEDEX.Log
 
                     if (parent.knownMessageStrings.ContainsKey(_HelpPointer) == false)
                     {
-                        MemoryArea StringData3 = new MemoryArea(_HelpPointer, _HelpLength, parent.device);
-                        StringData3.ReadCompleted += new EventHandler(StringsReadCompleted);
-                        StringData3.ReadError += new EventHandler(StringsReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData3);
+                        MemoryArea StringData = new MemoryArea(_HelpPointer, _HelpLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(StringsReadCompleted);
+                        StringData.ReadError += new EventHandler(StringsReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2767,10 +2767,10 @@ namespace TALTEDEX.Log
                                 // definition has been parsed, through usedinErrorEntries.
                                 if (_ErrorDefinition.DataCount > 0)
                                 {
-                                    MemoryArea Data2 = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
-                                    Data2.ReadCompleted += new EventHandler(DataReadCompleted);
-                                    Data2.ReadError += new EventHandler(DataReadError);
-                                    parent.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                                    MemoryArea DataArea = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
+                                    DataArea.ReadCompleted += new EventHandler(DataReadCompleted);
+                                    DataArea.ReadError += new EventHandler(DataReadError);
+                                    parent.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
 
                                 }
                             }
@@ -3227,9 +3227,9 @@ namespace TALTEDEX.Log
                         if (_ErrorDefinition.DataCount > 0)
                         {
                             // Retrieve data again
-                            MemoryArea Data2 = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
-                            Data2.ReadCompleted += new EventHandler(DataUpdateCompleted);
-                            parent.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                            MemoryArea DataArea = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
+                            DataArea.ReadCompleted += new EventHandler(DataUpdateCompleted);
+                            parent.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
                         }
                         changedError = true;
                     }
@@ -4411,8 +4411,8 @@ namespace TALTEDEX.Log
         private void datagridView2Cell_Click(object sender, DataGridViewCellEventArgs e)
         {
             int ve;
-            int counter1 = 0;
-            int counter2 = 0;
+            int devicesShowingErrors = 0;
+            int devicesShowingMessages = 0;
             if ((e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn) ||
                 (e.ColumnIndex == (int)DataGridView2Columns.ShowMessagesColumn))
             {
@@ -4473,21 +4473,21 @@ namespace TALTEDEX.Log
                     {
                         if ((int)item.Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value == 1)
                         {
-                            counter1++;
+                            devicesShowingErrors++;
                         }
 
                         if ((int)item.Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value == 1)
                         {
-                            counter2++;
+                            devicesShowingMessages++;
                         }
                     }
                 }
 
-                if (counter1 == (this.dataGridView2.RowCount - 1))
+                if (devicesShowingErrors == (this.dataGridView2.RowCount - 1))
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 1;
                 }
-                else if (counter1 == 0)
+                else if (devicesShowingErrors == 0)
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 0;
                 }
@@ -4496,11 +4496,11 @@ namespace TALTEDEX.Log
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 2;
                 }
 
-                if (counter2 == (this.dataGridView2.RowCount - 1))
+                if (devicesShowingMessages == (this.dataGridView2.RowCount - 1))
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value = 1;
                 }
-                else if (counter2 == 0)
+                else if (devicesShowingMessages == 0)
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value = 0;
                 }
