@@ -3078,18 +3078,18 @@ namespace TALTEDEX.Log
                         {
                             return _ErrorDefinition.HelptextArray;
                         }
-                        var array = _ErrorDefinition.HelptextArray;
+                        var helptext = _ErrorDefinition.HelptextArray;
                         if (Data == null || Data.Length != _ErrorDefinition.DataCount * 4)
                         {
-                            return array; //wrong Data-Length
+                            return helptext; //wrong Data-Length
                         }
 
                         //formatted String
-                        for (var i = 2; i < array.Length; i += 2)
+                        for (var i = 2; i < helptext.Length; i += 2)
                         {
-                            array[i] = DeviceEntryLogmessage.FormatMessageWithData(array[i], Data);
+                            helptext[i] = DeviceEntryLogmessage.FormatMessageWithData(helptext[i], Data);
                         }
-                        return array;
+                        return helptext;
                     }
                 }
 
@@ -3579,15 +3579,15 @@ namespace TALTEDEX.Log
                 Properties.Settings.Default.Breite_Devlist3;
             this.dataGridView2.Columns[(int)DataGridView2Columns.DevEntryColumn].Width = this.DevEntry.MinimumWidth;
             this.dataGridView2.CellContentClick += datagridView2Cell_Click;
-            foreach (Device UDevice in PInterface.Devices.Values)
+            foreach (Device dev in PInterface.Devices.Values)
             {
                 try
                 {
-                    if (UDevice.ParameterExists(38))
+                    if (dev.ParameterExists(38))
                     {
-                        UDevice.ReadFromDevice(38);
+                        dev.ReadFromDevice(38);
                     }
-                    addToDeviceList(UDevice);
+                    addToDeviceList(dev);
                 }
                 catch (ParaInterfaceException)
                 {
@@ -3734,18 +3734,18 @@ namespace TALTEDEX.Log
             newDeviceEntry.showNotPendingErrors = ShowOldToolStripMenuItem.Checked;
             newDeviceEntry.showDebugMessages = ShowDebugMessagesToolStripMenuItem.Checked;
 
-            var l = 1;
-            for (; l < this.dataGridView2.RowCount; l++)
+            var insertIndex = 1;
+            for (; insertIndex < this.dataGridView2.RowCount; insertIndex++)
             {
-                if ((dataGridView2.Rows[l].Cells[(int)DataGridView2Columns.DeviceColumn].Value != null) &&
-                    (dataGridView2.Rows[l].Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
+                if ((dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value != null) &&
+                    (dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
                          .CompareTo(newDeviceEntry.DeviceZeile()[0].ToString()) > 0))
                 {
                     break;
                 }
             }
 
-            dataGridView2.Rows.Insert(l, newDeviceEntry.DeviceZeile());
+            dataGridView2.Rows.Insert(insertIndex, newDeviceEntry.DeviceZeile());
         }
 
         DeviceEntry GetDevEntry(Device dev)
@@ -4035,7 +4035,7 @@ namespace TALTEDEX.Log
         /// <param name="devEntry"></param>
         void UpdateErrors(DeviceEntry devEntry)
         {
-            byte it = 0;
+            byte errorIndex = 0;
             // Remove not pending Errors which show still pending if reconnect to device
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
@@ -4043,15 +4043,15 @@ namespace TALTEDEX.Log
                     row.DefaultCellStyle.BackColor == Color.Red)
                 { 
                     var idEquals = row.Cells[(int)LogColums.ErrorID].Value.ToString()
-                        .Equals(devEntry.device.Parameters[300].Value(it));
+                        .Equals(devEntry.device.Parameters[300].Value(errorIndex));
                     var subIdEquals = row.Cells[(int)LogColums.SubID].Value.ToString()
-                        .Equals(devEntry.device.Parameters[314].Value(it));
+                        .Equals(devEntry.device.Parameters[314].Value(errorIndex));
                     var timeEquals = row.Cells[(int)LogColums.Timestamp_s].Value.ToString()
-                        .Equals(devEntry.device.Parameters[310].Value(it));
+                        .Equals(devEntry.device.Parameters[310].Value(errorIndex));
                     if (idEquals && subIdEquals && timeEquals)
                     {
                         // nothing changed -> error still pending
-                        it++;
+                        errorIndex++;
                     }
                     else
                     {
@@ -4062,15 +4062,15 @@ namespace TALTEDEX.Log
             }
 
             // Read all "Not removed" errors and also add them to list
-            for (; it < devEntry.actualErrorCount; it++)
+            for (; errorIndex < devEntry.actualErrorCount; errorIndex++)
             {
-                var newEntry = new DeviceEntrySysmessage.LogLineError(devEntry.device.Parameters[301].Value(it), devEntry,
-                    Convert.ToUInt16(devEntry.device.Parameters[300].Value(it)),
-                    Convert.ToUInt16(devEntry.device.Parameters[314].Value(it)), devEntry.device.Parameters[303].Value(it),
-                    devEntry.device.Parameters[304].Value(it), Convert.ToUInt16(devEntry.device.Parameters[302].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[305].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[310].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[311].Value(it)) * 1000, it);
+                var newEntry = new DeviceEntrySysmessage.LogLineError(devEntry.device.Parameters[301].Value(errorIndex), devEntry,
+                    Convert.ToUInt16(devEntry.device.Parameters[300].Value(errorIndex)),
+                    Convert.ToUInt16(devEntry.device.Parameters[314].Value(errorIndex)), devEntry.device.Parameters[303].Value(errorIndex),
+                    devEntry.device.Parameters[304].Value(errorIndex), Convert.ToUInt16(devEntry.device.Parameters[302].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[305].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[310].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[311].Value(errorIndex)) * 1000, errorIndex);
                 logmeldung(newEntry);
             }
         }
@@ -4410,7 +4410,7 @@ namespace TALTEDEX.Log
         /// </summary>
         private void datagridView2Cell_Click(object sender, DataGridViewCellEventArgs e)
         {
-            int ve;
+            int newValue;
             int devicesShowingErrors = 0;
             int devicesShowingMessages = 0;
             if ((e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn) ||
@@ -4418,49 +4418,49 @@ namespace TALTEDEX.Log
             {
                 if ((int)dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value == 1)
                 {
-                    ve = 0;
+                    newValue = 0;
                 }
                 else
                 {
-                    ve = 1;
+                    newValue = 1;
                 }
 
                 if (e.RowIndex == 0)
                 {
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
-                        item.Cells[e.ColumnIndex].Value = ve;
+                        item.Cells[e.ColumnIndex].Value = newValue;
                         if (item.Cells[(int)DataGridView2Columns.DevEntryColumn]
                             .Value is DeviceEntry) // only valida rows
                         {
                             if (e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn)
                             {
                                 ((DeviceEntry)item.Cells[(int)DataGridView2Columns.DevEntryColumn].Value)
-                                    .showErrors = (ve == 1);
+                                    .showErrors = (newValue == 1);
                             }
                             else
                             {
                                 ((DeviceEntry)item.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).showMessages =
-                                    (ve == 1);
+                                    (newValue == 1);
                             }
                         }
                     }
                 }
                 else
                 {
-                    dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = ve;
+                    dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = newValue;
                     if (dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
                         .Value is DeviceEntry) // only valid rows
                     {
                         if (e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn)
                         {
                             ((DeviceEntry)dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
-                                .Value).showErrors = (ve == 1);
+                                .Value).showErrors = (newValue == 1);
                         }
                         else
                         {
                             ((DeviceEntry)dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
-                                .Value).showMessages = (ve == 1);
+                                .Value).showMessages = (newValue == 1);
                         }
                     }
                 }
@@ -4516,31 +4516,31 @@ namespace TALTEDEX.Log
         /// switches; not-pending or inactive entries also need "show old", debug messages also need
         /// "show debug". Rows without a device entry are always left visible.
         /// </summary>
-        void NachrichtFiltern(DataGridViewRow x)
+        void NachrichtFiltern(DataGridViewRow row)
         {
-            if (x.Cells[(int)LogColums.GUID].Value != null)
+            if (row.Cells[(int)LogColums.GUID].Value != null)
             {
-                switch ((LogentryStates)x.Cells[(int)LogColums.State].Value)
+                switch ((LogentryStates)row.Cells[(int)LogColums.State].Value)
                 {
                     case (LogentryStates.ErrorPending):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showErrors;
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showErrors;
                         break;
                     case (LogentryStates.ErrorPendingInactive):
                     case (LogentryStates.ErrorNotPending):
                     case (LogentryStates.ErrorNotPendingInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showErrors && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showErrors && (ShowOldToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.DebugMessage):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.DebugMessageInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked) && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked) && (ShowOldToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.Message):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages;
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages;
                         break;
                     case (LogentryStates.MessageInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowOldToolStripMenuItem.Checked);
                         break;
                 }
             }
@@ -4549,9 +4549,9 @@ namespace TALTEDEX.Log
         void NachrichtenFiltern()
         {
             this.dataGridView1.SuspendLayout();
-            foreach (DataGridViewRow x in this.dataGridView1.Rows)
+            foreach (DataGridViewRow row in this.dataGridView1.Rows)
             {
-                NachrichtFiltern(x);
+                NachrichtFiltern(row);
             }
 
             this.dataGridView1.ResumeLayout();
@@ -4692,9 +4692,9 @@ namespace TALTEDEX.Log
                 }
 
                 file.WriteLine();
-                foreach (DataGridViewRow x in this.dataGridView1.Rows)
+                foreach (DataGridViewRow row in this.dataGridView1.Rows)
                 {
-                    if (x.DefaultCellStyle.BackColor == Color.Red)
+                    if (row.DefaultCellStyle.BackColor == Color.Red)
                     {
                         file.Write("E; ");
                     }
@@ -4703,7 +4703,7 @@ namespace TALTEDEX.Log
                         file.Write("W; ");
                     }
 
-                    foreach (DataGridViewCell Zellen in x.Cells)
+                    foreach (DataGridViewCell Zellen in row.Cells)
                     {
                         if (Zellen.Value != null)
                         {
@@ -5066,7 +5066,7 @@ namespace TALTEDEX.Log
         private void dataGridView1_Sorted(object sender, EventArgs e)
         {
             Int64 lastTimestamp = 0;
-            bool whenatfirst = true;
+            bool firstRow = true;
             int Sortdirection = -1;
             if (dataGridView1.SortOrder == SortOrder.Ascending)
             {
@@ -5081,14 +5081,14 @@ namespace TALTEDEX.Log
                     {
                         var actualTimestamp = Convert.ToInt64((uint)(Row.Cells[(int)LogColums.Timestamp_s].Value)) * (Int64)(1e9) +
                             Convert.ToInt64((string)Row.Cells[(int)LogColums.Timestamp_ns].Value);
-                        if (whenatfirst == false)
+                        if (firstRow == false)
                         {
                             Row.Cells[(int)LogColums.TimeDifference].Value = TimeDiffToText((actualTimestamp - lastTimestamp) * Sortdirection);
                         }
                         else // first value in List, there is no Difference!
                         {
                             Row.Cells[(int)LogColums.TimeDifference].Value = "--";
-                            whenatfirst = false;
+                            firstRow = false;
                         }
                         lastTimestamp = actualTimestamp;
                     }
