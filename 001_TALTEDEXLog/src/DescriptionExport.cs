@@ -54,7 +54,7 @@ namespace TALTEDEX.Log
             }
             for (uint id = (uint)numericUpDownFirst.Value; id <= (uint)numericUpDownLast.Value; id++)
             {
-                dev.Parameters[341].WriteToDevice((UInt32)id, 0);
+                dev.Parameters[341].WriteToDevice(id, 0);
                 UInt32 address = dev.Parameters[341].ReadFromDevice<UInt32>(0);
                 if (address == 0)
                 {

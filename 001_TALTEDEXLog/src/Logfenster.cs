@@ -968,7 +968,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, ((long)additionalDataPackages + 1 + 2) * 4))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[((uint)additionalDataPackages + 1u + 2u + 1u)];
+                                    MessageArea = new uint[additionalDataPackages + 1u + 2u + 1u];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     for (int i = 0; i < additionalDataPackages + 1u + 2u; i++)
                                     {
@@ -980,7 +980,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, ((long)additionalDataPackages + 1) * 4))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[(uint)additionalDataPackages + 1u + 1u];
+                                    MessageArea = new uint[additionalDataPackages + 1u + 1u];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     for (int i = 0; i < additionalDataPackages + 1u; i++)
                                     {
@@ -1518,12 +1518,12 @@ namespace TALTEDEX.Log
                         if (length > 1)
                         {
                             var s = new string(Strings, (int)start, length);
-                            if (knownMessageStrings.ContainsKey((uint)(start + MessageStartPosition)) == false)
+                            if (knownMessageStrings.ContainsKey(start + MessageStartPosition) == false)
                             {
-                                knownMessageStrings.Add((uint)(start + MessageStartPosition), s);
+                                knownMessageStrings.Add(start + MessageStartPosition, s);
                             }
                         }
-                        start = (uint)(i + 1);
+                        start = i + 1;
                     }
                 }
 
@@ -1538,7 +1538,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorSourceLength)
                     {
                         ErrorSource errorSource = new ErrorSource(Data, (int)i, this);
-                        knownErrorSources.Add((uint)(i + ErrorSourceStart), errorSource);
+                        knownErrorSources.Add(i + ErrorSourceStart, errorSource);
                         i += (uint)ErrorSource.SizeErrorSource;
                     }
 
@@ -1548,7 +1548,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorReactionsLength)
                     {
                         ErrorReaction errorReaction = new ErrorReaction(Data, (int)i, this);
-                        knownErrorReactions.Add((uint)(i + ErrorReactionStart), errorReaction);
+                        knownErrorReactions.Add(i + ErrorReactionStart, errorReaction);
                         i += (uint)ErrorReaction.SizeErrorReaction;
                     }
 
@@ -1558,7 +1558,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorListLength)
                     {
                         ErrorDefinition errorDefinition = new ErrorDefinition(ErrorData, (int)i, this);
-                        knownErrorDefinitions.Add((uint)(i + ErrorListStart), errorDefinition);
+                        knownErrorDefinitions.Add(i + ErrorListStart, errorDefinition);
                         i += (uint)ErrorDefinition.SizeErrorDefinition;
                     }
                 }
@@ -1656,7 +1656,7 @@ namespace TALTEDEX.Log
                     }
                     if (ErrorsChangedList[ErrorListPosition] != ModifiedCounter)
                     {
-                        uint size = (uint)ErrorMemSize / (uint)((object[])((Parameter)sender).Data).Length;
+                        uint size = ErrorMemSize / (uint)((object[])((Parameter)sender).Data).Length;
                         MemoryArea CompleteErrorBuffer = new MemoryArea(ErrorMemStartAdress + (uint)ErrorListPosition * size, size, _device);
                         CompleteErrorBuffer.ReadCompleted += new EventHandler(ErrorMemReadCompleted);
                         CompleteErrorBuffer.ReadError += new EventHandler(ErrorMemReadError);
@@ -4763,7 +4763,7 @@ namespace TALTEDEX.Log
                     CANMsg.LEN = 1;
                     CANMsg.DATA = new byte[8];
                     CANMsg.DATA[0] = 0x07;
-                    Peak.Can.Basic.TPCANStatus stsResult = (Peak.Can.Basic.TPCANStatus)Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
+                    Peak.Can.Basic.TPCANStatus stsResult = Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
                     if (stsResult != Peak.Can.Basic.TPCANStatus.PCAN_ERROR_OK)
                     {
                         System.Windows.Forms.MessageBox.Show("CAN Fehler beim Command A " + stsResult.ToString());
@@ -4774,7 +4774,7 @@ namespace TALTEDEX.Log
 
                         System.Threading.Thread.Sleep(100);
                         CANMsg.DATA[0] = 0x07; //Fehlermeldung löschen
-                        stsResult = (Peak.Can.Basic.TPCANStatus)Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
+                        stsResult = Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
                         if (stsResult != Peak.Can.Basic.TPCANStatus.PCAN_ERROR_OK)
                         {
                             System.Windows.Forms.MessageBox.Show("CAN Fehler beim Command A " + stsResult.ToString());
