@@ -2364,8 +2364,7 @@ namespace TALTEDEX.Log
                     get
                     {
                         Regex re = new Regex(@"(DOC_\S+)");
-                        string[] result = re.Split(HelpText);
-                        return result;
+                        return re.Split(HelpText);
                     }
                 }
 
@@ -2396,8 +2395,7 @@ namespace TALTEDEX.Log
 
                 public string toHTML(string TwoLetterLanguageName)
                 {
-                    ErrorDescription e = new ErrorDescription(_DevEntry.device, this);
-                    return e.toHTML(TwoLetterLanguageName);
+                    return new ErrorDescription(_DevEntry.device, this).toHTML(TwoLetterLanguageName);
                 }
             }
 
@@ -3541,7 +3539,7 @@ namespace TALTEDEX.Log
             this.splitContainer2.SplitterDistance = Properties.Settings.Default.splitDistance2;
             this.ShowOldToolStripMenuItem.Checked = Properties.Settings.Default.ShowOldErrors;
             this.ShowDebugMessagesToolStripMenuItem.Checked = Properties.Settings.Default.ShowDebugMessages;
-            var columnSelector = new DataGridViewColumnSelector(this.dataGridView1);
+            new DataGridViewColumnSelector(this.dataGridView1);
             this.ErrDescription = new ErrorDescription(this, LabNotification);
             this.ParaInterface = PInterface;
             data_grid_ueberschriften_erstellen();
@@ -4114,8 +4112,7 @@ namespace TALTEDEX.Log
 
                 if (line != null)
                 {
-                    var Columns = line.GetRow();
-                    newRow = dataGridView1.Rows.Add(Columns);
+                    newRow = dataGridView1.Rows.Add(line.GetRow());
                     line.Row = dataGridView1.Rows[newRow];
                     NachrichtFiltern(dataGridView1.Rows[newRow]);
                     ChangedList = true;
@@ -5136,8 +5133,7 @@ namespace TALTEDEX.Log
             {
                 if (entry.GetType() == typeof(DeviceEntryLogmessage) && selectedDev == entry.device)
                 {
-                    DescriptionExport f = new DescriptionExport((DeviceEntryLogmessage)entry,ParaInterface);
-                    f.ShowDialog();
+                    new DescriptionExport((DeviceEntryLogmessage)entry,ParaInterface).ShowDialog();
                     return;
                 }
             }
