@@ -96,31 +96,31 @@ namespace TALTEDEX.Log
             {
                 var row = new object[6];
 
-                row[0] = GetName(device); // DeviceColumn
+                row[(int)DataGridView2Columns.DeviceColumn] = GetName(device);
 
                 if (showErrors)
                 {
-                    row[1] = 1;
+                    row[(int)DataGridView2Columns.ShowErrorsColumn] = 1;
                 }
                 else
                 {
-                    row[1] = 0;
+                    row[(int)DataGridView2Columns.ShowErrorsColumn] = 0;
                 }
 
-                row[2] = getErrorCount().ToString();
+                row[(int)DataGridView2Columns.ErrorsCounterColumn] = getErrorCount().ToString();
 
                 if (showMessages)
                 {
-                    row[3] = 1;
+                    row[(int)DataGridView2Columns.ShowMessagesColumn] = 1;
                 }
                 else
                 {
-                    row[3] = 0;
+                    row[(int)DataGridView2Columns.ShowMessagesColumn] = 0;
                 }
 
-                row[4] = actualMessageCount.ToString();
+                row[(int)DataGridView2Columns.MessageCounterColumn] = actualMessageCount.ToString();
 
-                row[5] = this;
+                row[(int)DataGridView2Columns.DevEntryColumn] = this;
 
                 return row;
             }
@@ -1177,7 +1177,7 @@ namespace TALTEDEX.Log
                 switch (header[2])
                 {
                     case (byte)MessageType.ConstString:
-                        if ((header[1] & 0x02) > 0 /* Has Additional Data */)
+                        if ((header[1] & (byte)Options.ContainsData) > 0)
                         {
                             // Argument words start at index 5: offset, header, string address,
                             // seconds, nanoseconds come first. Example: a 7-element array yields 8
@@ -1198,7 +1198,7 @@ namespace TALTEDEX.Log
                         // A message without a timestamp is treated as a continuation line and
                         // appended to the previous timestamped entry; with no previous entry it is
                         // dropped but still counted.
-                        if ((header[1] & 0x01) > 0 /* has timestamp*/)
+                        if ((header[1] & (byte)Options.Timestamp) > 0)
                         {
                             LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[3], Message[4], Message[0], IsDebugMessage(header[1]));
                             lastMessageEntry = NewMessage;
@@ -3737,7 +3737,7 @@ namespace TALTEDEX.Log
             {
                 if ((dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value != null) &&
                     (dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
-                         .CompareTo(newDeviceEntry.DeviceZeile()[0].ToString()) > 0))
+                         .CompareTo(newDeviceEntry.DeviceZeile()[(int)DataGridView2Columns.DeviceColumn].ToString()) > 0))
                 {
                     break;
                 }
@@ -4002,13 +4002,13 @@ namespace TALTEDEX.Log
                     if (row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value != null && row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value.GetType().BaseType == typeof(DeviceEntry))
                     {
                         row.Cells[(int)DataGridView2Columns.DeviceColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[0]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.DeviceColumn]
                             .ToString();
                         row.Cells[(int)DataGridView2Columns.ErrorsCounterColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[2]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.ErrorsCounterColumn]
                             .ToString();
                         row.Cells[(int)DataGridView2Columns.MessageCounterColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[4]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.MessageCounterColumn]
                             .ToString();
                         ErrorsPending += (uint)((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).getErrorCount();
                         Messages += ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).actualMessageCount;
@@ -4638,7 +4638,7 @@ namespace TALTEDEX.Log
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
                         if (item.Index > 0 && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
-                                .CompareTo(newLogDevice.DeviceZeile()[0].ToString()) > 0
+                                .CompareTo(newLogDevice.DeviceZeile()[(int)DataGridView2Columns.DeviceColumn].ToString()) > 0
                            ) // Checked that first Value is not empty; row 0 is the "all Devices" row
                         {
                             break;
