@@ -382,17 +382,17 @@ namespace TALTEDEX.Log
                         ParaInterface.TransferListRemoveParameter(_device.Parameters[93]);
                         ParaInterface.TransferListRemoveParameter(_device.Parameters[94]);
 
-                        UInt16 maxRowsToRead = Convert.ToUInt16(_device.Parameters[91].Value(0));
+                        UInt16 newIndex = Convert.ToUInt16(_device.Parameters[91].Value(0));
                         // On the first read the slot after the current index is the oldest entry,
                         // so logging starts there and wraps at SubIDCount to cover the whole ring.
                         if (actualProcessedMessage == -1)
                         {
-                            actualProcessedMessage = (short)(maxRowsToRead + 1);
+                            actualProcessedMessage = (short)(newIndex + 1);
                             if (actualProcessedMessage == _device.Parameters[90].SubIDCount)
                                 actualProcessedMessage = 0;
                         }
 
-                        while (actualProcessedMessage != maxRowsToRead)
+                        while (actualProcessedMessage != newIndex)
                         {
                             string msg = _device.Parameters[90].Value((UInt16)actualProcessedMessage);
                             if (msg != null)
@@ -1393,7 +1393,7 @@ namespace TALTEDEX.Log
 
                 foreach (Match m in re.Matches(format))
                 {
-                    StringBuilder p = new StringBuilder(256);
+                    StringBuilder placeholderText = new StringBuilder(256);
                     int capstart = m.Index;
                     int caplength = m.Length;
                     formattedString.Append(format.Substring(previousStartPos, (capstart - previousStartPos)));
@@ -1409,14 +1409,14 @@ namespace TALTEDEX.Log
                         if (Regex.IsMatch(m.Value, "(.*[fgea])", RegexOptions.IgnoreCase))
                         {
                             float actualData = BitConverter.ToSingle(Data, actualDataPos);
-                            User_printf.sprintf(p, m.Value, actualData);
+                            User_printf.sprintf(placeholderText, m.Value, actualData);
                         }
                         else
                         {
                             uint actualData = BitConverter.ToUInt32(Data, actualDataPos);
-                            User_printf.sprintf(p, m.Value, actualData);
+                            User_printf.sprintf(placeholderText, m.Value, actualData);
                         }
-                        formattedString.Append(p.ToString());
+                        formattedString.Append(placeholderText.ToString());
                     }
                     // Each placeholder consumes one 4-byte word whether or not data was present.
                     actualDataPos += 4;
