@@ -96,31 +96,31 @@ namespace TALTEDEX.Log
             {
                 var row = new object[6];
 
-                row[0] = GetName(device); // DeviceColumn
+                row[(int)DataGridView2Columns.DeviceColumn] = GetName(device);
 
                 if (showErrors)
                 {
-                    row[1] = 1;
+                    row[(int)DataGridView2Columns.ShowErrorsColumn] = 1;
                 }
                 else
                 {
-                    row[1] = 0;
+                    row[(int)DataGridView2Columns.ShowErrorsColumn] = 0;
                 }
 
-                row[2] = getErrorCount().ToString();
+                row[(int)DataGridView2Columns.ErrorsCounterColumn] = getErrorCount().ToString();
 
                 if (showMessages)
                 {
-                    row[3] = 1;
+                    row[(int)DataGridView2Columns.ShowMessagesColumn] = 1;
                 }
                 else
                 {
-                    row[3] = 0;
+                    row[(int)DataGridView2Columns.ShowMessagesColumn] = 0;
                 }
 
-                row[4] = actualMessageCount.ToString();
+                row[(int)DataGridView2Columns.MessageCounterColumn] = actualMessageCount.ToString();
 
-                row[5] = this;
+                row[(int)DataGridView2Columns.DevEntryColumn] = this;
 
                 return row;
             }
@@ -382,17 +382,17 @@ namespace TALTEDEX.Log
                         ParaInterface.TransferListRemoveParameter(_device.Parameters[93]);
                         ParaInterface.TransferListRemoveParameter(_device.Parameters[94]);
 
-                        UInt16 maxRowsToRead = Convert.ToUInt16(_device.Parameters[91].Value(0));
+                        UInt16 newIndex = Convert.ToUInt16(_device.Parameters[91].Value(0));
                         // On the first read the slot after the current index is the oldest entry,
                         // so logging starts there and wraps at SubIDCount to cover the whole ring.
                         if (actualProcessedMessage == -1)
                         {
-                            actualProcessedMessage = (short)(maxRowsToRead + 1);
+                            actualProcessedMessage = (short)(newIndex + 1);
                             if (actualProcessedMessage == _device.Parameters[90].SubIDCount)
                                 actualProcessedMessage = 0;
                         }
 
-                        while (actualProcessedMessage != maxRowsToRead)
+                        while (actualProcessedMessage != newIndex)
                         {
                             string msg = _device.Parameters[90].Value((UInt16)actualProcessedMessage);
                             if (msg != null)
@@ -968,7 +968,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, ((long)additionalDataPackages + 1 + 2) * 4))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[((uint)additionalDataPackages + 1u + 2u + 1u)];
+                                    MessageArea = new uint[additionalDataPackages + 1u + 2u + 1u];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     for (int i = 0; i < additionalDataPackages + 1u + 2u; i++)
                                     {
@@ -980,7 +980,7 @@ namespace TALTEDEX.Log
                                 {
                                     if (!HasBytes(Data, actualPosition, ((long)additionalDataPackages + 1) * 4))
                                         return NewMessageAdded;
-                                    MessageArea = new uint[(uint)additionalDataPackages + 1u + 1u];
+                                    MessageArea = new uint[additionalDataPackages + 1u + 1u];
                                     MessageArea[0] = (uint)(MemoryAddress + actualPosition - LogMessageBufferStartAdress);
                                     for (int i = 0; i < additionalDataPackages + 1u; i++)
                                     {
@@ -997,22 +997,22 @@ namespace TALTEDEX.Log
                                 // A Data record is a header word followed by as many argument
                                 // words as byte 0 says; the arguments are appended to the waiting
                                 // message's array so AddMessage finds them from index 5 onwards.
-                                int additionalDataPackages2 = Data[actualPosition];
+                                int dataPackages = Data[actualPosition];
                                 if (waitingMessageWithData == null)
                                 {
                                     // With no waiting message the record's payload is skipped by
                                     // its declared length so parsing continues behind it.
-                                    actualPosition += (4 + additionalDataPackages2 * 4);
+                                    actualPosition += (4 + dataPackages * 4);
                                     // keine WaitingMessage vorhanden !?!
                                 }
                                 else
                                 {
-                                    if (!HasBytes(Data, actualPosition, 4 + (long)additionalDataPackages2 * 4))
+                                    if (!HasBytes(Data, actualPosition, 4 + (long)dataPackages * 4))
                                         return NewMessageAdded;
                                     int actualMessageSize = waitingMessageWithData.Length;
                                     actualPosition += 4;
-                                    Array.Resize<uint>(ref waitingMessageWithData, waitingMessageWithData.Length + additionalDataPackages2);
-                                    for (int i = 0; i < additionalDataPackages2; i++)
+                                    Array.Resize<uint>(ref waitingMessageWithData, waitingMessageWithData.Length + dataPackages);
+                                    for (int i = 0; i < dataPackages; i++)
                                     {
                                         waitingMessageWithData[actualMessageSize + i] = BitConverter.ToUInt32(Data, actualPosition);
                                         actualPosition += 4;
@@ -1096,11 +1096,11 @@ namespace TALTEDEX.Log
                                 // in header byte 1 together with the definition pointer in word 1;
                                 // word 2 and 3 are the time of the last occurrence and word 4 the
                                 // occurrence count.
-                                int StackPosition2 = BitConverter.GetBytes(MessageArea[0])[1];
+                                int stackPosition = BitConverter.GetBytes(MessageArea[0])[1];
                                 //look for errors with this stack position
                                 foreach (LogLineError entry in ErrorsDisplayedPending)
                                 {
-                                    if (entry.StackPosition == StackPosition2 && entry.ErrorPointer == MessageArea[1])
+                                    if (entry.StackPosition == stackPosition && entry.ErrorPointer == MessageArea[1])
                                     {
                                         entry.UpdatePending(false);
                                         ErrorsDisplayedPending.Remove(entry);
@@ -1111,10 +1111,10 @@ namespace TALTEDEX.Log
                                 }
                                 foreach (LogLineError entry in ErrorsWaitingForData)
                                 {
-                                    if (entry.StackPosition == StackPosition2 && entry.ErrorPointer == MessageArea[1])
+                                    if (entry.StackPosition == stackPosition && entry.ErrorPointer == MessageArea[1])
                                     {
                                         entry.UpdatePending(false);
-                                        entry.UpdateTSLast(new TimeStamp(MessageArea[2], MessageArea[3], (uint)StackPosition2));
+                                        entry.UpdateTSLast(new TimeStamp(MessageArea[2], MessageArea[3], (uint)stackPosition));
                                         entry.UpdateCount(MessageArea[4]);
                                         NewMessageAdded = true;
                                         break;
@@ -1172,12 +1172,12 @@ namespace TALTEDEX.Log
 
                 // The header word is split into bytes again here: byte 2 is the message type and
                 // byte 1 the option flags (0x01 timestamp, 0x02 data, 0x08 debug).
-                byte[] timestamp = BitConverter.GetBytes(Message[1]);
+                byte[] header = BitConverter.GetBytes(Message[1]);
 
-                switch (timestamp[2])
+                switch (header[2])
                 {
                     case (byte)MessageType.ConstString:
-                        if ((timestamp[1] & 0x02) > 0 /* Has Additional Data */)
+                        if ((header[1] & (byte)Options.ContainsData) > 0)
                         {
                             // Argument words start at index 5: offset, header, string address,
                             // seconds, nanoseconds come first. Example: a 7-element array yields 8
@@ -1198,9 +1198,9 @@ namespace TALTEDEX.Log
                         // A message without a timestamp is treated as a continuation line and
                         // appended to the previous timestamped entry; with no previous entry it is
                         // dropped but still counted.
-                        if ((timestamp[1] & 0x01) > 0 /* has timestamp*/)
+                        if ((header[1] & (byte)Options.Timestamp) > 0)
                         {
-                            LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[3], Message[4], Message[0], IsDebugMessage(timestamp[1]));
+                            LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[3], Message[4], Message[0], IsDebugMessage(header[1]));
                             lastMessageEntry = NewMessage;
                             if (parentLogfenster != null)
                             {
@@ -1243,7 +1243,7 @@ namespace TALTEDEX.Log
                         if ((Message[1] & 0x0100) > 0 /* has timestamp*/)
                         {
                             LogLineMessage NewMessage = new LogLineMessage(meldung, this, Message[(int)TimestampStart],
-                                Message[TimestampStart + 1], Message[0], IsDebugMessage(timestamp[1]));
+                                Message[TimestampStart + 1], Message[0], IsDebugMessage(header[1]));
                             lastMessageEntry = NewMessage;
                             if (parentLogfenster != null)
                             {
@@ -1290,8 +1290,8 @@ namespace TALTEDEX.Log
             /// <returns>false if Adress is known and data is the Messagedata</returns>
             private bool RetrieveMessageDataIfNeccessary(uint[] Message)
             {
-                byte[] timestamp = BitConverter.GetBytes(Message[1]);
-                if (timestamp[2] == (uint)MessageType.ConstString)
+                byte[] header = BitConverter.GetBytes(Message[1]);
+                if (header[2] == (uint)MessageType.ConstString)
                 {
                     if (knownMessageStrings.ContainsKey(Message[2]) == false)
                     {
@@ -1305,7 +1305,7 @@ namespace TALTEDEX.Log
                             RequestedMessageAdresses.Add(Message[2]);
                             // Byte 0 of the header holds the string length in bytes for
                             // constant-string records.
-                            MemoryArea StringData = new MemoryArea(Message[2], timestamp[0], _device);
+                            MemoryArea StringData = new MemoryArea(Message[2], header[0], _device);
                             StringData.ReadCompleted += new EventHandler(StringDataReadCompleted);
                             StringData.ReadError += new EventHandler(StringDataReadError);
                             ParaInterface.TransferListAddMemoryAreaOnce(StringData);
@@ -1393,7 +1393,7 @@ namespace TALTEDEX.Log
 
                 foreach (Match m in re.Matches(format))
                 {
-                    StringBuilder p = new StringBuilder(256);
+                    StringBuilder placeholderText = new StringBuilder(256);
                     int capstart = m.Index;
                     int caplength = m.Length;
                     formattedString.Append(format.Substring(previousStartPos, (capstart - previousStartPos)));
@@ -1409,14 +1409,14 @@ namespace TALTEDEX.Log
                         if (Regex.IsMatch(m.Value, "(.*[fgea])", RegexOptions.IgnoreCase))
                         {
                             float actualData = BitConverter.ToSingle(Data, actualDataPos);
-                            User_printf.sprintf(p, m.Value, actualData);
+                            User_printf.sprintf(placeholderText, m.Value, actualData);
                         }
                         else
                         {
                             uint actualData = BitConverter.ToUInt32(Data, actualDataPos);
-                            User_printf.sprintf(p, m.Value, actualData);
+                            User_printf.sprintf(placeholderText, m.Value, actualData);
                         }
-                        formattedString.Append(p.ToString());
+                        formattedString.Append(placeholderText.ToString());
                     }
                     // Each placeholder consumes one 4-byte word whether or not data was present.
                     actualDataPos += 4;
@@ -1518,12 +1518,12 @@ namespace TALTEDEX.Log
                         if (length > 1)
                         {
                             var s = new string(Strings, (int)start, length);
-                            if (knownMessageStrings.ContainsKey((uint)(start + MessageStartPosition)) == false)
+                            if (knownMessageStrings.ContainsKey(start + MessageStartPosition) == false)
                             {
-                                knownMessageStrings.Add((uint)(start + MessageStartPosition), s);
+                                knownMessageStrings.Add(start + MessageStartPosition, s);
                             }
                         }
-                        start = (uint)(i + 1);
+                        start = i + 1;
                     }
                 }
 
@@ -1538,7 +1538,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorSourceLength)
                     {
                         ErrorSource errorSource = new ErrorSource(Data, (int)i, this);
-                        knownErrorSources.Add((uint)(i + ErrorSourceStart), errorSource);
+                        knownErrorSources.Add(i + ErrorSourceStart, errorSource);
                         i += (uint)ErrorSource.SizeErrorSource;
                     }
 
@@ -1548,7 +1548,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorReactionsLength)
                     {
                         ErrorReaction errorReaction = new ErrorReaction(Data, (int)i, this);
-                        knownErrorReactions.Add((uint)(i + ErrorReactionStart), errorReaction);
+                        knownErrorReactions.Add(i + ErrorReactionStart, errorReaction);
                         i += (uint)ErrorReaction.SizeErrorReaction;
                     }
 
@@ -1558,7 +1558,7 @@ namespace TALTEDEX.Log
                     while (i < ErrorListLength)
                     {
                         ErrorDefinition errorDefinition = new ErrorDefinition(ErrorData, (int)i, this);
-                        knownErrorDefinitions.Add((uint)(i + ErrorListStart), errorDefinition);
+                        knownErrorDefinitions.Add(i + ErrorListStart, errorDefinition);
                         i += (uint)ErrorDefinition.SizeErrorDefinition;
                     }
                 }
@@ -1581,10 +1581,10 @@ namespace TALTEDEX.Log
                     file.WriteLine(errorLine.ExportText());
                 }
 
-                foreach (LogLineMessage errorLine in this.OfflineLogLineMessageList)
+                foreach (LogLineMessage messageLine in this.OfflineLogLineMessageList)
                 {
                     file.Write("W; ");
-                    file.WriteLine(errorLine.ExportText());
+                    file.WriteLine(messageLine.ExportText());
                 }
                 file.Close();
             }
@@ -1656,7 +1656,7 @@ namespace TALTEDEX.Log
                     }
                     if (ErrorsChangedList[ErrorListPosition] != ModifiedCounter)
                     {
-                        uint size = (uint)ErrorMemSize / (uint)((object[])((Parameter)sender).Data).Length;
+                        uint size = ErrorMemSize / (uint)((object[])((Parameter)sender).Data).Length;
                         MemoryArea CompleteErrorBuffer = new MemoryArea(ErrorMemStartAdress + (uint)ErrorListPosition * size, size, _device);
                         CompleteErrorBuffer.ReadCompleted += new EventHandler(ErrorMemReadCompleted);
                         CompleteErrorBuffer.ReadError += new EventHandler(ErrorMemReadError);
@@ -1711,14 +1711,14 @@ namespace TALTEDEX.Log
             /// </summary>
             bool UpdateErrorList()
             {
-                bool changed1 = false;
+                bool changed = false;
 
-                int elementCount = 0;
+                int waitingIndex = 0;
                 // The index only advances over entries that stay; removing an entry at the current
                 // index moves the next one into its place.
-                while (ErrorsWaitingForData.Count > elementCount)
+                while (ErrorsWaitingForData.Count > waitingIndex)
                 {
-                    var entry = ErrorsWaitingForData[elementCount];
+                    var entry = ErrorsWaitingForData[waitingIndex];
                     // if the entry is complete, display if it's new
                     if (entry.IsComplete == true)
                     {
@@ -1733,12 +1733,12 @@ namespace TALTEDEX.Log
                             {
                                 found = true;
                                 if (listEntry.UpdateError(entry, ErrorsPending))
-                                    changed1 = true;
+                                    changed = true;
                                 if (!listEntry.IsPending)
                                 {
                                     ErrorsDisplayedPending.Remove(listEntry);
                                     ErrorsDisplayedNotPending.Add(listEntry);
-                                    changed1 = true;
+                                    changed = true;
                                 }
 
                                 break;
@@ -1750,7 +1750,7 @@ namespace TALTEDEX.Log
                                 listEntry.UpdatePending(false);
                                 ErrorsDisplayedPending.Remove(listEntry);
                                 ErrorsDisplayedNotPending.Add(listEntry);
-                                changed1 = true;
+                                changed = true;
                                 break;
                             }
                         }
@@ -1769,7 +1769,7 @@ namespace TALTEDEX.Log
                                         listEntry.UpdateError(entry, ErrorsPending);
                                         ErrorsDisplayedNotPending.Remove(listEntry);
                                         ErrorsDisplayedPending.Add(listEntry);
-                                        changed1 = true;
+                                        changed = true;
                                     }
 
                                     break;
@@ -1791,7 +1791,7 @@ namespace TALTEDEX.Log
                                 ErrorsDisplayedNotPending.Add(entry);
                             }
 
-                            changed1 = true;
+                            changed = true;
                         }
 
                         // Every complete entry leaves the waiting list, whether new, merged into a
@@ -1800,11 +1800,11 @@ namespace TALTEDEX.Log
                     }
                     else
                     {
-                        elementCount++;
+                        waitingIndex++;
                     }
                 }
 
-                return changed1;
+                return changed;
             }
 
             public override int getErrorCount()
@@ -2162,10 +2162,10 @@ namespace TALTEDEX.Log
                     _OnErrorResetPointer = BitConverter.ToUInt32(Data, start + 28);
                     if (_DevEntry.knownMessageStrings.ContainsKey(_DescriptionPointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_DescriptionPointer, _DescriptionLength, _DevEntry.device);
-                        StringData2.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(ErrorStringReadError);
-                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_DescriptionPointer, _DescriptionLength, _DevEntry.device);
+                        StringData.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
+                        StringData.ReadError += new EventHandler(ErrorStringReadError);
+                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2174,10 +2174,10 @@ namespace TALTEDEX.Log
 
                     if (_DevEntry.knownMessageStrings.ContainsKey(_HelpPointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_HelpPointer, _HelpLength, _DevEntry.device);
-                        StringData2.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(ErrorStringReadError);
-                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_HelpPointer, _HelpLength, _DevEntry.device);
+                        StringData.ReadCompleted += new EventHandler(ErrorStringReadCompleted);
+                        StringData.ReadError += new EventHandler(ErrorStringReadError);
+                        _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2213,10 +2213,10 @@ namespace TALTEDEX.Log
                         //retrieve Data
                         foreach (LogLineError entry in this.usedinErrorEntries)
                         {
-                            MemoryArea Data2 = new MemoryArea(entry.DataPointer, (uint)DataCount * 4, _DevEntry.device);
-                            Data2.ReadCompleted += new EventHandler(entry.DataReadCompleted);
-                            Data2.ReadError += new EventHandler(entry.DataReadError);
-                            _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                            MemoryArea DataArea = new MemoryArea(entry.DataPointer, (uint)DataCount * 4, _DevEntry.device);
+                            DataArea.ReadCompleted += new EventHandler(entry.DataReadCompleted);
+                            DataArea.ReadError += new EventHandler(entry.DataReadError);
+                            _DevEntry.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
                         }
                     }
                 }
@@ -2259,7 +2259,7 @@ namespace TALTEDEX.Log
                 /// otherwise they are decoded as Latin-1 (code page 28591), which accepts any byte.
                 /// A four-byte sequence therefore falls back to Latin-1.
                 /// </summary>
-                private static Encoding IsUtf8(byte[] bytes)
+                private static Encoding DetectEncoding(byte[] bytes)
                 {
                     var i = 0;
                     while (i < bytes.Length)
@@ -2309,7 +2309,7 @@ namespace TALTEDEX.Log
                     if (sender.GetType() != typeof(MemoryArea))
                         return;
                     MemoryArea ActionedMemArea = (MemoryArea)sender;
-                    string meldung = IsUtf8(ActionedMemArea.Data).GetString(ActionedMemArea.Data);
+                    string meldung = DetectEncoding(ActionedMemArea.Data).GetString(ActionedMemArea.Data);
                     if (_DevEntry.knownMessageStrings.ContainsKey(ActionedMemArea.MemoryAddress) == false)
                     {
                         _DevEntry.knownMessageStrings.Add(ActionedMemArea.MemoryAddress, meldung);
@@ -2364,8 +2364,7 @@ namespace TALTEDEX.Log
                     get
                     {
                         Regex re = new Regex(@"(DOC_\S+)");
-                        string[] result = re.Split(HelpText);
-                        return result;
+                        return re.Split(HelpText);
                     }
                 }
 
@@ -2396,8 +2395,7 @@ namespace TALTEDEX.Log
 
                 public string toHTML(string TwoLetterLanguageName)
                 {
-                    ErrorDescription e = new ErrorDescription(_DevEntry.device, this);
-                    return e.toHTML(TwoLetterLanguageName);
+                    return new ErrorDescription(_DevEntry.device, this).toHTML(TwoLetterLanguageName);
                 }
             }
 
@@ -2472,10 +2470,10 @@ namespace TALTEDEX.Log
                     _FileLength = BitConverter.ToUInt32(Data, start + 8);
                     if (parent.knownMessageStrings.ContainsKey(_FilePointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_FilePointer, _FileLength, parent.device);
-                        StringData2.ReadCompleted += new EventHandler(FilenameStringReadCompleted);
-                        StringData2.ReadError += new EventHandler(FilenameStringReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_FilePointer, _FileLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(FilenameStringReadCompleted);
+                        StringData.ReadError += new EventHandler(FilenameStringReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2630,10 +2628,10 @@ namespace TALTEDEX.Log
 
                     if (parent.knownMessageStrings.ContainsKey(_NamePointer) == false)
                     {
-                        MemoryArea StringData2 = new MemoryArea(_NamePointer, _NameLength, parent.device);
-                        StringData2.ReadCompleted += new EventHandler(StringsReadCompleted);
-                        StringData2.ReadError += new EventHandler(StringsReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData2);
+                        MemoryArea StringData = new MemoryArea(_NamePointer, _NameLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(StringsReadCompleted);
+                        StringData.ReadError += new EventHandler(StringsReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2642,10 +2640,10 @@ namespace TALTEDEX.Log
 
                     if (parent.knownMessageStrings.ContainsKey(_HelpPointer) == false)
                     {
-                        MemoryArea StringData3 = new MemoryArea(_HelpPointer, _HelpLength, parent.device);
-                        StringData3.ReadCompleted += new EventHandler(StringsReadCompleted);
-                        StringData3.ReadError += new EventHandler(StringsReadError);
-                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData3);
+                        MemoryArea StringData = new MemoryArea(_HelpPointer, _HelpLength, parent.device);
+                        StringData.ReadCompleted += new EventHandler(StringsReadCompleted);
+                        StringData.ReadError += new EventHandler(StringsReadError);
+                        parent.ParaInterface.TransferListAddMemoryAreaOnce(StringData);
                     }
                     else
                     {
@@ -2767,10 +2765,10 @@ namespace TALTEDEX.Log
                                 // definition has been parsed, through usedinErrorEntries.
                                 if (_ErrorDefinition.DataCount > 0)
                                 {
-                                    MemoryArea Data2 = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
-                                    Data2.ReadCompleted += new EventHandler(DataReadCompleted);
-                                    Data2.ReadError += new EventHandler(DataReadError);
-                                    parent.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                                    MemoryArea DataArea = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
+                                    DataArea.ReadCompleted += new EventHandler(DataReadCompleted);
+                                    DataArea.ReadError += new EventHandler(DataReadError);
+                                    parent.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
 
                                 }
                             }
@@ -2829,9 +2827,9 @@ namespace TALTEDEX.Log
                     {
                         _ErrorPointer = Data[1];
                         _SourcePointer = Data[2];
-                        byte[] time = BitConverter.GetBytes(Data[0]);
-                        _TSFirst = new TimeStamp(Data[3], Data[4], (uint)time[1]);
-                        _StackPosition = time[1];
+                        byte[] header = BitConverter.GetBytes(Data[0]);
+                        _TSFirst = new TimeStamp(Data[3], Data[4], (uint)header[1]);
+                        _StackPosition = header[1];
                         // Now, new errors are pending
                         _IsPending = true;
 
@@ -3078,18 +3076,18 @@ namespace TALTEDEX.Log
                         {
                             return _ErrorDefinition.HelptextArray;
                         }
-                        var array = _ErrorDefinition.HelptextArray;
+                        var helptext = _ErrorDefinition.HelptextArray;
                         if (Data == null || Data.Length != _ErrorDefinition.DataCount * 4)
                         {
-                            return array; //wrong Data-Length
+                            return helptext; //wrong Data-Length
                         }
 
                         //formatted String
-                        for (var i = 2; i < array.Length; i += 2)
+                        for (var i = 2; i < helptext.Length; i += 2)
                         {
-                            array[i] = DeviceEntryLogmessage.FormatMessageWithData(array[i], Data);
+                            helptext[i] = DeviceEntryLogmessage.FormatMessageWithData(helptext[i], Data);
                         }
-                        return array;
+                        return helptext;
                     }
                 }
 
@@ -3227,9 +3225,9 @@ namespace TALTEDEX.Log
                         if (_ErrorDefinition.DataCount > 0)
                         {
                             // Retrieve data again
-                            MemoryArea Data2 = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
-                            Data2.ReadCompleted += new EventHandler(DataUpdateCompleted);
-                            parent.ParaInterface.TransferListAddMemoryAreaOnce(Data2);
+                            MemoryArea DataArea = new MemoryArea(DataPointer, (uint)_ErrorDefinition.DataCount * 4, parent.device);
+                            DataArea.ReadCompleted += new EventHandler(DataUpdateCompleted);
+                            parent.ParaInterface.TransferListAddMemoryAreaOnce(DataArea);
                         }
                         changedError = true;
                     }
@@ -3491,7 +3489,7 @@ namespace TALTEDEX.Log
         #region Member-Variables
         public TALTEDEXParaInterface ParaInterface;
         List<DeviceEntry> LogDevices;
-        List<LogLine> newColumns;
+        List<LogLine> newLines;
         private enum ScrollPos
         {
             Manual = 0,
@@ -3541,7 +3539,7 @@ namespace TALTEDEX.Log
             this.splitContainer2.SplitterDistance = Properties.Settings.Default.splitDistance2;
             this.ShowOldToolStripMenuItem.Checked = Properties.Settings.Default.ShowOldErrors;
             this.ShowDebugMessagesToolStripMenuItem.Checked = Properties.Settings.Default.ShowDebugMessages;
-            var columnSelector = new DataGridViewColumnSelector(this.dataGridView1);
+            new DataGridViewColumnSelector(this.dataGridView1);
             this.ErrDescription = new ErrorDescription(this, LabNotification);
             this.ParaInterface = PInterface;
             data_grid_ueberschriften_erstellen();
@@ -3552,22 +3550,22 @@ namespace TALTEDEX.Log
             this.ParaInterface.DeviceReconnect += this.ParaInterface_DeviceReconnect;
             ParaInterface.ReadParameterListDone += ParaInterface_BackgroundReadDone;
             ParaInterface.OfflineDevicesRemoved += ParaInterface_OfflineRemoved;
-            foreach (DataGridViewColumn columns in this.dataGridView1.Columns)
+            foreach (DataGridViewColumn column in this.dataGridView1.Columns)
             {
-                if (columns.HeaderText != "")
+                if (column.HeaderText != "")
                 {
                     System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem();
                     item.Size = new System.Drawing.Size(122, 22);
                     item.CheckOnClick = true;
-                    item.Checked = columns.Visible;
-                    item.Text = columns.HeaderText;
-                    item.Tag = columns.Index;
+                    item.Checked = column.Visible;
+                    item.Text = column.HeaderText;
+                    item.Tag = column.Index;
                     item.CheckedChanged += Item_CheckedChanged;
                     ColumnsToolStripMenuItem.DropDownItems.Add(item);
                 }
             }
 
-            this.newColumns = new List<LogLine>();
+            this.newLines = new List<LogLine>();
 
             this.dataGridView2.Rows.Add("all Devices", Properties.Settings.Default.ShowErrors, 0,
                 Properties.Settings.Default.ShowMessages, 0, null);
@@ -3579,15 +3577,15 @@ namespace TALTEDEX.Log
                 Properties.Settings.Default.Breite_Devlist3;
             this.dataGridView2.Columns[(int)DataGridView2Columns.DevEntryColumn].Width = this.DevEntry.MinimumWidth;
             this.dataGridView2.CellContentClick += datagridView2Cell_Click;
-            foreach (Device UDevice in PInterface.Devices.Values)
+            foreach (Device dev in PInterface.Devices.Values)
             {
                 try
                 {
-                    if (UDevice.ParameterExists(38))
+                    if (dev.ParameterExists(38))
                     {
-                        UDevice.ReadFromDevice(38);
+                        dev.ReadFromDevice(38);
                     }
-                    addToDeviceList(UDevice);
+                    addToDeviceList(dev);
                 }
                 catch (ParaInterfaceException)
                 {
@@ -3734,18 +3732,18 @@ namespace TALTEDEX.Log
             newDeviceEntry.showNotPendingErrors = ShowOldToolStripMenuItem.Checked;
             newDeviceEntry.showDebugMessages = ShowDebugMessagesToolStripMenuItem.Checked;
 
-            var l = 1;
-            for (; l < this.dataGridView2.RowCount; l++)
+            var insertIndex = 1;
+            for (; insertIndex < this.dataGridView2.RowCount; insertIndex++)
             {
-                if ((dataGridView2.Rows[l].Cells[(int)DataGridView2Columns.DeviceColumn].Value != null) &&
-                    (dataGridView2.Rows[l].Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
-                         .CompareTo(newDeviceEntry.DeviceZeile()[0].ToString()) > 0))
+                if ((dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value != null) &&
+                    (dataGridView2.Rows[insertIndex].Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
+                         .CompareTo(newDeviceEntry.DeviceZeile()[(int)DataGridView2Columns.DeviceColumn].ToString()) > 0))
                 {
                     break;
                 }
             }
 
-            dataGridView2.Rows.Insert(l, newDeviceEntry.DeviceZeile());
+            dataGridView2.Rows.Insert(insertIndex, newDeviceEntry.DeviceZeile());
         }
 
         DeviceEntry GetDevEntry(Device dev)
@@ -4004,13 +4002,13 @@ namespace TALTEDEX.Log
                     if (row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value != null && row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value.GetType().BaseType == typeof(DeviceEntry))
                     {
                         row.Cells[(int)DataGridView2Columns.DeviceColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[0]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.DeviceColumn]
                             .ToString();
                         row.Cells[(int)DataGridView2Columns.ErrorsCounterColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[2]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.ErrorsCounterColumn]
                             .ToString();
                         row.Cells[(int)DataGridView2Columns.MessageCounterColumn].Value =
-                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[4]
+                            ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).DeviceZeile()[(int)DataGridView2Columns.MessageCounterColumn]
                             .ToString();
                         ErrorsPending += (uint)((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).getErrorCount();
                         Messages += ((DeviceEntry)row.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).actualMessageCount;
@@ -4035,7 +4033,7 @@ namespace TALTEDEX.Log
         /// <param name="devEntry"></param>
         void UpdateErrors(DeviceEntry devEntry)
         {
-            byte it = 0;
+            byte errorIndex = 0;
             // Remove not pending Errors which show still pending if reconnect to device
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
@@ -4043,15 +4041,15 @@ namespace TALTEDEX.Log
                     row.DefaultCellStyle.BackColor == Color.Red)
                 { 
                     var idEquals = row.Cells[(int)LogColums.ErrorID].Value.ToString()
-                        .Equals(devEntry.device.Parameters[300].Value(it));
+                        .Equals(devEntry.device.Parameters[300].Value(errorIndex));
                     var subIdEquals = row.Cells[(int)LogColums.SubID].Value.ToString()
-                        .Equals(devEntry.device.Parameters[314].Value(it));
+                        .Equals(devEntry.device.Parameters[314].Value(errorIndex));
                     var timeEquals = row.Cells[(int)LogColums.Timestamp_s].Value.ToString()
-                        .Equals(devEntry.device.Parameters[310].Value(it));
+                        .Equals(devEntry.device.Parameters[310].Value(errorIndex));
                     if (idEquals && subIdEquals && timeEquals)
                     {
                         // nothing changed -> error still pending
-                        it++;
+                        errorIndex++;
                     }
                     else
                     {
@@ -4062,15 +4060,15 @@ namespace TALTEDEX.Log
             }
 
             // Read all "Not removed" errors and also add them to list
-            for (; it < devEntry.actualErrorCount; it++)
+            for (; errorIndex < devEntry.actualErrorCount; errorIndex++)
             {
-                var newEntry = new DeviceEntrySysmessage.LogLineError(devEntry.device.Parameters[301].Value(it), devEntry,
-                    Convert.ToUInt16(devEntry.device.Parameters[300].Value(it)),
-                    Convert.ToUInt16(devEntry.device.Parameters[314].Value(it)), devEntry.device.Parameters[303].Value(it),
-                    devEntry.device.Parameters[304].Value(it), Convert.ToUInt16(devEntry.device.Parameters[302].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[305].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[310].Value(it)),
-                    Convert.ToUInt32(devEntry.device.Parameters[311].Value(it)) * 1000, it);
+                var newEntry = new DeviceEntrySysmessage.LogLineError(devEntry.device.Parameters[301].Value(errorIndex), devEntry,
+                    Convert.ToUInt16(devEntry.device.Parameters[300].Value(errorIndex)),
+                    Convert.ToUInt16(devEntry.device.Parameters[314].Value(errorIndex)), devEntry.device.Parameters[303].Value(errorIndex),
+                    devEntry.device.Parameters[304].Value(errorIndex), Convert.ToUInt16(devEntry.device.Parameters[302].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[305].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[310].Value(errorIndex)),
+                    Convert.ToUInt32(devEntry.device.Parameters[311].Value(errorIndex)) * 1000, errorIndex);
                 logmeldung(newEntry);
             }
         }
@@ -4079,15 +4077,15 @@ namespace TALTEDEX.Log
         void logmeldung(string meldung, DeviceEntry devE)
         {
             var newLogline = new LogLineSystem(meldung, devE);
-            lock (newColumns)
-                newColumns.Add(newLogline);
+            lock (newLines)
+                newLines.Add(newLogline);
             save_row(newLogline, false);
         }
 
         void logmeldung(LogLine Entry)
         {
-            lock (newColumns)
-                newColumns.Add(Entry);
+            lock (newLines)
+                newLines.Add(Entry);
             save_row(Entry, true);
         }
         #endregion
@@ -4103,20 +4101,19 @@ namespace TALTEDEX.Log
             ScrollPos AutoScroll = ScrollPosition();
             int newRow = 0;
             this.dataGridView1.SuspendLayout();
-            while (newColumns.Count > 0)
+            while (newLines.Count > 0)
             {
-                LogLine Row;
-                lock (newColumns)
+                LogLine line;
+                lock (newLines)
                 {
-                    Row = newColumns.First();
-                    newColumns.Remove(Row);
+                    line = newLines.First();
+                    newLines.Remove(line);
                 }
 
-                if (Row != null)
+                if (line != null)
                 {
-                    var Columns = Row.GetRow();
-                    newRow = dataGridView1.Rows.Add(Columns);
-                    Row.Row = dataGridView1.Rows[newRow];
+                    newRow = dataGridView1.Rows.Add(line.GetRow());
+                    line.Row = dataGridView1.Rows[newRow];
                     NachrichtFiltern(dataGridView1.Rows[newRow]);
                     ChangedList = true;
                 }
@@ -4410,57 +4407,57 @@ namespace TALTEDEX.Log
         /// </summary>
         private void datagridView2Cell_Click(object sender, DataGridViewCellEventArgs e)
         {
-            int ve;
-            int counter1 = 0;
-            int counter2 = 0;
+            int newValue;
+            int devicesShowingErrors = 0;
+            int devicesShowingMessages = 0;
             if ((e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn) ||
                 (e.ColumnIndex == (int)DataGridView2Columns.ShowMessagesColumn))
             {
                 if ((int)dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value == 1)
                 {
-                    ve = 0;
+                    newValue = 0;
                 }
                 else
                 {
-                    ve = 1;
+                    newValue = 1;
                 }
 
                 if (e.RowIndex == 0)
                 {
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
-                        item.Cells[e.ColumnIndex].Value = ve;
+                        item.Cells[e.ColumnIndex].Value = newValue;
                         if (item.Cells[(int)DataGridView2Columns.DevEntryColumn]
                             .Value is DeviceEntry) // only valida rows
                         {
                             if (e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn)
                             {
                                 ((DeviceEntry)item.Cells[(int)DataGridView2Columns.DevEntryColumn].Value)
-                                    .showErrors = (ve == 1);
+                                    .showErrors = (newValue == 1);
                             }
                             else
                             {
                                 ((DeviceEntry)item.Cells[(int)DataGridView2Columns.DevEntryColumn].Value).showMessages =
-                                    (ve == 1);
+                                    (newValue == 1);
                             }
                         }
                     }
                 }
                 else
                 {
-                    dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = ve;
+                    dataGridView2.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = newValue;
                     if (dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
                         .Value is DeviceEntry) // only valid rows
                     {
                         if (e.ColumnIndex == (int)DataGridView2Columns.ShowErrorsColumn)
                         {
                             ((DeviceEntry)dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
-                                .Value).showErrors = (ve == 1);
+                                .Value).showErrors = (newValue == 1);
                         }
                         else
                         {
                             ((DeviceEntry)dataGridView2.Rows[e.RowIndex].Cells[(int)DataGridView2Columns.DevEntryColumn]
-                                .Value).showMessages = (ve == 1);
+                                .Value).showMessages = (newValue == 1);
                         }
                     }
                 }
@@ -4473,21 +4470,21 @@ namespace TALTEDEX.Log
                     {
                         if ((int)item.Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value == 1)
                         {
-                            counter1++;
+                            devicesShowingErrors++;
                         }
 
                         if ((int)item.Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value == 1)
                         {
-                            counter2++;
+                            devicesShowingMessages++;
                         }
                     }
                 }
 
-                if (counter1 == (this.dataGridView2.RowCount - 1))
+                if (devicesShowingErrors == (this.dataGridView2.RowCount - 1))
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 1;
                 }
-                else if (counter1 == 0)
+                else if (devicesShowingErrors == 0)
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 0;
                 }
@@ -4496,11 +4493,11 @@ namespace TALTEDEX.Log
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowErrorsColumn].Value = 2;
                 }
 
-                if (counter2 == (this.dataGridView2.RowCount - 1))
+                if (devicesShowingMessages == (this.dataGridView2.RowCount - 1))
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value = 1;
                 }
-                else if (counter2 == 0)
+                else if (devicesShowingMessages == 0)
                 {
                     dataGridView2.Rows[0].Cells[(int)DataGridView2Columns.ShowMessagesColumn].Value = 0;
                 }
@@ -4516,31 +4513,31 @@ namespace TALTEDEX.Log
         /// switches; not-pending or inactive entries also need "show old", debug messages also need
         /// "show debug". Rows without a device entry are always left visible.
         /// </summary>
-        void NachrichtFiltern(DataGridViewRow x)
+        void NachrichtFiltern(DataGridViewRow row)
         {
-            if (x.Cells[(int)LogColums.GUID].Value != null)
+            if (row.Cells[(int)LogColums.GUID].Value != null)
             {
-                switch ((LogentryStates)x.Cells[(int)LogColums.State].Value)
+                switch ((LogentryStates)row.Cells[(int)LogColums.State].Value)
                 {
                     case (LogentryStates.ErrorPending):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showErrors;
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showErrors;
                         break;
                     case (LogentryStates.ErrorPendingInactive):
                     case (LogentryStates.ErrorNotPending):
                     case (LogentryStates.ErrorNotPendingInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showErrors && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showErrors && (ShowOldToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.DebugMessage):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.DebugMessageInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked) && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowDebugMessagesToolStripMenuItem.Checked) && (ShowOldToolStripMenuItem.Checked);
                         break;
                     case (LogentryStates.Message):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages;
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages;
                         break;
                     case (LogentryStates.MessageInactive):
-                        x.Visible = ((DeviceEntry)x.Cells[(int)LogColums.GUID].Value).showMessages && (ShowOldToolStripMenuItem.Checked);
+                        row.Visible = ((DeviceEntry)row.Cells[(int)LogColums.GUID].Value).showMessages && (ShowOldToolStripMenuItem.Checked);
                         break;
                 }
             }
@@ -4549,9 +4546,9 @@ namespace TALTEDEX.Log
         void NachrichtenFiltern()
         {
             this.dataGridView1.SuspendLayout();
-            foreach (DataGridViewRow x in this.dataGridView1.Rows)
+            foreach (DataGridViewRow row in this.dataGridView1.Rows)
             {
-                NachrichtFiltern(x);
+                NachrichtFiltern(row);
             }
 
             this.dataGridView1.ResumeLayout();
@@ -4641,7 +4638,7 @@ namespace TALTEDEX.Log
                     foreach (DataGridViewRow item in dataGridView2.Rows)
                     {
                         if (item.Index > 0 && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value != null && item.Cells[(int)DataGridView2Columns.DeviceColumn].Value.ToString()
-                                .CompareTo(newLogDevice.DeviceZeile()[0].ToString()) > 0
+                                .CompareTo(newLogDevice.DeviceZeile()[(int)DataGridView2Columns.DeviceColumn].ToString()) > 0
                            ) // Checked that first Value is not empty; row 0 is the "all Devices" row
                         {
                             break;
@@ -4692,9 +4689,9 @@ namespace TALTEDEX.Log
                 }
 
                 file.WriteLine();
-                foreach (DataGridViewRow x in this.dataGridView1.Rows)
+                foreach (DataGridViewRow row in this.dataGridView1.Rows)
                 {
-                    if (x.DefaultCellStyle.BackColor == Color.Red)
+                    if (row.DefaultCellStyle.BackColor == Color.Red)
                     {
                         file.Write("E; ");
                     }
@@ -4703,7 +4700,7 @@ namespace TALTEDEX.Log
                         file.Write("W; ");
                     }
 
-                    foreach (DataGridViewCell Zellen in x.Cells)
+                    foreach (DataGridViewCell Zellen in row.Cells)
                     {
                         if (Zellen.Value != null)
                         {
@@ -4763,7 +4760,7 @@ namespace TALTEDEX.Log
                     CANMsg.LEN = 1;
                     CANMsg.DATA = new byte[8];
                     CANMsg.DATA[0] = 0x07;
-                    Peak.Can.Basic.TPCANStatus stsResult = (Peak.Can.Basic.TPCANStatus)Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
+                    Peak.Can.Basic.TPCANStatus stsResult = Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
                     if (stsResult != Peak.Can.Basic.TPCANStatus.PCAN_ERROR_OK)
                     {
                         System.Windows.Forms.MessageBox.Show("CAN Fehler beim Command A " + stsResult.ToString());
@@ -4774,7 +4771,7 @@ namespace TALTEDEX.Log
 
                         System.Threading.Thread.Sleep(100);
                         CANMsg.DATA[0] = 0x07; //Fehlermeldung löschen
-                        stsResult = (Peak.Can.Basic.TPCANStatus)Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
+                        stsResult = Peak.Can.Basic.PCANBasic.Write(Handle, ref CANMsg);
                         if (stsResult != Peak.Can.Basic.TPCANStatus.PCAN_ERROR_OK)
                         {
                             System.Windows.Forms.MessageBox.Show("CAN Fehler beim Command A " + stsResult.ToString());
@@ -4935,41 +4932,41 @@ namespace TALTEDEX.Log
             TimeDiffNanoSec = TimeDiffNanoSec % (1000L);
             string Str = "";
 
-            bool rundungGemacht = false;
+            bool largerUnitShown = false;
             if (days != 0)
             {
                 Str += days.ToString() + "d ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (hours != 0 || rundungGemacht)
+            if (hours != 0 || largerUnitShown)
             {
                 Str += hours.ToString() + "h ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (minutes != 0 || rundungGemacht)
+            if (minutes != 0 || largerUnitShown)
             {
                 Str += minutes.ToString() + "min ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (seconds != 0 || rundungGemacht)
+            if (seconds != 0 || largerUnitShown)
             {
                 Str += seconds.ToString() + "s ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (millis != 0 || rundungGemacht)
+            if (millis != 0 || largerUnitShown)
             {
                 Str += millis.ToString() + "ms ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
-            if (micros != 0 || rundungGemacht)
+            if (micros != 0 || largerUnitShown)
             {
                 Str += micros.ToString() + "µs ";
-                rundungGemacht = true;
+                largerUnitShown = true;
             }
 
             Str += TimeDiffNanoSec.ToString() + "ns";
@@ -5066,7 +5063,7 @@ namespace TALTEDEX.Log
         private void dataGridView1_Sorted(object sender, EventArgs e)
         {
             Int64 lastTimestamp = 0;
-            bool whenatfirst = true;
+            bool firstRow = true;
             int Sortdirection = -1;
             if (dataGridView1.SortOrder == SortOrder.Ascending)
             {
@@ -5081,14 +5078,14 @@ namespace TALTEDEX.Log
                     {
                         var actualTimestamp = Convert.ToInt64((uint)(Row.Cells[(int)LogColums.Timestamp_s].Value)) * (Int64)(1e9) +
                             Convert.ToInt64((string)Row.Cells[(int)LogColums.Timestamp_ns].Value);
-                        if (whenatfirst == false)
+                        if (firstRow == false)
                         {
                             Row.Cells[(int)LogColums.TimeDifference].Value = TimeDiffToText((actualTimestamp - lastTimestamp) * Sortdirection);
                         }
                         else // first value in List, there is no Difference!
                         {
                             Row.Cells[(int)LogColums.TimeDifference].Value = "--";
-                            whenatfirst = false;
+                            firstRow = false;
                         }
                         lastTimestamp = actualTimestamp;
                     }
@@ -5136,8 +5133,7 @@ namespace TALTEDEX.Log
             {
                 if (entry.GetType() == typeof(DeviceEntryLogmessage) && selectedDev == entry.device)
                 {
-                    DescriptionExport f = new DescriptionExport((DeviceEntryLogmessage)entry,ParaInterface);
-                    f.ShowDialog();
+                    new DescriptionExport((DeviceEntryLogmessage)entry,ParaInterface).ShowDialog();
                     return;
                 }
             }
