@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Windows.Forms;
-using TALTEDEX.Core;
 
 namespace TALTEDEX.Interface.Forms
 {
