@@ -38,7 +38,6 @@ namespace TALTEDEX.Interface
 
         public FileParaInterface(string filename)
         {
-            var encoding = System.Text.Encoding.GetEncoding(28591);
             _filename = filename;
             ParaDataPositions = new Dictionary<UInt16, long>();
             fileStream = null;
@@ -66,7 +65,6 @@ namespace TALTEDEX.Interface
                         // Each string sub-value occupies MaxValue + 1 bytes, so with MaxValue 15
                         // sub-value 2 starts at the registered position + 32.
                         fileStream.Seek(ParaDataPositions[p.ParaID] + (Convert.ToInt32(p.MaxValue) + 1) * i, SeekOrigin.Begin);
-                        var current = fileStream.Position;
                         BinaryReader br = new BinaryReader(fileStream);
                         p.UpdateParameterFromStream(br, i, 1);
                     }
@@ -204,7 +202,6 @@ namespace TALTEDEX.Interface
             var s = BitConverter.GetBytes(hash);
 
             var chkBuffer = new byte[] { s[3], s[2], s[1], s[0] };
-            UInt32 newChecksum = BitConverter.ToUInt32(chkBuffer, 0);
 
             // write checksum
             fileStream.Write(chkBuffer, 0, 4);

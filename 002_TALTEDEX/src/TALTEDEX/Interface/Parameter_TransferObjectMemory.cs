@@ -119,7 +119,6 @@ namespace TALTEDEX.Interface
         {
             get
             {
-                bool ergebnis = true;
                 foreach (MemoryArea mem in list)
                 {
                     if (!mem.DataValid)
@@ -127,7 +126,7 @@ namespace TALTEDEX.Interface
                         return false;
                     }
                 }
-                return ergebnis;
+                return true;
             }
         }
 
