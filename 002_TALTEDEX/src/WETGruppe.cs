@@ -60,7 +60,7 @@ public class WETGruppe
     /// </summary>
     public string UpdateValue(Parameter input, UInt16 SubID, UInt16 group, string value)
     {
-        uint val = Convert.ToUInt32(input.ValueFormat((ushort)SubID, "{0}", false));
+        uint val = Convert.ToUInt32(input.ValueFormat(SubID, "{0}", false));
 
         uint input_value = Convert.ToUInt32(value);
 

@@ -95,7 +95,7 @@ namespace TALTEDEX.Interface
             output.Write(id);
             actual_size += 4;
             output.Write((UInt16)list.Count);
-            output.Write((UInt32)ui32TotalDatasize);
+            output.Write(ui32TotalDatasize);
             // Count (2) and total size (4) are six bytes, but only 4 is added here.
             actual_size += 4;
 

@@ -41,7 +41,7 @@ namespace TALTEDEX.Interface.Forms
             labelHeader.Text = labelHeader.Text + " " + header;
             // NumericUpDown throws if the value is outside 0 to 2047, so a stored default above
             // 0x7FF fails here.
-            AddressSelector.Value = (decimal)settings.defaultAddress;
+            AddressSelector.Value = settings.defaultAddress;
             refresh_Listbox();
         }
 
