@@ -57,8 +57,8 @@ namespace TALTEDEX.Interface
             {
                 // "Auto" is always the first entry, even when the help folder is missing or has no
                 // subfolders.
-                List<string> underlength = new List<string>();
-                underlength.Add("Auto");
+                List<string> languages = new List<string>();
+                languages.Add("Auto");
                 DirectoryInfo directoryInfo = new DirectoryInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "help"));
                 if (directoryInfo.Exists)
                 {
@@ -70,13 +70,13 @@ namespace TALTEDEX.Interface
                             // Only subfolders whose names are valid culture names are listed;
                             // unknown names throw and are skipped.
                             CultureInfo culture = CultureInfo.GetCultureInfo(info.Name);
-                            underlength.Add(culture.EnglishName);
+                            languages.Add(culture.EnglishName);
                         }
                         catch { }
 
                     }
                 }
-                return underlength.ToArray();
+                return languages.ToArray();
             }
         }
 

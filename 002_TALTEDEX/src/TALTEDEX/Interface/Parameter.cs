@@ -333,36 +333,36 @@ namespace TALTEDEX.Interface
                     return Name;
                 }
                 //Name[X.Anfang..X.Ende]
-                string[] comma_splits = System.Text.RegularExpressions.Regex.Split(splitstring, "[.]+");
+                string[] bounds = System.Text.RegularExpressions.Regex.Split(splitstring, "[.]+");
                 float anfang, ende, zwischenwert;
                 string unit = "{0}";
 
                 // A bound written as "P<id>" is taken from that parameter's SubID 0, and the
                 // format becomes that parameter's Unit in brackets.
-                if (comma_splits[0][0] == 'P')
+                if (bounds[0][0] == 'P')
                 {
                     //Project depended start
-                    ushort para_id_start = System.Convert.ToUInt16(comma_splits[0].TrimStart(new char[] { 'P' }));
+                    ushort para_id_start = System.Convert.ToUInt16(bounds[0].TrimStart(new char[] { 'P' }));
                     anfang = System.Convert.ToSingle(Device.Parameters[para_id_start].RawValue(0, false));
                     unit = "[" + Device.Parameters[para_id_start].Unit + "]";
                 }
                 else
                 {
                     // static start
-                    anfang = System.Convert.ToSingle(comma_splits[0]);
+                    anfang = System.Convert.ToSingle(bounds[0]);
                 }
 
-                if (comma_splits[1][0] == 'P')
+                if (bounds[1][0] == 'P')
                 {
                     //Project depended end
-                    ushort para_id_end = System.Convert.ToUInt16(comma_splits[1].TrimStart(new char[] { 'P' }));
+                    ushort para_id_end = System.Convert.ToUInt16(bounds[1].TrimStart(new char[] { 'P' }));
                     ende = System.Convert.ToSingle(Device.Parameters[para_id_end].RawValue(0, false));
                     unit = "[" + Device.Parameters[para_id_end].Unit + "]";
                 }
                 else
                 {
                     //Static End
-                    ende = System.Convert.ToSingle(comma_splits[1]);
+                    ende = System.Convert.ToSingle(bounds[1]);
                 }
 
                 // Linear interpolation. Divisor SubIDCount - 1 is at least 1 here, because one
