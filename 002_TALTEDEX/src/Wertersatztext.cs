@@ -9,7 +9,7 @@ public class Wertersatztext
 
     public Wertersatztext() { _DeviceText = ""; _ErsatzText = ""; }
 
-    public Wertersatztext(string D, string E) { _DeviceText = D; _ErsatzText = E; }
+    public Wertersatztext(string deviceText, string ersatzText) { _DeviceText = deviceText; _ErsatzText = ersatzText; }
 
     public string DeviceText
     {

@@ -104,12 +104,12 @@ public class Wertersatztexte
             using (TextReader reader = new StreamReader(path))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Wertersatztexte));
-                Wertersatztexte tmp = (Wertersatztexte)serializer.Deserialize(reader);
+                Wertersatztexte loaded = (Wertersatztexte)serializer.Deserialize(reader);
 
-                Wertersatztexte.ReInitialize(tmp);
+                Wertersatztexte.ReInitialize(loaded);
 
                 reader.Close();
-                return tmp;
+                return loaded;
             }
         }
         catch
@@ -221,10 +221,10 @@ public class Wertersatztexte
 
             foreach (string path in WetFiles)
             {
-                Wertersatztexte tmp = VonDateiLaden(path);
-                if (tmp != null && tmp.DeviceSupported(dev) && tmp.FileNewerThan(result))
+                Wertersatztexte candidate = VonDateiLaden(path);
+                if (candidate != null && candidate.DeviceSupported(dev) && candidate.FileNewerThan(result))
                 {
-                    result = tmp;
+                    result = candidate;
                 }
             }
 
@@ -253,7 +253,7 @@ public class Wertersatztexte
         {
             if (para.SubstitutionTextString != null && para.SubstitutionTextString != "")
             {
-                Dictionary<string, Wertersatztext> tmp = new Dictionary<string, Wertersatztext>();
+                Dictionary<string, Wertersatztext> texts = new Dictionary<string, Wertersatztext>();
 
                 // Old entries are removed first so the Add below does not throw when decoding runs
                 // again.
@@ -292,13 +292,13 @@ public class Wertersatztexte
                         {
                             string group_input = match.Groups[3].Value.Substring(1);
 
-                            tmp = DecodeGroup(group_input);
+                            texts = DecodeGroup(group_input);
 
                             // If no pairs parse, the group keeps the empty dictionary from its
                             // constructor.
-                            if (tmp.Count > 0)
+                            if (texts.Count > 0)
                             {
-                                gruppe.wets = tmp;
+                                gruppe.wets = texts;
                             }
                         }
 
@@ -314,13 +314,13 @@ public class Wertersatztexte
                 // Blocks are removed so their pairs do not end up in the parameter-level table.
                 string input = Regex.Replace(para.SubstitutionTextString, @"[\[](.*?),([0-9\-]*?)(:.*?)?[\]]", ""); //Remove BitBlock Decodings
 
-                tmp = DecodeGroup(input);
+                texts = DecodeGroup(input);
 
                 // Without top-level pairs the parameter gets no entry, and lookups return the raw
                 // text.
-                if (tmp.Count > 0)
+                if (texts.Count > 0)
                 {
-                    _WET.Add(para.ParaID, tmp);
+                    _WET.Add(para.ParaID, texts);
                 }
             }
         }
@@ -333,17 +333,17 @@ public class Wertersatztexte
     private Dictionary<string, Wertersatztext> DecodeGroup(string input)
     {
         string[] parts = input.Split(';');
-        Dictionary<string, Wertersatztext> tmp = new Dictionary<string, Wertersatztext>();
+        Dictionary<string, Wertersatztext> texts = new Dictionary<string, Wertersatztext>();
         foreach (string part in parts)
         {
             string[] p = part.Split('=');
             if (p.Length == 2)
             {
                 Wertersatztext txt = new Wertersatztext(p[0].Trim(), p[1].Trim());
-                tmp.Add(txt.DeviceText, txt);
+                texts.Add(txt.DeviceText, txt);
             }
         }
-        return tmp;
+        return texts;
     }
 
     public List<WETGruppe> AlleGruppen(ushort ParaId)
