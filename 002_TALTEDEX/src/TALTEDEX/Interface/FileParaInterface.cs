@@ -199,9 +199,9 @@ namespace TALTEDEX.Interface
 
             var hash = crc32.ComputeChecksum(buffer);
 
-            var s = BitConverter.GetBytes(hash);
+            var hashBytes = BitConverter.GetBytes(hash);
 
-            var chkBuffer = new byte[] { s[3], s[2], s[1], s[0] };
+            var chkBuffer = new byte[] { hashBytes[3], hashBytes[2], hashBytes[1], hashBytes[0] };
 
             // write checksum
             fileStream.Write(chkBuffer, 0, 4);

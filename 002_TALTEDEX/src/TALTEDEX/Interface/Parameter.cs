@@ -1166,9 +1166,9 @@ namespace TALTEDEX.Interface
             if (SubID >= this.AnzahlWerte)
                 throw (new SubIdNotExistException(this.ParaID, SubID));
 
-            object nf = this.FormatValueForWrite<string>(val);
+            object dvalue = this.FormatValueForWrite<string>(val);
 
-            return this.Dev.PInterface.WriteToDevice<object>(this, SubID, nf);
+            return this.Dev.PInterface.WriteToDevice<object>(this, SubID, dvalue);
         }
 
         public bool WriteToDevice(string[] values)

@@ -30,10 +30,10 @@ namespace TALTEDEX.Interface
 
         }
 
-        public static Parameter_TransferObjectMemory CreateMemoryAreaList(UDPParaTransferClass parent, MemoryArea x)
+        public static Parameter_TransferObjectMemory CreateMemoryAreaList(UDPParaTransferClass parent, MemoryArea area)
         {
             Parameter_TransferObjectMemory neu = new Parameter_TransferObjectMemory(parent);
-            neu.addListElement(x);
+            neu.addListElement(area);
             return neu;
         }
         /// <summary>
@@ -49,21 +49,21 @@ namespace TALTEDEX.Interface
                 return null;
 
             Parameter_TransferObjectMemory neu = new Parameter_TransferObjectMemory(parent);
-            foreach (MemoryArea x in list)
+            foreach (MemoryArea area in list)
             {
-                if (x != null)
-                    neu.addListElement(x);
+                if (area != null)
+                    neu.addListElement(area);
             }
 
             return neu;
         }
 
-        public void addListElement(MemoryArea x)
+        public void addListElement(MemoryArea area)
         {
-            list.Add(x);
+            list.Add(area);
             // The total is kept in step with the list, so areas must only be added through this
             // method.
-            ui32TotalDatasize += x.length;
+            ui32TotalDatasize += area.length;
         }
 
         public Parameter_TransferObjectMemory(UDPParaTransferClass parent)
