@@ -566,9 +566,9 @@ namespace TALTEDEX.Interface
                             break;
                         // Any other Scaling is a factor read with the invariant culture, and the
                         // displayed value is raw divided by it: "0.1" shows raw 250 as 2500.
-                        // DatenTyp 8 is float32, so float math keeps the result a float.
+                        // A float32 parameter is scaled in float math, so the result stays a float.
                         default: //float 32 Bit Skalierung
-                            if (this.DatenTyp == 8)
+                            if (this.DataType == DataTypes.TYPE_float32)
                             {
                                 if (ToDevice)
                                     res = System.Convert.ToSingle(value) * System.Convert.ToSingle(Scaling, CultureInfo.InvariantCulture);
