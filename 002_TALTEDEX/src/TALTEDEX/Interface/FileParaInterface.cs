@@ -56,7 +56,7 @@ namespace TALTEDEX.Interface
 
             try
             {
-                // Beim ReadFromDevice könnte für z.B. String mehr als nur die GroßedetailsarrayVersion gelesen
+                // Beim ReadFromDevice könnte für z.B. String mehr als nur die Größe gelesen
                 // werden, Deshalb Sonderbehandlung für Strings:
                 if (p.DataType == Parameter.DataTypes.TYPE_string)
                 {
