@@ -30,10 +30,10 @@ namespace TALTEDEX.Interface
 
         }
 
-        public static Parameter_TransferObjectMemory CreateMemoryAreaList(UDPParaTransferClass parent, MemoryArea x)
+        public static Parameter_TransferObjectMemory CreateMemoryAreaList(UDPParaTransferClass parent, MemoryArea area)
         {
             Parameter_TransferObjectMemory neu = new Parameter_TransferObjectMemory(parent);
-            neu.addListElement(x);
+            neu.addListElement(area);
             return neu;
         }
         /// <summary>
@@ -49,21 +49,21 @@ namespace TALTEDEX.Interface
                 return null;
 
             Parameter_TransferObjectMemory neu = new Parameter_TransferObjectMemory(parent);
-            foreach (MemoryArea x in list)
+            foreach (MemoryArea area in list)
             {
-                if (x != null)
-                    neu.addListElement(x);
+                if (area != null)
+                    neu.addListElement(area);
             }
 
             return neu;
         }
 
-        public void addListElement(MemoryArea x)
+        public void addListElement(MemoryArea area)
         {
-            list.Add(x);
+            list.Add(area);
             // The total is kept in step with the list, so areas must only be added through this
             // method.
-            ui32TotalDatasize += x.length;
+            ui32TotalDatasize += area.length;
         }
 
         public Parameter_TransferObjectMemory(UDPParaTransferClass parent)
@@ -95,7 +95,7 @@ namespace TALTEDEX.Interface
             output.Write(id);
             actual_size += 4;
             output.Write((UInt16)list.Count);
-            output.Write((UInt32)ui32TotalDatasize);
+            output.Write(ui32TotalDatasize);
             // Count (2) and total size (4) are six bytes, but only 4 is added here.
             actual_size += 4;
 
@@ -119,7 +119,6 @@ namespace TALTEDEX.Interface
         {
             get
             {
-                bool ergebnis = true;
                 foreach (MemoryArea mem in list)
                 {
                     if (!mem.DataValid)
@@ -127,7 +126,7 @@ namespace TALTEDEX.Interface
                         return false;
                     }
                 }
-                return ergebnis;
+                return true;
             }
         }
 
