@@ -522,7 +522,7 @@ namespace TALTEDEX.Parametereditor
                 // An exact type match is used, so DockMemoryDump views are skipped here.
                 if (view.GetType() == typeof(DockParaListView))
                 {
-                    foreach (System.Windows.Forms.ListViewItem item in ((DockParaListView)(view as CustomView)).ListViewParameter.Items)
+                    foreach (System.Windows.Forms.ListViewItem item in ((DockParaListView)view).ListViewParameter.Items)
                     {
                         if (item.Tag.GetType() == typeof(ParameterListView.ParameterListViewItemInfo))
                         {
@@ -626,7 +626,7 @@ namespace TALTEDEX.Parametereditor
                     ListViewItem.ListViewSubItem subitem = view.SubItemWithCustomControl;
                     ParameterListView.ParameterListViewItemInfo info = (ParameterListView.ParameterListViewItemInfo)subitem.Tag;
 
-                    string selectedValue = ((Control)sender).Text;
+                    string selectedValue = control.Text;
                     try
                     {
                         // The old value is read before writing, so the log can show old and new
@@ -951,10 +951,10 @@ namespace TALTEDEX.Parametereditor
             // removes the view from ListViews and shifts the next item into slot i.
             while (i < this.ListViews.Count)
             {
-                DockParaListView view = (DockParaListView)this.ListViews[i] as DockParaListView;
+                DockParaListView view = this.ListViews[i];
                 if (view.Device.ConnectionType == Device.CommInterfaceType.ComInterfaceOffline)
                 {
-                    (view as Form).Close();
+                    view.Close();
                 }
                 else
                 {
@@ -970,10 +970,10 @@ namespace TALTEDEX.Parametereditor
                 // device.
                 if (this.CustomViews[i].GetType() == typeof(DockMemoryDump))
                 {
-                    DockMemoryDump view = (DockMemoryDump)this.CustomViews[i] as DockMemoryDump;
+                    DockMemoryDump view = (DockMemoryDump)this.CustomViews[i];
                     if (view.Device.ConnectionType == Device.CommInterfaceType.ComInterfaceOffline)
                     {
-                        (view as Form).Close();
+                        view.Close();
                     }
                     else
                     {
@@ -1360,7 +1360,7 @@ namespace TALTEDEX.Parametereditor
                                     nParameter++;
                                     try
                                     {
-                                        dest.WriteToDeviceRaw((Object[])templ.Data);
+                                        dest.WriteToDeviceRaw(templ.Data);
                                     }
                                     catch (Exception ex)
                                     {
@@ -1553,7 +1553,7 @@ namespace TALTEDEX.Parametereditor
             if (SelectedDevice.ParameterExists((UInt16)86))
             {
                 // Shows the first raw element of parameter 86.
-                UpdateToolStripStatusLabelParameterset(((Object[])SelectedDevice.Parameters[(UInt16)86].Data)[0]);
+                UpdateToolStripStatusLabelParameterset(SelectedDevice.Parameters[(UInt16)86].Data[0]);
 
                 toolStripStatusLabelParameterset.Visible = true;
 
@@ -2363,7 +2363,7 @@ namespace TALTEDEX.Parametereditor
                                 count++;
                                 try
                                 {
-                                    paraDest.WriteToDeviceRaw((Object[])paraSource.Data);
+                                    paraDest.WriteToDeviceRaw(paraSource.Data);
 
                                 }
                                 catch (Exception ex)
@@ -2509,7 +2509,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowName = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowName = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
             }
@@ -2524,7 +2524,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDescription = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowDescription = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
 
@@ -2540,7 +2540,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowValue = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowValue = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
 
@@ -2556,7 +2556,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDataType = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowDataType = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
             }
@@ -2571,7 +2571,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDevice = true;
+                        ((DockParaListView)view).ListViewParameter.ShowDevice = true;
                     }
                 }
             }
@@ -2586,7 +2586,7 @@ namespace TALTEDEX.Parametereditor
             {
                 if (view.GetType() == typeof(DockParaListView))
                 {
-                    (view as CustomView as DockParaListView).ListViewParameter.CustomViewUpdateColumns();
+                    (view as DockParaListView).ListViewParameter.CustomViewUpdateColumns();
                 }
             }
 
@@ -2611,8 +2611,8 @@ namespace TALTEDEX.Parametereditor
         private void AddCustomView(CustomView view)
         {
             ToolStripMenuItem item = new ToolStripMenuItem();
-            item.Text = ((Control)view).Text;
-            ((Control)view).Tag = item;
+            item.Text = view.Text;
+            view.Tag = item;
             item.Tag = view;
             if (view.GetType() == typeof(DockMemoryDump))
             {
@@ -2833,7 +2833,7 @@ namespace TALTEDEX.Parametereditor
             }
             if (view == null)
                 return;
-            (view as Form).Close();
+            view.Close();
         }
 
         private void saveCustomToolStripMenuItem_Click(object sender, EventArgs e)
@@ -2971,11 +2971,11 @@ namespace TALTEDEX.Parametereditor
                 CustomView view = (DockMemoryDump)sender;
                 if (view != null)
                 {
-                    if (CustomViews.Contains(view as CustomView))
+                    if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = ((ToolStripMenuItem)(view as Control).Tag);
+                        ToolStripMenuItem tb = (ToolStripMenuItem)view.Tag;
                         customViewToolStripMenu.DropDownItems.Remove(tb);
-                        CustomViews.Remove(view as CustomView);
+                        CustomViews.Remove(view);
                     }
                 }
             }
@@ -2990,11 +2990,11 @@ namespace TALTEDEX.Parametereditor
                         ListViews.Remove(view);
                     }
                     ParaInterface.DeviceLost -= view.ListViewNameChanged;
-                    if (CustomViews.Contains(view as CustomView))
+                    if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = ((ToolStripMenuItem)(view as Control).Tag);
+                        ToolStripMenuItem tb = (ToolStripMenuItem)view.Tag;
                         customViewToolStripMenu.DropDownItems.Remove(tb);
-                        CustomViews.Remove(view as CustomView);
+                        CustomViews.Remove(view);
                     }
                     // Releases the transfer-list entries this view added: one per parameter (sub
                     // ID 0), or the memory area for linker rows.
@@ -3032,7 +3032,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ParameterAktualisieren(pe.Parameter);
+                        ((DockParaListView)view).ListViewParameter.ParameterAktualisieren(pe.Parameter);
                     }
                 }
                 foreach (Dock_template templ in DockWindowsActive)
