@@ -394,9 +394,8 @@ namespace TALTEDEX.Parametereditor
                 // across application versions. It is written back in FormClosing.
                 if (File.Exists(Application.LocalUserAppDataPath + "\\..\\default.desktop"))
                 {
-                    DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
                     DockPanelMain.SuspendLayout();
-                    DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", m_deserializeDockContent);
+                    DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", new DeserializeDockContent(deserialize_dock));
                     DockPanelMain.ResumeLayout();
                 }
             }
@@ -800,8 +799,7 @@ namespace TALTEDEX.Parametereditor
                 editControl = new ComboBox();
                 editControl.RightToLeft = RightToLeft.Yes;
                 ComboBox combo = (ComboBox)editControl;
-                Object[] list = new List<Object>(view.SelectedParameter.AllSubstitutionalTexts).ToArray();
-                combo.Items.AddRange(list);
+                combo.Items.AddRange(new List<Object>(view.SelectedParameter.AllSubstitutionalTexts).ToArray());
             }
             else if (view.SelectedParameter.HasSubstitutionalGroups)
             {
@@ -898,9 +896,8 @@ namespace TALTEDEX.Parametereditor
                     //Load composite
                     if (File.Exists(Application.LocalUserAppDataPath + "\\..\\default.desktop"))
                     {
-                        DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
                         DockPanelMain.SuspendLayout();
-                        DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", m_deserializeDockContent);
+                        DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", new DeserializeDockContent(deserialize_dock));
                         DockPanelMain.ResumeLayout();
                     }
 
@@ -2806,8 +2803,7 @@ namespace TALTEDEX.Parametereditor
             inputBox.AcceptButton = okButton;
             inputBox.CancelButton = cancelButton;
 
-            DialogResult result = inputBox.ShowDialog();
-            if (result != DialogResult.OK)
+            if (inputBox.ShowDialog() != DialogResult.OK)
                 return;
             view.Name = textBox.Text;
             view.TabText = textBox.Text;
@@ -3510,8 +3506,7 @@ namespace TALTEDEX.Parametereditor
                     Properties.Settings.Default.desktop_initaldir = Path.GetDirectoryName(openFile.FileName);
                     Properties.Settings.Default.Save();
                     //load Desktop
-                    DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
-                    DockPanelMain.LoadFromXml(openFile.FileName, m_deserializeDockContent);
+                    DockPanelMain.LoadFromXml(openFile.FileName, new DeserializeDockContent(deserialize_dock));
                     DockPanelMain.ResumeLayout();
                     Console.WriteLine("Desktop loaded from file " + openFile.FileName);
                 }
