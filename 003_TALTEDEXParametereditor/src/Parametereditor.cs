@@ -453,7 +453,7 @@ namespace TALTEDEX.Parametereditor
             v.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
             v.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
             v.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
-            v.MouseDownName += ListViewParameter_MouseDownParaID;
+            v.MouseDownName += ListViewParameter_MouseDownName;
             v.KeyDown += ListViewParameter_KeyDown;
             v.ShowParaID = true;
             v.ShowName = Properties.Settings.Default.ViewName;
@@ -729,7 +729,7 @@ namespace TALTEDEX.Parametereditor
             }
         }
 
-        void ListViewParameter_MouseDownParaID(object sender, EventArgs e)
+        void ListViewParameter_MouseDownName(object sender, EventArgs e)
         {
             ParameterListView.ParameterListViewItemClickEventArgs ev = (ParameterListView.ParameterListViewItemClickEventArgs)e;
             ParameterListView view = (ParameterListView)sender;
@@ -1649,11 +1649,11 @@ namespace TALTEDEX.Parametereditor
             ScopeStripMenuItem.DropDownItems.Add(newWindowToolStripMenuItem);
             foreach (Oscilloscope scope in GraphViews)
             {
-                ToolStripMenuItem newDev = new ToolStripMenuItem();
-                newDev.Text = scope.Text;
-                newDev.Tag = scope;
-                newDev.Click += AddToGraphToolStripMenuItem_Click;
-                ScopeStripMenuItem.DropDownItems.Add(newDev);
+                ToolStripMenuItem scopeItem = new ToolStripMenuItem();
+                scopeItem.Text = scope.Text;
+                scopeItem.Tag = scope;
+                scopeItem.Click += AddToGraphToolStripMenuItem_Click;
+                ScopeStripMenuItem.DropDownItems.Add(scopeItem);
             }
         }
 
@@ -1739,8 +1739,8 @@ namespace TALTEDEX.Parametereditor
                     {
                         // The previous Y is repeated at the new time before the new point, so the
                         // curve draws as steps instead of ramps.
-                        double xValueLast = paraList.PointPairList[paraList.PointPairList.Count - 1].Y;
-                        paraList.PointPairList.Add(xValue, xValueLast);
+                        double yValueLast = paraList.PointPairList[paraList.PointPairList.Count - 1].Y;
+                        paraList.PointPairList.Add(xValue, yValueLast);
                     }
 
                     // Reads synchronously from the device on the worker thread.
@@ -2896,31 +2896,31 @@ namespace TALTEDEX.Parametereditor
         /// Layout: [2] the name, [3] the item count, then one "device;address;paraID" item per
         /// field from [4]. Fewer than five fields returns null.
         /// </summary>
-        private DockParaListView CreateCustomViewFromString(string[] str)
+        private DockParaListView CreateCustomViewFromString(string[] fields)
         {
-            if (str.Length < 5)
+            if (fields.Length < 5)
                 return null;
             DockParaListView view = create_customView();
-            view.Text = str[2];
-            view.Name = str[2];
-            view.TabText = str[2];
-            UInt32 items = Convert.ToUInt32(str[3]);
+            view.Text = fields[2];
+            view.Name = fields[2];
+            view.TabText = fields[2];
+            UInt32 itemCount = Convert.ToUInt32(fields[3]);
 
-            for (UInt32 index = 0; index < items; index++)
+            for (UInt32 index = 0; index < itemCount; index++)
             {
-                string[] items2 = str[4 + index].Split(new char[] { ';' });
+                string[] itemFields = fields[4 + index].Split(new char[] { ';' });
                 foreach (Device dev in ParaInterface.Devices.Values)
                 {
 
                     // The device may match by Name or UserName, but the address must match. The
                     // first device that has the parameter wins.
-                    if (dev.Name == items2[0] || dev.UserName == items2[0])
+                    if (dev.Name == itemFields[0] || dev.UserName == itemFields[0])
                     {
-                        if (dev.Adress == items2[1])
+                        if (dev.Adress == itemFields[1])
                         {
 
                             UInt16 paraID;
-                            if (UInt16.TryParse(items2[2], out paraID))
+                            if (UInt16.TryParse(itemFields[2], out paraID))
                             {
                                 if (dev.ParameterExists(paraID))
                                 {
@@ -3165,9 +3165,9 @@ namespace TALTEDEX.Parametereditor
                     ostream.Write(DateTime.Now.ToLongTimeString() + "; ");
                     foreach (Parameter p in paraList)
                     {
-                        foreach (string sLine in p.Values)
+                        foreach (string value in p.Values)
                         {
-                            ostream.Write(sLine);
+                            ostream.Write(value);
                             ostream.Write("; ");
 
                         }
@@ -3658,9 +3658,9 @@ namespace TALTEDEX.Parametereditor
 
         private void writeEnableProtectedParametersToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            foreach(DockParaListView para in ListViews)
+            foreach(DockParaListView view in ListViews)
             {
-                para.SetWriteEnableProtectedParameters(writeEnableProtectedParametersToolStripMenuItem.Checked);
+                view.SetWriteEnableProtectedParameters(writeEnableProtectedParametersToolStripMenuItem.Checked);
             }
         }
 
