@@ -1340,10 +1340,10 @@ namespace TALTEDEX.Parametereditor
                 {
                     allParameterList.Add(ParaID, SelectedDevice.Parameters[ParaID]);
                 }
-                foreach (Parameter templ in allParameterList.Values)
+                foreach (Parameter source in allParameterList.Values)
                 {
                     Parameter dest;
-                    if (dev.Parameters.TryGetValue(templ.ParameterID, out dest))
+                    if (dev.Parameters.TryGetValue(source.ParameterID, out dest))
                     {
                         if (!dest.WriteProtected)
                         {
@@ -1352,17 +1352,17 @@ namespace TALTEDEX.Parametereditor
 
                                 // Skips no-file-read parameters and ids 1038, 9 and 6, as the
                                 // trailing note says. Only attempted writes are counted.
-                                if (!dest.FlagIsNoFileRead && templ.ParameterID != 1038 && templ.ParameterID != 9 && templ.ParameterID != 6)//is RunningText, don't write serial number or firmware
+                                if (!dest.FlagIsNoFileRead && source.ParameterID != 1038 && source.ParameterID != 9 && source.ParameterID != 6)//is RunningText, don't write serial number or firmware
                                 {
                                     nParameter++;
                                     try
                                     {
-                                        dest.WriteToDeviceRaw(templ.Data);
+                                        dest.WriteToDeviceRaw(source.Data);
                                     }
                                     catch (Exception ex)
                                     {
-                                        logger.Error("Write to Device failed. ParameterID: " + templ.ParameterID, ex);
-                                        InfoBox.Show(templ.Name, "Write Error", ex.Message, "ParameterID:" + templ.ParameterID, InfoBox.InfoBoxButtons.OK, InfoBox.InfoBoxIcons.Warning);
+                                        logger.Error("Write to Device failed. ParameterID: " + source.ParameterID, ex);
+                                        InfoBox.Show(source.Name, "Write Error", ex.Message, "ParameterID:" + source.ParameterID, InfoBox.InfoBoxButtons.OK, InfoBox.InfoBoxIcons.Warning);
                                     }
                                 }
                             }
@@ -1389,11 +1389,11 @@ namespace TALTEDEX.Parametereditor
             if (ParentGroupID == SelectedGroupID)
                 return true;
 
-            foreach (Group templ in Groups)
+            foreach (Group group in Groups)
             {
-                if (templ.GroupID == ParentGroupID)
+                if (group.GroupID == ParentGroupID)
                 {
-                    return IsParentGroupSelected(Groups, templ.ParentGroupID, SelectedGroupID);
+                    return IsParentGroupSelected(Groups, group.ParentGroupID, SelectedGroupID);
                 }
             }
             return false;
@@ -1612,9 +1612,9 @@ namespace TALTEDEX.Parametereditor
         void view_OscilloscopeSampleTimeChangedEvent(object sender, EventArgs e)
         {
             Oscilloscope.SampleTimeEventArgs ev = (Oscilloscope.SampleTimeEventArgs)e;
-            foreach (Oscilloscope templ in GraphViews)
+            foreach (Oscilloscope scope in GraphViews)
             {
-                templ.SampleTimeChanged(ev.SampleTime);
+                scope.SampleTimeChanged(ev.SampleTime);
             }
 
             SampleDivider = ev.SampleTime.SampleTime;
@@ -2312,13 +2312,13 @@ namespace TALTEDEX.Parametereditor
                     {
                         filteredParameterList.Add(ParaID, SelectedGroup.Parameters[ParaID]);
                     }
-                    foreach (Group templ in SelectedDevice.Groups)
+                    foreach (Group group in SelectedDevice.Groups)
                     {
-                        if (IsParentGroupSelected(SelectedDevice.Groups, templ.ParentGroupID, SelectedGroup.GroupID))
+                        if (IsParentGroupSelected(SelectedDevice.Groups, group.ParentGroupID, SelectedGroup.GroupID))
                         {
-                            foreach (KeyValuePair<UInt16, Parameter> t2 in templ.Parameters)
+                            foreach (KeyValuePair<UInt16, Parameter> entry in group.Parameters)
                             {
-                                filteredParameterList.Add(t2.Key, t2.Value);
+                                filteredParameterList.Add(entry.Key, entry.Value);
                             }
                         }
                     }
@@ -3138,10 +3138,10 @@ namespace TALTEDEX.Parametereditor
 
             try
             {
-                foreach (DockParaListView templ in ListViews)
+                foreach (DockParaListView view in ListViews)
                 {
-                    string formtitle = templ.Text;
-                    Parameter[] paraList = templ.ListViewParameter.Parameters;
+                    string formtitle = view.Text;
+                    Parameter[] paraList = view.ListViewParameter.Parameters;
                     replaceInvalidFilenameChars(ref formtitle);
                     string filename = cyclic_save_data_path + "\\Paradata-" + formtitle + ".csv";
                     // The header is written only when the file is new, so restarts append under
