@@ -439,31 +439,31 @@ namespace TALTEDEX.Parametereditor
         /// view. Custom views always show the device column, because their rows can come from
         /// several devices.
         /// </summary>
-        private void InitListViewParameter(ParameterListView v, bool IsCustomView)
+        private void InitListViewParameter(ParameterListView view, bool IsCustomView)
         {
             ImageList imageList1 = new ImageList();
             imageList1.Images.Add(ToolStripButton_Open.Image);
             imageList1.Images.Add(Properties.Resources.Icon_Zahnrad);
             imageList1.Images.Add(Properties.Resources.Scope);
-            v.SmallImageList = imageList1;
-            v.LargeImageList = imageList1;
-            v.RecalculateHeaderWidth();
-            v.MouseDoubleClickParaID += new EventHandler(ParameterListView_MouseDoubleClickParaID);
-            v.MouseDoubleClickValue += new EventHandler(ParameterListView_MouseDoubleClickValue);
-            v.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
-            v.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
-            v.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
-            v.MouseDownName += ListViewParameter_MouseDownName;
-            v.KeyDown += ListViewParameter_KeyDown;
-            v.ShowParaID = true;
-            v.ShowName = Properties.Settings.Default.ViewName;
-            v.ShowValue = Properties.Settings.Default.ViewValue;
-            v.ShowDescription = Properties.Settings.Default.ViewDescription;
-            v.ShowDataType = Properties.Settings.Default.ViewDataType;
+            view.SmallImageList = imageList1;
+            view.LargeImageList = imageList1;
+            view.RecalculateHeaderWidth();
+            view.MouseDoubleClickParaID += new EventHandler(ParameterListView_MouseDoubleClickParaID);
+            view.MouseDoubleClickValue += new EventHandler(ParameterListView_MouseDoubleClickValue);
+            view.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
+            view.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
+            view.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
+            view.MouseDownName += ListViewParameter_MouseDownName;
+            view.KeyDown += ListViewParameter_KeyDown;
+            view.ShowParaID = true;
+            view.ShowName = Properties.Settings.Default.ViewName;
+            view.ShowValue = Properties.Settings.Default.ViewValue;
+            view.ShowDescription = Properties.Settings.Default.ViewDescription;
+            view.ShowDataType = Properties.Settings.Default.ViewDataType;
             if (IsCustomView)
-                v.ShowDevice = true;
+                view.ShowDevice = true;
             else
-                v.ShowDevice = Properties.Settings.Default.ViewDevice;
+                view.ShowDevice = Properties.Settings.Default.ViewDevice;
         }
 
         #endregion
@@ -1260,21 +1260,21 @@ namespace TALTEDEX.Parametereditor
                                 return;
                             }
                         }
-                        Dock_template temp_dfi;
-                        temp_dfi = Dock_fenster_auswaehlen(info.info.id, info.Device);
+                        Dock_template dockWindow;
+                        dockWindow = Dock_fenster_auswaehlen(info.info.id, info.Device);
                         string name = info.info.name;
-                        temp_dfi.Name = name;
-                        temp_dfi.Text = name;
-                        temp_dfi.TabText = name;
-                        temp_dfi.Show(DockPanelMain);
-                        temp_dfi.FormClosed += new FormClosedEventHandler(DockParaListView_DockfensterTabClosed);
-                        temp_dfi.Enter += new EventHandler(DockParaListView_DockfensterTabEnabled);
-                        DockWindowsActive.Add(temp_dfi);
+                        dockWindow.Name = name;
+                        dockWindow.Text = name;
+                        dockWindow.TabText = name;
+                        dockWindow.Show(DockPanelMain);
+                        dockWindow.FormClosed += new FormClosedEventHandler(DockParaListView_DockfensterTabClosed);
+                        dockWindow.Enter += new EventHandler(DockParaListView_DockfensterTabEnabled);
+                        DockWindowsActive.Add(dockWindow);
                         SelectedDevice = info.Device;
                         SelectedGroup = null;
 
                         //Autoupdate
-                        foreach (Parameter para in temp_dfi.used_Parameters.Values)
+                        foreach (Parameter para in dockWindow.used_Parameters.Values)
                         {
                             ParaInterface.TransferListAddParameter(para);
                         }
@@ -1630,11 +1630,11 @@ namespace TALTEDEX.Parametereditor
             foreach (KeyValuePair<Parameter, int> para in paras)
             {
                 ParaInterface.TransferListRemoveParameter(para.Key, para.Value);
-                foreach (ParameterPointPairList ppp in GraphParaList )
+                foreach (ParameterPointPairList series in GraphParaList )
                 {
-                    if (ppp.Parameter == para.Key)
+                    if (series.Parameter == para.Key)
                     {
-                        GraphParaList.Remove(ppp);
+                        GraphParaList.Remove(series);
                         // The break is required: removing inside the foreach would otherwise throw
                         // on the next step.
                         break;
@@ -1877,14 +1877,14 @@ namespace TALTEDEX.Parametereditor
             {
                 if (d.delegateDoesSupportDevice(dev))
                 {
-                    TreeNode node2 = new TreeNode(d.name);
-                    node2.ToolTipText = d.tooltip;
-                    node2.Tag = new TreeNodeInfo(dev, d);
+                    TreeNode childNode = new TreeNode(d.name);
+                    childNode.ToolTipText = d.tooltip;
+                    childNode.Tag = new TreeNodeInfo(dev, d);
 
-                    node2.ImageIndex = 0;
-                    node2.SelectedImageIndex = 0;
+                    childNode.ImageIndex = 0;
+                    childNode.SelectedImageIndex = 0;
 
-                    search_list.Add(node2);
+                    search_list.Add(childNode);
                 }
             }
             foreach (Group gr in dev.Groups)
@@ -1904,9 +1904,9 @@ namespace TALTEDEX.Parametereditor
                 //Is there any group with this group as parent group?
                 if (!found_visible_para)
                 {
-                    foreach (Group g2 in dev.Groups)
+                    foreach (Group otherGroup in dev.Groups)
                     {
-                        if (g2.ParentGroupID == gr.GroupID)
+                        if (otherGroup.ParentGroupID == gr.GroupID)
                         {
                             found_visible_para = true;
                             break;
@@ -1916,14 +1916,14 @@ namespace TALTEDEX.Parametereditor
 
                 if (found_visible_para)
                 {
-                    TreeNode node2 = new TreeNode(gr.Name);
-                    node2.ToolTipText = gr.Details;
-                    node2.Tag = new TreeNodeInfo(dev, gr);
+                    TreeNode childNode = new TreeNode(gr.Name);
+                    childNode.ToolTipText = gr.Details;
+                    childNode.Tag = new TreeNodeInfo(dev, gr);
 
-                    node2.ImageIndex = 1;
-                    node2.SelectedImageIndex = 1;
-                    node2.ContextMenuStrip = contextMenuStripGroup;
-                    search_list.Add(node2);
+                    childNode.ImageIndex = 1;
+                    childNode.SelectedImageIndex = 1;
+                    childNode.ContextMenuStrip = contextMenuStripGroup;
+                    search_list.Add(childNode);
                 }
             }
             // Several passes are made, because a child can come before its parent. Each pass
@@ -1932,11 +1932,11 @@ namespace TALTEDEX.Parametereditor
             int deep_search = 0;
             do
             {
-                foreach (TreeNode node2 in search_list)
+                foreach (TreeNode childNode in search_list)
                 {
-                    if (AddGroupNode(node2, node))
+                    if (AddGroupNode(childNode, node))
                     {
-                        search_list.Remove(node2);
+                        search_list.Remove(childNode);
                         break;
                     }
                 }
@@ -1947,9 +1947,9 @@ namespace TALTEDEX.Parametereditor
             // insert device in sorting order
             int insert_pos = 0;
             // The position is the number of existing roots that compare lower, ignoring case.
-            foreach (TreeNode i in TreeViewMain.Nodes)
+            foreach (TreeNode rootNode in TreeViewMain.Nodes)
             {
-                if (string.Compare(i.Text, node.Text, true) < 0)
+                if (string.Compare(rootNode.Text, node.Text, true) < 0)
                     insert_pos++;
             }
 
@@ -1971,9 +1971,9 @@ namespace TALTEDEX.Parametereditor
             //Liste der darzustellenden Paras
             Parameter[] ParaList = new Parameter[g.Parameters.Count];
             int i = 0;
-            foreach (Parameter otherP in g.Parameters.Values)
+            foreach (Parameter para in g.Parameters.Values)
             {
-                ParaList[i++] = otherP;
+                ParaList[i++] = para;
             }
 
             view.ParameterListeAnzeigen(ParaList, showSystemParametersToolStripMenuItem.Checked);
@@ -2613,37 +2613,37 @@ namespace TALTEDEX.Parametereditor
             item.Tag = view;
             if (view.GetType() == typeof(DockMemoryDump))
             {
-                ToolStripMenuItem item2 = new ToolStripMenuItem();
-                item2.Text = "close";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                ToolStripMenuItem subItem = new ToolStripMenuItem();
+                subItem.Text = "close";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
             }
             else if (view.GetType() == typeof(DockParaListView))
             {
-                ToolStripMenuItem item2 = new ToolStripMenuItem();
-                item2.Text = "Edit Elements";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.EditItemsCustomToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                ToolStripMenuItem subItem = new ToolStripMenuItem();
+                subItem.Text = "Edit Elements";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.EditItemsCustomToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "rename";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.toolStripMenuItemRenameTab_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "rename";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.toolStripMenuItemRenameTab_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "close";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "close";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "save";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.saveCustomToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "save";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.saveCustomToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
             }
 
             CustomViews.Add(view);
@@ -2969,8 +2969,8 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = (ToolStripMenuItem)view.Tag;
-                        customViewToolStripMenu.DropDownItems.Remove(tb);
+                        ToolStripMenuItem menuItem = (ToolStripMenuItem)view.Tag;
+                        customViewToolStripMenu.DropDownItems.Remove(menuItem);
                         CustomViews.Remove(view);
                     }
                 }
@@ -2988,8 +2988,8 @@ namespace TALTEDEX.Parametereditor
                     ParaInterface.DeviceLost -= view.ListViewNameChanged;
                     if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = (ToolStripMenuItem)view.Tag;
-                        customViewToolStripMenu.DropDownItems.Remove(tb);
+                        ToolStripMenuItem menuItem = (ToolStripMenuItem)view.Tag;
+                        customViewToolStripMenu.DropDownItems.Remove(menuItem);
                         CustomViews.Remove(view);
                     }
                     // Releases the transfer-list entries this view added: one per parameter (sub
