@@ -2354,7 +2354,7 @@ namespace TALTEDEX.Parametereditor
 
                                 // Ids 1038, 9 and 6 are counted as skipped and not written.
                                 if (paraSource.ParameterID == 1038 || paraSource.ParameterID == 9 || paraSource.ParameterID == 6)//is RunningText, don't write serial number or firmware
-                                    skippedParas++; ;
+                                    skippedParas++;
                                 if (paraSource.ParameterID == 1038 || paraSource.ParameterID == 9 || paraSource.ParameterID == 6)//is RunningText, don't write serial number or firmware
                                     continue;
                                 count++;
