@@ -394,9 +394,8 @@ namespace TALTEDEX.Parametereditor
                 // across application versions. It is written back in FormClosing.
                 if (File.Exists(Application.LocalUserAppDataPath + "\\..\\default.desktop"))
                 {
-                    DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
                     DockPanelMain.SuspendLayout();
-                    DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", m_deserializeDockContent);
+                    DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", new DeserializeDockContent(deserialize_dock));
                     DockPanelMain.ResumeLayout();
                 }
             }
@@ -440,31 +439,31 @@ namespace TALTEDEX.Parametereditor
         /// view. Custom views always show the device column, because their rows can come from
         /// several devices.
         /// </summary>
-        private void InitListViewParameter(ParameterListView v, bool IsCustomView)
+        private void InitListViewParameter(ParameterListView view, bool IsCustomView)
         {
             ImageList imageList1 = new ImageList();
             imageList1.Images.Add(ToolStripButton_Open.Image);
             imageList1.Images.Add(Properties.Resources.Icon_Zahnrad);
             imageList1.Images.Add(Properties.Resources.Scope);
-            v.SmallImageList = imageList1;
-            v.LargeImageList = imageList1;
-            v.RecalculateHeaderWidth();
-            v.MouseDoubleClickParaID += new EventHandler(ParameterListView_MouseDoubleClickParaID);
-            v.MouseDoubleClickValue += new EventHandler(ParameterListView_MouseDoubleClickValue);
-            v.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
-            v.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
-            v.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
-            v.MouseDownName += ListViewParameter_MouseDownParaID;
-            v.KeyDown += ListViewParameter_KeyDown;
-            v.ShowParaID = true;
-            v.ShowName = Properties.Settings.Default.ViewName;
-            v.ShowValue = Properties.Settings.Default.ViewValue;
-            v.ShowDescription = Properties.Settings.Default.ViewDescription;
-            v.ShowDataType = Properties.Settings.Default.ViewDataType;
+            view.SmallImageList = imageList1;
+            view.LargeImageList = imageList1;
+            view.RecalculateHeaderWidth();
+            view.MouseDoubleClickParaID += new EventHandler(ParameterListView_MouseDoubleClickParaID);
+            view.MouseDoubleClickValue += new EventHandler(ParameterListView_MouseDoubleClickValue);
+            view.MouseRightClickValue += new EventHandler(ParameterListView_MouseRightClickValue);
+            view.MouseDoubleClickDescription += new EventHandler(ParameterListView_MouseDoubleClickDescription);
+            view.MouseRightClickParaID += ListViewParameter_MouseRightClickParaID;
+            view.MouseDownName += ListViewParameter_MouseDownName;
+            view.KeyDown += ListViewParameter_KeyDown;
+            view.ShowParaID = true;
+            view.ShowName = Properties.Settings.Default.ViewName;
+            view.ShowValue = Properties.Settings.Default.ViewValue;
+            view.ShowDescription = Properties.Settings.Default.ViewDescription;
+            view.ShowDataType = Properties.Settings.Default.ViewDataType;
             if (IsCustomView)
-                v.ShowDevice = true;
+                view.ShowDevice = true;
             else
-                v.ShowDevice = Properties.Settings.Default.ViewDevice;
+                view.ShowDevice = Properties.Settings.Default.ViewDevice;
         }
 
         #endregion
@@ -522,7 +521,7 @@ namespace TALTEDEX.Parametereditor
                 // An exact type match is used, so DockMemoryDump views are skipped here.
                 if (view.GetType() == typeof(DockParaListView))
                 {
-                    foreach (System.Windows.Forms.ListViewItem item in ((DockParaListView)(view as CustomView)).ListViewParameter.Items)
+                    foreach (System.Windows.Forms.ListViewItem item in ((DockParaListView)view).ListViewParameter.Items)
                     {
                         if (item.Tag.GetType() == typeof(ParameterListView.ParameterListViewItemInfo))
                         {
@@ -626,7 +625,7 @@ namespace TALTEDEX.Parametereditor
                     ListViewItem.ListViewSubItem subitem = view.SubItemWithCustomControl;
                     ParameterListView.ParameterListViewItemInfo info = (ParameterListView.ParameterListViewItemInfo)subitem.Tag;
 
-                    string selectedValue = ((Control)sender).Text;
+                    string selectedValue = control.Text;
                     try
                     {
                         // The old value is read before writing, so the log can show old and new
@@ -730,7 +729,7 @@ namespace TALTEDEX.Parametereditor
             }
         }
 
-        void ListViewParameter_MouseDownParaID(object sender, EventArgs e)
+        void ListViewParameter_MouseDownName(object sender, EventArgs e)
         {
             ParameterListView.ParameterListViewItemClickEventArgs ev = (ParameterListView.ParameterListViewItemClickEventArgs)e;
             ParameterListView view = (ParameterListView)sender;
@@ -800,8 +799,7 @@ namespace TALTEDEX.Parametereditor
                 editControl = new ComboBox();
                 editControl.RightToLeft = RightToLeft.Yes;
                 ComboBox combo = (ComboBox)editControl;
-                Object[] list = new List<Object>(view.SelectedParameter.AllSubstitutionalTexts).ToArray();
-                combo.Items.AddRange(list);
+                combo.Items.AddRange(new List<Object>(view.SelectedParameter.AllSubstitutionalTexts).ToArray());
             }
             else if (view.SelectedParameter.HasSubstitutionalGroups)
             {
@@ -898,9 +896,8 @@ namespace TALTEDEX.Parametereditor
                     //Load composite
                     if (File.Exists(Application.LocalUserAppDataPath + "\\..\\default.desktop"))
                     {
-                        DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
                         DockPanelMain.SuspendLayout();
-                        DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", m_deserializeDockContent);
+                        DockPanelMain.LoadFromXml(Application.LocalUserAppDataPath + "\\..\\default.desktop", new DeserializeDockContent(deserialize_dock));
                         DockPanelMain.ResumeLayout();
                     }
 
@@ -951,10 +948,10 @@ namespace TALTEDEX.Parametereditor
             // removes the view from ListViews and shifts the next item into slot i.
             while (i < this.ListViews.Count)
             {
-                DockParaListView view = (DockParaListView)this.ListViews[i] as DockParaListView;
+                DockParaListView view = this.ListViews[i];
                 if (view.Device.ConnectionType == Device.CommInterfaceType.ComInterfaceOffline)
                 {
-                    (view as Form).Close();
+                    view.Close();
                 }
                 else
                 {
@@ -970,10 +967,10 @@ namespace TALTEDEX.Parametereditor
                 // device.
                 if (this.CustomViews[i].GetType() == typeof(DockMemoryDump))
                 {
-                    DockMemoryDump view = (DockMemoryDump)this.CustomViews[i] as DockMemoryDump;
+                    DockMemoryDump view = (DockMemoryDump)this.CustomViews[i];
                     if (view.Device.ConnectionType == Device.CommInterfaceType.ComInterfaceOffline)
                     {
-                        (view as Form).Close();
+                        view.Close();
                     }
                     else
                     {
@@ -1263,21 +1260,21 @@ namespace TALTEDEX.Parametereditor
                                 return;
                             }
                         }
-                        Dock_template temp_dfi;
-                        temp_dfi = Dock_fenster_auswaehlen(info.info.id, info.Device);
+                        Dock_template dockWindow;
+                        dockWindow = Dock_fenster_auswaehlen(info.info.id, info.Device);
                         string name = info.info.name;
-                        temp_dfi.Name = name;
-                        temp_dfi.Text = name;
-                        temp_dfi.TabText = name;
-                        temp_dfi.Show(DockPanelMain);
-                        temp_dfi.FormClosed += new FormClosedEventHandler(DockParaListView_DockfensterTabClosed);
-                        temp_dfi.Enter += new EventHandler(DockParaListView_DockfensterTabEnabled);
-                        DockWindowsActive.Add(temp_dfi);
+                        dockWindow.Name = name;
+                        dockWindow.Text = name;
+                        dockWindow.TabText = name;
+                        dockWindow.Show(DockPanelMain);
+                        dockWindow.FormClosed += new FormClosedEventHandler(DockParaListView_DockfensterTabClosed);
+                        dockWindow.Enter += new EventHandler(DockParaListView_DockfensterTabEnabled);
+                        DockWindowsActive.Add(dockWindow);
                         SelectedDevice = info.Device;
                         SelectedGroup = null;
 
                         //Autoupdate
-                        foreach (Parameter para in temp_dfi.used_Parameters.Values)
+                        foreach (Parameter para in dockWindow.used_Parameters.Values)
                         {
                             ParaInterface.TransferListAddParameter(para);
                         }
@@ -1343,10 +1340,10 @@ namespace TALTEDEX.Parametereditor
                 {
                     allParameterList.Add(ParaID, SelectedDevice.Parameters[ParaID]);
                 }
-                foreach (Parameter templ in allParameterList.Values)
+                foreach (Parameter source in allParameterList.Values)
                 {
                     Parameter dest;
-                    if (dev.Parameters.TryGetValue(templ.ParameterID, out dest))
+                    if (dev.Parameters.TryGetValue(source.ParameterID, out dest))
                     {
                         if (!dest.WriteProtected)
                         {
@@ -1355,17 +1352,17 @@ namespace TALTEDEX.Parametereditor
 
                                 // Skips no-file-read parameters and ids 1038, 9 and 6, as the
                                 // trailing note says. Only attempted writes are counted.
-                                if (!dest.FlagIsNoFileRead && templ.ParameterID != 1038 && templ.ParameterID != 9 && templ.ParameterID != 6)//is RunningText, don't write serial number or firmware
+                                if (!dest.FlagIsNoFileRead && source.ParameterID != 1038 && source.ParameterID != 9 && source.ParameterID != 6)//is RunningText, don't write serial number or firmware
                                 {
                                     nParameter++;
                                     try
                                     {
-                                        dest.WriteToDeviceRaw((Object[])templ.Data);
+                                        dest.WriteToDeviceRaw(source.Data);
                                     }
                                     catch (Exception ex)
                                     {
-                                        logger.Error("Write to Device failed. ParameterID: " + templ.ParameterID, ex);
-                                        InfoBox.Show(templ.Name, "Write Error", ex.Message, "ParameterID:" + templ.ParameterID, InfoBox.InfoBoxButtons.OK, InfoBox.InfoBoxIcons.Warning);
+                                        logger.Error("Write to Device failed. ParameterID: " + source.ParameterID, ex);
+                                        InfoBox.Show(source.Name, "Write Error", ex.Message, "ParameterID:" + source.ParameterID, InfoBox.InfoBoxButtons.OK, InfoBox.InfoBoxIcons.Warning);
                                     }
                                 }
                             }
@@ -1392,11 +1389,11 @@ namespace TALTEDEX.Parametereditor
             if (ParentGroupID == SelectedGroupID)
                 return true;
 
-            foreach (Group templ in Groups)
+            foreach (Group group in Groups)
             {
-                if (templ.GroupID == ParentGroupID)
+                if (group.GroupID == ParentGroupID)
                 {
-                    return IsParentGroupSelected(Groups, templ.ParentGroupID, SelectedGroupID);
+                    return IsParentGroupSelected(Groups, group.ParentGroupID, SelectedGroupID);
                 }
             }
             return false;
@@ -1553,7 +1550,7 @@ namespace TALTEDEX.Parametereditor
             if (SelectedDevice.ParameterExists((UInt16)86))
             {
                 // Shows the first raw element of parameter 86.
-                UpdateToolStripStatusLabelParameterset(((Object[])SelectedDevice.Parameters[(UInt16)86].Data)[0]);
+                UpdateToolStripStatusLabelParameterset(SelectedDevice.Parameters[(UInt16)86].Data[0]);
 
                 toolStripStatusLabelParameterset.Visible = true;
 
@@ -1615,9 +1612,9 @@ namespace TALTEDEX.Parametereditor
         void view_OscilloscopeSampleTimeChangedEvent(object sender, EventArgs e)
         {
             Oscilloscope.SampleTimeEventArgs ev = (Oscilloscope.SampleTimeEventArgs)e;
-            foreach (Oscilloscope templ in GraphViews)
+            foreach (Oscilloscope scope in GraphViews)
             {
-                templ.SampleTimeChanged(ev.SampleTime);
+                scope.SampleTimeChanged(ev.SampleTime);
             }
 
             SampleDivider = ev.SampleTime.SampleTime;
@@ -1633,11 +1630,11 @@ namespace TALTEDEX.Parametereditor
             foreach (KeyValuePair<Parameter, int> para in paras)
             {
                 ParaInterface.TransferListRemoveParameter(para.Key, para.Value);
-                foreach (ParameterPointPairList ppp in GraphParaList )
+                foreach (ParameterPointPairList series in GraphParaList )
                 {
-                    if (ppp.Parameter == para.Key)
+                    if (series.Parameter == para.Key)
                     {
-                        GraphParaList.Remove(ppp);
+                        GraphParaList.Remove(series);
                         // The break is required: removing inside the foreach would otherwise throw
                         // on the next step.
                         break;
@@ -1652,11 +1649,11 @@ namespace TALTEDEX.Parametereditor
             ScopeStripMenuItem.DropDownItems.Add(newWindowToolStripMenuItem);
             foreach (Oscilloscope scope in GraphViews)
             {
-                ToolStripMenuItem newDev = new ToolStripMenuItem();
-                newDev.Text = scope.Text;
-                newDev.Tag = scope;
-                newDev.Click += AddToGraphToolStripMenuItem_Click;
-                ScopeStripMenuItem.DropDownItems.Add(newDev);
+                ToolStripMenuItem scopeItem = new ToolStripMenuItem();
+                scopeItem.Text = scope.Text;
+                scopeItem.Tag = scope;
+                scopeItem.Click += AddToGraphToolStripMenuItem_Click;
+                ScopeStripMenuItem.DropDownItems.Add(scopeItem);
             }
         }
 
@@ -1742,8 +1739,8 @@ namespace TALTEDEX.Parametereditor
                     {
                         // The previous Y is repeated at the new time before the new point, so the
                         // curve draws as steps instead of ramps.
-                        double xValueLast = paraList.PointPairList[paraList.PointPairList.Count - 1].Y;
-                        paraList.PointPairList.Add(xValue, xValueLast);
+                        double yValueLast = paraList.PointPairList[paraList.PointPairList.Count - 1].Y;
+                        paraList.PointPairList.Add(xValue, yValueLast);
                     }
 
                     // Reads synchronously from the device on the worker thread.
@@ -1880,14 +1877,14 @@ namespace TALTEDEX.Parametereditor
             {
                 if (d.delegateDoesSupportDevice(dev))
                 {
-                    TreeNode node2 = new TreeNode(d.name);
-                    node2.ToolTipText = d.tooltip;
-                    node2.Tag = new TreeNodeInfo(dev, d);
+                    TreeNode childNode = new TreeNode(d.name);
+                    childNode.ToolTipText = d.tooltip;
+                    childNode.Tag = new TreeNodeInfo(dev, d);
 
-                    node2.ImageIndex = 0;
-                    node2.SelectedImageIndex = 0;
+                    childNode.ImageIndex = 0;
+                    childNode.SelectedImageIndex = 0;
 
-                    search_list.Add(node2);
+                    search_list.Add(childNode);
                 }
             }
             foreach (Group gr in dev.Groups)
@@ -1907,9 +1904,9 @@ namespace TALTEDEX.Parametereditor
                 //Is there any group with this group as parent group?
                 if (!found_visible_para)
                 {
-                    foreach (Group g2 in dev.Groups)
+                    foreach (Group otherGroup in dev.Groups)
                     {
-                        if (g2.ParentGroupID == gr.GroupID)
+                        if (otherGroup.ParentGroupID == gr.GroupID)
                         {
                             found_visible_para = true;
                             break;
@@ -1919,14 +1916,14 @@ namespace TALTEDEX.Parametereditor
 
                 if (found_visible_para)
                 {
-                    TreeNode node2 = new TreeNode(gr.Name);
-                    node2.ToolTipText = gr.Details;
-                    node2.Tag = new TreeNodeInfo(dev, gr);
+                    TreeNode childNode = new TreeNode(gr.Name);
+                    childNode.ToolTipText = gr.Details;
+                    childNode.Tag = new TreeNodeInfo(dev, gr);
 
-                    node2.ImageIndex = 1;
-                    node2.SelectedImageIndex = 1;
-                    node2.ContextMenuStrip = contextMenuStripGroup;
-                    search_list.Add(node2);
+                    childNode.ImageIndex = 1;
+                    childNode.SelectedImageIndex = 1;
+                    childNode.ContextMenuStrip = contextMenuStripGroup;
+                    search_list.Add(childNode);
                 }
             }
             // Several passes are made, because a child can come before its parent. Each pass
@@ -1935,11 +1932,11 @@ namespace TALTEDEX.Parametereditor
             int deep_search = 0;
             do
             {
-                foreach (TreeNode node2 in search_list)
+                foreach (TreeNode childNode in search_list)
                 {
-                    if (AddGroupNode(node2, node))
+                    if (AddGroupNode(childNode, node))
                     {
-                        search_list.Remove(node2);
+                        search_list.Remove(childNode);
                         break;
                     }
                 }
@@ -1950,9 +1947,9 @@ namespace TALTEDEX.Parametereditor
             // insert device in sorting order
             int insert_pos = 0;
             // The position is the number of existing roots that compare lower, ignoring case.
-            foreach (TreeNode i in TreeViewMain.Nodes)
+            foreach (TreeNode rootNode in TreeViewMain.Nodes)
             {
-                if (string.Compare(i.Text, node.Text, true) < 0)
+                if (string.Compare(rootNode.Text, node.Text, true) < 0)
                     insert_pos++;
             }
 
@@ -1974,9 +1971,9 @@ namespace TALTEDEX.Parametereditor
             //Liste der darzustellenden Paras
             Parameter[] ParaList = new Parameter[g.Parameters.Count];
             int i = 0;
-            foreach (Parameter otherP in g.Parameters.Values)
+            foreach (Parameter para in g.Parameters.Values)
             {
-                ParaList[i++] = otherP;
+                ParaList[i++] = para;
             }
 
             view.ParameterListeAnzeigen(ParaList, showSystemParametersToolStripMenuItem.Checked);
@@ -2315,13 +2312,13 @@ namespace TALTEDEX.Parametereditor
                     {
                         filteredParameterList.Add(ParaID, SelectedGroup.Parameters[ParaID]);
                     }
-                    foreach (Group templ in SelectedDevice.Groups)
+                    foreach (Group group in SelectedDevice.Groups)
                     {
-                        if (IsParentGroupSelected(SelectedDevice.Groups, templ.ParentGroupID, SelectedGroup.GroupID))
+                        if (IsParentGroupSelected(SelectedDevice.Groups, group.ParentGroupID, SelectedGroup.GroupID))
                         {
-                            foreach (KeyValuePair<UInt16, Parameter> t2 in templ.Parameters)
+                            foreach (KeyValuePair<UInt16, Parameter> entry in group.Parameters)
                             {
-                                filteredParameterList.Add(t2.Key, t2.Value);
+                                filteredParameterList.Add(entry.Key, entry.Value);
                             }
                         }
                     }
@@ -2357,13 +2354,13 @@ namespace TALTEDEX.Parametereditor
 
                                 // Ids 1038, 9 and 6 are counted as skipped and not written.
                                 if (paraSource.ParameterID == 1038 || paraSource.ParameterID == 9 || paraSource.ParameterID == 6)//is RunningText, don't write serial number or firmware
-                                    skippedParas++; ;
+                                    skippedParas++;
                                 if (paraSource.ParameterID == 1038 || paraSource.ParameterID == 9 || paraSource.ParameterID == 6)//is RunningText, don't write serial number or firmware
                                     continue;
                                 count++;
                                 try
                                 {
-                                    paraDest.WriteToDeviceRaw((Object[])paraSource.Data);
+                                    paraDest.WriteToDeviceRaw(paraSource.Data);
 
                                 }
                                 catch (Exception ex)
@@ -2509,7 +2506,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowName = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowName = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
             }
@@ -2524,7 +2521,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDescription = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowDescription = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
 
@@ -2540,7 +2537,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowValue = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowValue = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
 
@@ -2556,7 +2553,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDataType = ((ToolStripMenuItem)sender).Checked;
+                        ((DockParaListView)view).ListViewParameter.ShowDataType = ((ToolStripMenuItem)sender).Checked;
                     }
                 }
             }
@@ -2571,7 +2568,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ShowDevice = true;
+                        ((DockParaListView)view).ListViewParameter.ShowDevice = true;
                     }
                 }
             }
@@ -2586,7 +2583,7 @@ namespace TALTEDEX.Parametereditor
             {
                 if (view.GetType() == typeof(DockParaListView))
                 {
-                    (view as CustomView as DockParaListView).ListViewParameter.CustomViewUpdateColumns();
+                    (view as DockParaListView).ListViewParameter.CustomViewUpdateColumns();
                 }
             }
 
@@ -2611,42 +2608,42 @@ namespace TALTEDEX.Parametereditor
         private void AddCustomView(CustomView view)
         {
             ToolStripMenuItem item = new ToolStripMenuItem();
-            item.Text = ((Control)view).Text;
-            ((Control)view).Tag = item;
+            item.Text = view.Text;
+            view.Tag = item;
             item.Tag = view;
             if (view.GetType() == typeof(DockMemoryDump))
             {
-                ToolStripMenuItem item2 = new ToolStripMenuItem();
-                item2.Text = "close";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                ToolStripMenuItem subItem = new ToolStripMenuItem();
+                subItem.Text = "close";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
             }
             else if (view.GetType() == typeof(DockParaListView))
             {
-                ToolStripMenuItem item2 = new ToolStripMenuItem();
-                item2.Text = "Edit Elements";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.EditItemsCustomToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                ToolStripMenuItem subItem = new ToolStripMenuItem();
+                subItem.Text = "Edit Elements";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.EditItemsCustomToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "rename";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.toolStripMenuItemRenameTab_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "rename";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.toolStripMenuItemRenameTab_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "close";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "close";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.closeToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
 
-                item2 = new ToolStripMenuItem();
-                item2.Text = "save";
-                item2.Tag = view;
-                item2.Click += new System.EventHandler(this.saveCustomToolStripMenuItem_Click);
-                item.DropDownItems.Add(item2);
+                subItem = new ToolStripMenuItem();
+                subItem.Text = "save";
+                subItem.Tag = view;
+                subItem.Click += new System.EventHandler(this.saveCustomToolStripMenuItem_Click);
+                item.DropDownItems.Add(subItem);
             }
 
             CustomViews.Add(view);
@@ -2806,8 +2803,7 @@ namespace TALTEDEX.Parametereditor
             inputBox.AcceptButton = okButton;
             inputBox.CancelButton = cancelButton;
 
-            DialogResult result = inputBox.ShowDialog();
-            if (result != DialogResult.OK)
+            if (inputBox.ShowDialog() != DialogResult.OK)
                 return;
             view.Name = textBox.Text;
             view.TabText = textBox.Text;
@@ -2833,7 +2829,7 @@ namespace TALTEDEX.Parametereditor
             }
             if (view == null)
                 return;
-            (view as Form).Close();
+            view.Close();
         }
 
         private void saveCustomToolStripMenuItem_Click(object sender, EventArgs e)
@@ -2900,31 +2896,31 @@ namespace TALTEDEX.Parametereditor
         /// Layout: [2] the name, [3] the item count, then one "device;address;paraID" item per
         /// field from [4]. Fewer than five fields returns null.
         /// </summary>
-        private DockParaListView CreateCustomViewFromString(string[] str)
+        private DockParaListView CreateCustomViewFromString(string[] fields)
         {
-            if (str.Length < 5)
+            if (fields.Length < 5)
                 return null;
             DockParaListView view = create_customView();
-            view.Text = str[2];
-            view.Name = str[2];
-            view.TabText = str[2];
-            UInt32 items = Convert.ToUInt32(str[3]);
+            view.Text = fields[2];
+            view.Name = fields[2];
+            view.TabText = fields[2];
+            UInt32 itemCount = Convert.ToUInt32(fields[3]);
 
-            for (UInt32 index = 0; index < items; index++)
+            for (UInt32 index = 0; index < itemCount; index++)
             {
-                string[] items2 = str[4 + index].Split(new char[] { ';' });
+                string[] itemFields = fields[4 + index].Split(new char[] { ';' });
                 foreach (Device dev in ParaInterface.Devices.Values)
                 {
 
                     // The device may match by Name or UserName, but the address must match. The
                     // first device that has the parameter wins.
-                    if (dev.Name == items2[0] || dev.UserName == items2[0])
+                    if (dev.Name == itemFields[0] || dev.UserName == itemFields[0])
                     {
-                        if (dev.Adress == items2[1])
+                        if (dev.Adress == itemFields[1])
                         {
 
                             UInt16 paraID;
-                            if (UInt16.TryParse(items2[2], out paraID))
+                            if (UInt16.TryParse(itemFields[2], out paraID))
                             {
                                 if (dev.ParameterExists(paraID))
                                 {
@@ -2971,11 +2967,11 @@ namespace TALTEDEX.Parametereditor
                 CustomView view = (DockMemoryDump)sender;
                 if (view != null)
                 {
-                    if (CustomViews.Contains(view as CustomView))
+                    if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = ((ToolStripMenuItem)(view as Control).Tag);
-                        customViewToolStripMenu.DropDownItems.Remove(tb);
-                        CustomViews.Remove(view as CustomView);
+                        ToolStripMenuItem menuItem = (ToolStripMenuItem)view.Tag;
+                        customViewToolStripMenu.DropDownItems.Remove(menuItem);
+                        CustomViews.Remove(view);
                     }
                 }
             }
@@ -2990,11 +2986,11 @@ namespace TALTEDEX.Parametereditor
                         ListViews.Remove(view);
                     }
                     ParaInterface.DeviceLost -= view.ListViewNameChanged;
-                    if (CustomViews.Contains(view as CustomView))
+                    if (CustomViews.Contains(view))
                     {
-                        ToolStripMenuItem tb = ((ToolStripMenuItem)(view as Control).Tag);
-                        customViewToolStripMenu.DropDownItems.Remove(tb);
-                        CustomViews.Remove(view as CustomView);
+                        ToolStripMenuItem menuItem = (ToolStripMenuItem)view.Tag;
+                        customViewToolStripMenu.DropDownItems.Remove(menuItem);
+                        CustomViews.Remove(view);
                     }
                     // Releases the transfer-list entries this view added: one per parameter (sub
                     // ID 0), or the memory area for linker rows.
@@ -3032,7 +3028,7 @@ namespace TALTEDEX.Parametereditor
                 {
                     if (view.GetType() == typeof(DockParaListView))
                     {
-                        ((DockParaListView)(view as CustomView)).ListViewParameter.ParameterAktualisieren(pe.Parameter);
+                        ((DockParaListView)view).ListViewParameter.ParameterAktualisieren(pe.Parameter);
                     }
                 }
                 foreach (Dock_template templ in DockWindowsActive)
@@ -3142,10 +3138,10 @@ namespace TALTEDEX.Parametereditor
 
             try
             {
-                foreach (DockParaListView templ in ListViews)
+                foreach (DockParaListView view in ListViews)
                 {
-                    string formtitle = templ.Text;
-                    Parameter[] paraList = templ.ListViewParameter.Parameters;
+                    string formtitle = view.Text;
+                    Parameter[] paraList = view.ListViewParameter.Parameters;
                     replaceInvalidFilenameChars(ref formtitle);
                     string filename = cyclic_save_data_path + "\\Paradata-" + formtitle + ".csv";
                     // The header is written only when the file is new, so restarts append under
@@ -3169,9 +3165,9 @@ namespace TALTEDEX.Parametereditor
                     ostream.Write(DateTime.Now.ToLongTimeString() + "; ");
                     foreach (Parameter p in paraList)
                     {
-                        foreach (string sLine in p.Values)
+                        foreach (string value in p.Values)
                         {
-                            ostream.Write(sLine);
+                            ostream.Write(value);
                             ostream.Write("; ");
 
                         }
@@ -3510,8 +3506,7 @@ namespace TALTEDEX.Parametereditor
                     Properties.Settings.Default.desktop_initaldir = Path.GetDirectoryName(openFile.FileName);
                     Properties.Settings.Default.Save();
                     //load Desktop
-                    DeserializeDockContent m_deserializeDockContent = new DeserializeDockContent(deserialize_dock);
-                    DockPanelMain.LoadFromXml(openFile.FileName, m_deserializeDockContent);
+                    DockPanelMain.LoadFromXml(openFile.FileName, new DeserializeDockContent(deserialize_dock));
                     DockPanelMain.ResumeLayout();
                     Console.WriteLine("Desktop loaded from file " + openFile.FileName);
                 }
@@ -3663,9 +3658,9 @@ namespace TALTEDEX.Parametereditor
 
         private void writeEnableProtectedParametersToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            foreach(DockParaListView para in ListViews)
+            foreach(DockParaListView view in ListViews)
             {
-                para.SetWriteEnableProtectedParameters(writeEnableProtectedParametersToolStripMenuItem.Checked);
+                view.SetWriteEnableProtectedParameters(writeEnableProtectedParametersToolStripMenuItem.Checked);
             }
         }
 
