@@ -1,7 +1,7 @@
 namespace TALTEDEX.Interface.FirmwareUpdate
 {
     /// <summary>
-    /// The namespace TALTEDEX.Interface.FirmwareUpdate, imported by Class1.cs (its only user, so it
+    /// The namespace TALTEDEX.Interface.FirmwareUpdate, imported by ParaDescriptionWebView.cs (its only user, so it
     /// lives here in the Parametereditor). Nothing of it is used; this class only gives the namespace a
     /// declaration (the NamespaceDoc convention).
     /// </summary>
