@@ -256,8 +256,8 @@ namespace TALTEDEX.Parametereditor
             if (typeof(MemoryArea) != sender.GetType()) return;
             MemoryArea ErrorDefMA = (MemoryArea)sender;
 
-            Logfenster.DeviceEntryLogmessage tmp = new Logfenster.DeviceEntryLogmessage(dev, ParaInterface);
-            Logfenster.DeviceEntryLogmessage.ErrorDefinition errdef = new Logfenster.DeviceEntryLogmessage.ErrorDefinition(ErrorDefMA.Data, 0, tmp);
+            Logfenster.DeviceEntryLogmessage devEntry = new Logfenster.DeviceEntryLogmessage(dev, ParaInterface);
+            Logfenster.DeviceEntryLogmessage.ErrorDefinition errdef = new Logfenster.DeviceEntryLogmessage.ErrorDefinition(ErrorDefMA.Data, 0, devEntry);
             // A definition that is not complete yet is shown later, when ErrorIsCompleted fires.
             // The handler then posts itself back to the UI thread.
             if (!errdef.IsComplete)
@@ -323,34 +323,34 @@ namespace TALTEDEX.Parametereditor
                 }
                 catch (Exception e)
                 {
-                    StringBuilder tmp1 = new StringBuilder(Description);
-                    tmp1.Remove(g.Index, g.Length);
-                    tmp1.Insert(g.Index, "<span style=\"color:red;\"><b>\"" + m.Groups[1].Value + "\" " + e.Message + " Parameter ID define not included or Parameter ID not defined?</b></span>");
-                    Description = tmp1.ToString();
+                    StringBuilder markedDescription = new StringBuilder(Description);
+                    markedDescription.Remove(g.Index, g.Length);
+                    markedDescription.Insert(g.Index, "<span style=\"color:red;\"><b>\"" + m.Groups[1].Value + "\" " + e.Message + " Parameter ID define not included or Parameter ID not defined?</b></span>");
+                    Description = markedDescription.ToString();
                     m = tagExp.Match(Description);
                     continue;
                 }
                 if (dev.Parameters.ContainsKey(ID))
                 {
-                    Parameter p1 = dev.Parameters[ID];
+                    Parameter linkedParameter = dev.Parameters[ID];
                     // IDs are recorded so that cleanUp can later unsubscribe and remove them from
                     // the transfer list. An ID that appears twice in the text is subscribed twice.
                     Parameters.Add(ID);
-                    StringBuilder tmp = new StringBuilder(Description);
-                    tmp.Remove(g.Index, g.Length);
-                    tmp.Insert(g.Index, "<a href=\"#\" onclick=\"window.chrome.webview.postMessage('P" + ID.ToString() + "')\" title=\"Parameter ID: " + ID.ToString() + "\">Parameter " + System.Net.WebUtility.HtmlEncode(p1.Name) + "</a> <em>(<span id=" + ID.ToString() + ">" + System.Net.WebUtility.HtmlEncode(Convert.ToString(p1.Value())) + "</span>)</em>");
-                    Description = tmp.ToString();
-                    ParaInterface.TransferListAddParameter(p1);
+                    StringBuilder newDescription = new StringBuilder(Description);
+                    newDescription.Remove(g.Index, g.Length);
+                    newDescription.Insert(g.Index, "<a href=\"#\" onclick=\"window.chrome.webview.postMessage('P" + ID.ToString() + "')\" title=\"Parameter ID: " + ID.ToString() + "\">Parameter " + System.Net.WebUtility.HtmlEncode(linkedParameter.Name) + "</a> <em>(<span id=" + ID.ToString() + ">" + System.Net.WebUtility.HtmlEncode(Convert.ToString(linkedParameter.Value())) + "</span>)</em>");
+                    Description = newDescription.ToString();
+                    ParaInterface.TransferListAddParameter(linkedParameter);
                     // Each new value of a linked parameter is pushed into the span whose id is the
                     // parameter ID, through P_ParameterValueChanged.
-                    p1.ParameterValueChanged += P_ParameterValueChanged;
+                    linkedParameter.ParameterValueChanged += P_ParameterValueChanged;
                 }
                 else
                 {
-                    StringBuilder tmp = new StringBuilder(Description);
-                    tmp.Remove(g.Index, g.Length);
-                    tmp.Insert(g.Index, "<span style=\"color:red;\"><b>ParamterID P" + ID.ToString() + " is missing</b></span>");
-                    Description = tmp.ToString();
+                    StringBuilder newDescription = new StringBuilder(Description);
+                    newDescription.Remove(g.Index, g.Length);
+                    newDescription.Insert(g.Index, "<span style=\"color:red;\"><b>ParamterID P" + ID.ToString() + " is missing</b></span>");
+                    Description = newDescription.ToString();
                 }
                 m = tagExp.Match(Description);
             }
@@ -371,17 +371,17 @@ namespace TALTEDEX.Parametereditor
                 }
                 catch (Exception e)
                 {
-                    StringBuilder tmp1 = new StringBuilder(Description);
-                    tmp1.Remove(g.Index, g.Length);
-                    tmp1.Insert(g.Index, "<span style=\"color:red;\"><b>\"" + m.Groups[1].Value + "\" " + e.Message + " Error ID define not included or Error ID not defined?</b></span>");
-                    Description = tmp1.ToString();
+                    StringBuilder markedDescription = new StringBuilder(Description);
+                    markedDescription.Remove(g.Index, g.Length);
+                    markedDescription.Insert(g.Index, "<span style=\"color:red;\"><b>\"" + m.Groups[1].Value + "\" " + e.Message + " Error ID define not included or Error ID not defined?</b></span>");
+                    Description = markedDescription.ToString();
                     m = tagExp.Match(Description);
                     continue;
                 }
-                StringBuilder tmp = new StringBuilder(Description);
-                tmp.Remove(g.Index, g.Length);
-                tmp.Insert(g.Index, "<a href=\"#\" onclick=\"window.chrome.webview.postMessage('E" + ID.ToString() + "')\" title=\"Error ID: " + ID.ToString() + "\">Error (" + ID.ToString() + ")</a>");
-                Description = tmp.ToString();
+                StringBuilder newDescription = new StringBuilder(Description);
+                newDescription.Remove(g.Index, g.Length);
+                newDescription.Insert(g.Index, "<a href=\"#\" onclick=\"window.chrome.webview.postMessage('E" + ID.ToString() + "')\" title=\"Error ID: " + ID.ToString() + "\">Error (" + ID.ToString() + ")</a>");
+                Description = newDescription.ToString();
                 m = tagExp.Match(Description);
             }
         }
@@ -489,9 +489,9 @@ namespace TALTEDEX.Parametereditor
             if (p.HasSubstitutionalGroups)
             {
                 string s = "";
-                foreach (WETGruppe wer in p.AllSubstitutionalGroups)
+                foreach (WETGruppe substGroup in p.AllSubstitutionalGroups)
                 {
-                    s += System.Net.WebUtility.HtmlEncode(Convert.ToString(wer.bits)) + " = " + System.Net.WebUtility.HtmlEncode(Convert.ToString(wer.Name)) + "<br/>";
+                    s += System.Net.WebUtility.HtmlEncode(Convert.ToString(substGroup.bits)) + " = " + System.Net.WebUtility.HtmlEncode(Convert.ToString(substGroup.Name)) + "<br/>";
                 }
                 htmlCode = htmlCode.Replace("{SubstitutionalGroups}", s);
             }
@@ -580,9 +580,9 @@ namespace TALTEDEX.Parametereditor
             if (Parameters == null) return;
             foreach (ushort pID in Parameters)
             {
-                Parameter p1 = dev.Parameters[pID];
-                p1.ParameterValueChanged -= P_ParameterValueChanged;
-                ParaInterface.TransferListRemoveParameter(p1);
+                Parameter linkedParameter = dev.Parameters[pID];
+                linkedParameter.ParameterValueChanged -= P_ParameterValueChanged;
+                ParaInterface.TransferListRemoveParameter(linkedParameter);
             }
             Parameters = null;
         }
