@@ -575,32 +575,32 @@ namespace TALTEDEX.Parametereditor
 
         public void RecalculateHeaderWidth()
         {
-            // tmp counts through the columns after the ParaID column, which ColumnHeaderAnlegen
+            // column counts through the columns after the ParaID column, which ColumnHeaderAnlegen
             // always adds first, in the same order ColumnHeaderAnlegen adds them.
-            int tmp = 1;
+            int column = 1;
             if (this._ShowParaID)
             {
                 Columns[0].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID;
             }
             if (this._ShowDevice)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDevice;
+                Columns[column++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDevice;
             }
             if (this._ShowName)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithName;
+                Columns[column++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithName;
             }
             if (this._ShowValue)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithValue;
+                Columns[column++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithValue;
             }
             if (this._ShowDescription)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDescription;
+                Columns[column++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDescription;
             }
             if (this._ShowDataType)
             {
-                Columns[tmp++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDataType;
+                Columns[column++].Width = TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDataType;
             }
         }
 
@@ -615,30 +615,30 @@ namespace TALTEDEX.Parametereditor
                 return;
             }
 
-            int tmp = 1;
+            int column = 1;
             if (this._ShowParaID)
             {
                 TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithParaID = Columns[0].Width;
             }
             if (this._ShowDevice)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDevice = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDevice = Columns[column++].Width;
             }
             if (this._ShowName)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithName = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithName = Columns[column++].Width;
             }
             if (this._ShowValue)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithValue = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithValue = Columns[column++].Width;
             }
             if (this._ShowDescription)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDescription = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDescription = Columns[column++].Width;
             }
             if (this._ShowDataType)
             {
-                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDataType = Columns[tmp++].Width;
+                TALTEDEX.Parametereditor.Properties.Settings.Default.ColumnWithDataType = Columns[column++].Width;
             }
             TALTEDEX.Parametereditor.Properties.Settings.Default.Save();
         }
@@ -914,9 +914,9 @@ namespace TALTEDEX.Parametereditor
                             if ( subitemInfo.Group == 0 )
                             { 
                                 // A group 0 row shows the whole value of its sub-index.
-                                if (lvi.SubItems[i].Text != p.Value(itemInfo.ParameterSubID, (ushort)0))
+                                if (lvi.SubItems[i].Text != p.Value(itemInfo.ParameterSubID, 0))
                                 {
-                                    lvi.SubItems[i].Text = p.Value(itemInfo.ParameterSubID, (ushort)0);
+                                    lvi.SubItems[i].Text = p.Value(itemInfo.ParameterSubID, 0);
                                     this.Invalidate(lvi.Bounds);
                                 }
                             } 
@@ -1331,10 +1331,10 @@ namespace TALTEDEX.Parametereditor
             {
                 if (this.SelectedItems.Count > 0)
                 {
-                    ListViewItem tmp = this.SelectedItems[0];
-                    if (tmp.Tag.GetType() == typeof(ParameterListViewItemInfo))
+                    ListViewItem item = this.SelectedItems[0];
+                    if (item.Tag.GetType() == typeof(ParameterListViewItemInfo))
                     {
-                        return ((ParameterListViewItemInfo)tmp.Tag).Parameter;
+                        return ((ParameterListViewItemInfo)item.Tag).Parameter;
                     }
                 }
                 return null;
@@ -1350,10 +1350,10 @@ namespace TALTEDEX.Parametereditor
             {
                 if (this.SelectedItems.Count > 0)
                 {
-                    ListViewItem tmp = this.SelectedItems[0];
-                    if (tmp.Tag.GetType() == typeof(ParameterListViewItemInfo))
+                    ListViewItem item = this.SelectedItems[0];
+                    if (item.Tag.GetType() == typeof(ParameterListViewItemInfo))
                     {
-                        return ((ParameterListViewItemInfo)tmp.Tag).ParameterSubID;
+                        return ((ParameterListViewItemInfo)item.Tag).ParameterSubID;
                     }
                 }
                 return 0;
@@ -1368,10 +1368,10 @@ namespace TALTEDEX.Parametereditor
             {
                 if (this.SelectedItems.Count > 0)
                 {
-                    ListViewItem tmp = this.SelectedItems[0];
-                    if (tmp.Tag.GetType() == typeof(ParameterListViewItemInfo))
+                    ListViewItem item = this.SelectedItems[0];
+                    if (item.Tag.GetType() == typeof(ParameterListViewItemInfo))
                     {
-                        return ((ParameterListViewItemInfo)tmp.Tag).Group;
+                        return ((ParameterListViewItemInfo)item.Tag).Group;
                     }
                 }
                 return 0;
@@ -1383,10 +1383,10 @@ namespace TALTEDEX.Parametereditor
             {
                 if (this.SelectedItems.Count > 0)
                 {
-                    ListViewItem tmp = this.SelectedItems[0];
-                    if (tmp.Tag.GetType() == typeof(LinkerFileParameterListViewItemInfo))
+                    ListViewItem item = this.SelectedItems[0];
+                    if (item.Tag.GetType() == typeof(LinkerFileParameterListViewItemInfo))
                     {
-                        return ((LinkerFileParameterListViewItemInfo)tmp.Tag).Parameter;
+                        return ((LinkerFileParameterListViewItemInfo)item.Tag).Parameter;
                     }
                 }
                 return null;
