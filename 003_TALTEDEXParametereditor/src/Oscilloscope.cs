@@ -158,10 +158,10 @@ namespace TALTEDEX.Parametereditor
         /// Keeps only the points at or after min_time, in their original order, in a new list; the
         /// source list is left unchanged. An empty input gives an empty list.
         /// </summary>
-        private PointPairList SelectTimeFrame(PointPairList p, DateTime min_time)
+        private PointPairList SelectTimeFrame(PointPairList points, DateTime min_time)
         {
             PointPairList pNeu = new PointPairList();
-            foreach (PointPair pp in p)
+            foreach (PointPair pp in points)
             {
                 XDate x = new XDate(pp.X);
                 if (x.DateTime.CompareTo(min_time) >= 0)
@@ -260,20 +260,20 @@ namespace TALTEDEX.Parametereditor
                 }
                 if (FoundParameter)
                 {
-                    PointPairList p = p_list.PointPairList;
+                    PointPairList points = p_list.PointPairList;
 
                     if (Shorten)
                     {
-                        p = this.SelectTimeFrame(p, DataMin);
+                        points = this.SelectTimeFrame(points, DataMin);
                     }
 
                     // A list with zero or one point does not widen the X axis but is still drawn.
-                    if (p.Count > 1)
+                    if (points.Count > 1)
                     {
-                        if (pane.XAxis.Scale.Min > p[0].X)
-                            pane.XAxis.Scale.Min = p[0].X;
-                        if (pane.XAxis.Scale.Max < p[p.Count - 1].X)
-                            pane.XAxis.Scale.Max = p[p.Count - 1].X;
+                        if (pane.XAxis.Scale.Min > points[0].X)
+                            pane.XAxis.Scale.Min = points[0].X;
+                        if (pane.XAxis.Scale.Max < points[points.Count - 1].X)
+                            pane.XAxis.Scale.Max = points[points.Count - 1].X;
                     }
 
                     string name;
@@ -291,7 +291,7 @@ namespace TALTEDEX.Parametereditor
                     if (p_list.Parameter.SubIDCount > 1)
                         name += "[" + p_list.SubID.ToString() + "]";
 
-                    DrawParameterPointPairList(pane, p, colorindex, name);
+                    DrawParameterPointPairList(pane, points, colorindex, name);
                     // Wraps to 0 before the index is used again, so myColors is never indexed past
                     // its end.
                     colorindex++; if (colorindex >= myColors.Length) colorindex = 0;
@@ -319,19 +319,19 @@ namespace TALTEDEX.Parametereditor
                 }
                 if (FoundParameter)
                 {
-                    PointPairList p = p_list.PointPairList;
+                    PointPairList points = p_list.PointPairList;
 
                     if (Shorten)
                     {
-                        p = this.SelectTimeFrame(p, DataMin);
+                        points = this.SelectTimeFrame(points, DataMin);
                     }
 
-                    if (p.Count > 1)
+                    if (points.Count > 1)
                     {
-                        if (pane.XAxis.Scale.Min > p[0].X)
-                            pane.XAxis.Scale.Min = p[0].X;
-                        if (pane.XAxis.Scale.Max < p[p.Count - 1].X)
-                            pane.XAxis.Scale.Max = p[p.Count - 1].X;
+                        if (pane.XAxis.Scale.Min > points[0].X)
+                            pane.XAxis.Scale.Min = points[0].X;
+                        if (pane.XAxis.Scale.Max < points[points.Count - 1].X)
+                            pane.XAxis.Scale.Max = points[points.Count - 1].X;
                     }
 
                     string name;
@@ -349,7 +349,7 @@ namespace TALTEDEX.Parametereditor
                     if (p_list.Parameter.SubIDCount > 1)
                         name += "[" + p_list.SubID.ToString() + "]";
 
-                    LineItem line = DrawParameterPointPairList(pane, p, colorindex, name);
+                    LineItem line = DrawParameterPointPairList(pane, points, colorindex, name);
                     // Curves flagged this way are scaled against Y2, which is only shown below
                     // when at least one right-hand curve exists.
                     line.IsY2Axis = true;
@@ -600,11 +600,9 @@ namespace TALTEDEX.Parametereditor
                 Properties.Settings.Default.ScopeValues_initialDir = Path.GetDirectoryName(dlg.FileName);
                 Properties.Settings.Default.Save();
 
-                string filename = dlg.FileName;
-
                 try
                 {
-                    using (TextWriter tw = new StreamWriter(filename))
+                    using (TextWriter tw = new StreamWriter(dlg.FileName))
                     {
                         WriteCsvDataToStream(tw);
                     }
