@@ -23,7 +23,7 @@ namespace TALTEDEX.Parametereditor
             if (Nav.Count > 0)
             {
                 // Revisiting the current parameter (same instance) leaves the history unchanged.
-                if ((object)Nav[_Index] == (object)p) return;
+                if (Nav[_Index] == p) return;
                 // Adding after stepping back drops every entry ahead of the current one, e.g. 5
                 // entries at index 2 keep 3, then the new one is index 3.
                 Nav.RemoveRange(_Index + 1, Nav.Count - _Index - 1);
