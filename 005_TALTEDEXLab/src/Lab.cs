@@ -361,9 +361,9 @@ namespace TALTEDEX.Lab
 						arg.Device.DeviceInitialize(true, ParaInterface.Licenses);
                     }
 				}
-				ToolStripLabel temp = new ToolStripLabel(arg.Device.Description);
-				temp.Tag = arg.Device;
-				DevicesDropDown.Items.Add(temp);
+				ToolStripLabel label = new ToolStripLabel(arg.Device.Description);
+				label.Tag = arg.Device;
+				DevicesDropDown.Items.Add(label);
 				AlertMessageBoxAddParameters(arg.Device);
 			}
 		}
@@ -387,9 +387,9 @@ namespace TALTEDEX.Lab
 				{
 					DevicesDropDownButton.Text += "s";
 				}
-				ToolStripLabel temp = new ToolStripLabel(arg.Device.Description);
-				temp.Tag = arg.Device;
-				DevicesDropDown.Items.Add(temp);
+				ToolStripLabel label = new ToolStripLabel(arg.Device.Description);
+				label.Tag = arg.Device;
+				DevicesDropDown.Items.Add(label);
 				AlertMessageBoxAddParameters(arg.Device);
 			}
         }
@@ -408,9 +408,9 @@ namespace TALTEDEX.Lab
 				{
 					if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 					{
-						ToolStripLabel temp = new ToolStripLabel(dev.Description);
-						temp.Tag = dev;
-						DevicesDropDown.Items.Add(temp);
+						ToolStripLabel label = new ToolStripLabel(dev.Description);
+						label.Tag = dev;
+						DevicesDropDown.Items.Add(label);
 					}
 				}
 			}
@@ -444,11 +444,11 @@ namespace TALTEDEX.Lab
 					// An address and port that already belong to a TCP device are skipped, so the
 					// same endpoint is never opened twice.
 					bool vorhanden = false;
-					foreach(Device hilf in ParaInterface.Devices.Values)
+					foreach(Device existing in ParaInterface.Devices.Values)
 					{
-						if(hilf.PInterfaceHandler.GetType() == typeof(EthernetParaInterface))
+						if(existing.PInterfaceHandler.GetType() == typeof(EthernetParaInterface))
 						{
-							EthernetParaInterface ParaI = (EthernetParaInterface)hilf.PInterfaceHandler;
+							EthernetParaInterface ParaI = (EthernetParaInterface)existing.PInterfaceHandler;
 							if(ParaI.DevIP.Equals(device.IpAdr) && ParaI.port == device.port)
 							{
 								vorhanden = true;
@@ -468,9 +468,9 @@ namespace TALTEDEX.Lab
 					{
 						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 						{
-							ToolStripLabel temp = new ToolStripLabel(dev.Description);
-							temp.Tag = dev;
-							DevicesDropDown.Items.Add(temp);
+							ToolStripLabel label = new ToolStripLabel(dev.Description);
+							label.Tag = dev;
+							DevicesDropDown.Items.Add(label);
 						}
 					}
 				}
@@ -498,11 +498,11 @@ namespace TALTEDEX.Lab
 				foreach (ip_Device device in UDP_boxform.ip_adressen)
 				{
 					bool vorhanden = false;
-					foreach(Device hilf in ParaInterface.Devices.Values)
+					foreach(Device existing in ParaInterface.Devices.Values)
 					{
-						if(hilf.PInterfaceHandler.GetType() == typeof(UDPParaInterface))
+						if(existing.PInterfaceHandler.GetType() == typeof(UDPParaInterface))
 						{
-							UDPParaInterface ParaI = (UDPParaInterface)hilf.PInterfaceHandler;
+							UDPParaInterface ParaI = (UDPParaInterface)existing.PInterfaceHandler;
 							if(ParaI.DevIP.Equals(device.IpAdr) && ParaI.port == device.port)
 							{
 								vorhanden = true;
@@ -541,9 +541,9 @@ namespace TALTEDEX.Lab
 						{
 							if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 							{
-								ToolStripLabel temp = new ToolStripLabel(dev.Description);
-								temp.Tag = dev;
-								DevicesDropDown.Items.Add(temp);
+								ToolStripLabel label = new ToolStripLabel(dev.Description);
+								label.Tag = dev;
+								DevicesDropDown.Items.Add(label);
 							}
 						}
 					}
@@ -599,9 +599,9 @@ namespace TALTEDEX.Lab
 				{
 					if(!device.isInitialized && device.DeviceInitialize(true, ParaInterface.Licenses))
 					{
-						ToolStripLabel temp = new ToolStripLabel(device.Description);
-						temp.Tag = device;
-						DevicesDropDown.Items.Add(temp);
+						ToolStripLabel label = new ToolStripLabel(device.Description);
+						label.Tag = device;
+						DevicesDropDown.Items.Add(label);
 					}
 				}
 			}
@@ -630,8 +630,8 @@ namespace TALTEDEX.Lab
 					}
 					if (vorhanden == false)
 					{
-						ToolStripLabel temp2 = new ToolStripLabel(dev.Description);
-						DevicesDropDown.Items.Add(temp2);
+						ToolStripLabel newLabel = new ToolStripLabel(dev.Description);
+						DevicesDropDown.Items.Add(newLabel);
 					}
 				}
 			}
@@ -641,16 +641,16 @@ namespace TALTEDEX.Lab
 		{
 			// The button's ToString returns its Text, which was set to the plugin name, so the
 			// lookup is by name.
-			AvailablePlugin hilf = colAvailablePlugins.Find(sender.ToString());
-			if(hilf != null)
+			AvailablePlugin plugin = colAvailablePlugins.Find(sender.ToString());
+			if(plugin != null)
 			{
-				if(hilf.Running == true && hilf.Instance.MultipleInstancesAllowed == false)
+				if(plugin.Running == true && plugin.Instance.MultipleInstancesAllowed == false)
 				{
-					hilf.Instance.BringToFront();
+					plugin.Instance.BringToFront();
 					return;
 				}
-				hilf.Running = true;
-				hilf.Instance.Initialize(ParaInterface, PlugInNotificationEvent, colAvailablePlugins);
+				plugin.Running = true;
+				plugin.Instance.Initialize(ParaInterface, PlugInNotificationEvent, colAvailablePlugins);
 			}
 		}
 
@@ -787,9 +787,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.EthernetSettings.selectedips != null && this.EthernetSettings.selectedips.Count > 0)
 							{
-								foreach (String hilf in this.EthernetSettings.selectedips)
+								foreach (String entry in this.EthernetSettings.selectedips)
 								{
-									ip_Device device = new ip_Device(hilf);
+									ip_Device device = new ip_Device(entry);
 									if (device.IpAdr.Equals(LEA.device.IpAdr) && device.port == LEA.device.port)
 									{
 										enhalten = true;
@@ -809,9 +809,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.EthernetSettings.ips != null && this.EthernetSettings.ips.Count > 0)
 							{
-								foreach (String hilf in this.EthernetSettings.ips)
+								foreach (String entry in this.EthernetSettings.ips)
 								{
-									ip_Device device = new ip_Device(hilf);
+									ip_Device device = new ip_Device(entry);
 									if (device.IpAdr.Equals(LEA.device.IpAdr) && device.port == LEA.device.port)
 									{
 										enhalten = true;
@@ -857,9 +857,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.CANSettings != null && this.CANSettings.Addresses != null && this.CANSettings.Addresses.Count > 0)
 							{
-								foreach (String hilf in this.CANSettings.Addresses)
+								foreach (String entry in this.CANSettings.Addresses)
 								{
-									CAN_Device device = new CAN_Device(hilf);
+									CAN_Device device = new CAN_Device(entry);
 									if (device.Address == LEA.CANAddress)
 									{
 										enhalten = true;
@@ -933,9 +933,9 @@ namespace TALTEDEX.Lab
 					{
 						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 						{
-							ToolStripLabel temp = new ToolStripLabel(dev.Description);
-							temp.Tag = dev;
-							DevicesDropDown.Items.Add(temp);
+							ToolStripLabel label = new ToolStripLabel(dev.Description);
+							label.Tag = dev;
+							DevicesDropDown.Items.Add(label);
 						}
 					}
 				});
@@ -1099,20 +1099,20 @@ namespace TALTEDEX.Lab
 					{
 						// The index is copied before it is incremented, because the lambda below
 						// must capture the line being examined, not the advanced counter.
-						uint hilf = DeviceActualMessageLine[dev];
+						uint line = DeviceActualMessageLine[dev];
 						DeviceActualMessageLine[dev]++;
 						if (DeviceActualMessageLine[dev] == dev.Parameters[90].SubIDCount)
 						{
 							DeviceActualMessageLine[dev] = 0;
 						}
-						if (dev.Parameters[90].Value((ushort)hilf).StartsWith("!"))
+						if (dev.Parameters[90].Value((ushort)line).StartsWith("!"))
 						{
 							// Each alert gets its own thread, so the blocking MessageBox does not
 							// stall the loop or the UI thread. DefaultDesktopOnly lets the box
 							// show up without an owner window.
 							Thread t = new Thread(delegate ()
 							{
-								AlertMessageBox(dev.Parameters[90].Value((ushort)hilf).TrimStart(new char[] { '!' }), "Message from Device " + dev.ToString());
+								AlertMessageBox(dev.Parameters[90].Value((ushort)line).TrimStart(new char[] { '!' }), "Message from Device " + dev.ToString());
 							});
 							t.Start();
 						}
