@@ -525,15 +525,15 @@ namespace TALTEDEX.Lab
 
 		private void LookForCANDevices()
 		{
-			DeviceIpAdrBox_CAN UDP_boxform = new DeviceIpAdrBox_CAN(ref CANSettings, "CAN");
-			if (UDP_boxform.ShowDialog() == DialogResult.OK)
+			DeviceIpAdrBox_CAN CAN_boxform = new DeviceIpAdrBox_CAN(ref CANSettings, "CAN");
+			if (CAN_boxform.ShowDialog() == DialogResult.OK)
 			{
 				Properties.Settings.Default.CANDefaultAddress = CANSettings.defaultAddress;
 				Properties.Settings.Default.CANDevices = CANSettings.Addresses;
 				Properties.Settings.Default.CANSelectedDevices = CANSettings.selectedAddresses;
 				Properties.Settings.Default.Save();
 
-				foreach (CAN_Device device in UDP_boxform.selected_devices)
+				foreach (CAN_Device device in CAN_boxform.selected_devices)
 				{
 					if (ParaInterface.CANLookForDevice(device.Address, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout))
 					{
@@ -715,9 +715,9 @@ namespace TALTEDEX.Lab
 							NewPlugin.Instance = (IPlugInInterface)Activator.CreateInstance(Plugin.GetType(ExportedType.ToString()));
 							NewPlugin.Instance.PlugInClosed += new EventHandler(Instance_PlugInClosed);
 
-							ToolStripMenuItem tstsiConfig = new ToolStripMenuItem();
-							tstsiConfig.DisplayStyle = ToolStripItemDisplayStyle.Image;
-							tstsiConfig.ToolTipText = NewPlugin.Instance.Name + " V" + NewPlugin.Instance.Version;
+							ToolStripMenuItem pluginButton = new ToolStripMenuItem();
+							pluginButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+							pluginButton.ToolTipText = NewPlugin.Instance.Name + " V" + NewPlugin.Instance.Version;
                             object bild = NewPlugin.Instance.GetIcon();
 							// A plugin without an icon is still registered but gets no toolbar
 							// button. It can then only be reached by name, for example
@@ -726,15 +726,15 @@ namespace TALTEDEX.Lab
 							{
 								if(bild.GetType() == typeof(Bitmap))
 								{
-									tstsiConfig.Image = (Bitmap)bild;
+									pluginButton.Image = (Bitmap)bild;
 								}
 								else
 								{
-									tstsiConfig.Image = ((Icon)bild).ToBitmap();
+									pluginButton.Image = ((Icon)bild).ToBitmap();
 								}
-								tstsiConfig.Text = NewPlugin.Instance.Name;
-								tstsiConfig.Click += new EventHandler(OnPlugInClickEventHandler);
-								ToolStripMain.Items.Add(tstsiConfig);
+								pluginButton.Text = NewPlugin.Instance.Name;
+								pluginButton.Click += new EventHandler(OnPlugInClickEventHandler);
+								ToolStripMain.Items.Add(pluginButton);
 							}
 							colAvailablePlugins.Add(NewPlugin);
 							NewPlugin = null;
@@ -1258,9 +1258,9 @@ namespace TALTEDEX.Lab
 		///////////////////////////////////////////////////
 		protected override void OnLocationChanged(EventArgs e)
 		{
-			int screenHeight1 = System.Windows.Forms.Screen.FromControl(this).Bounds.Top;
-			if (Location.Y < (screenHeight1 + 5))
-				Location = new System.Drawing.Point(Location.X, screenHeight1);
+			int screenTop = System.Windows.Forms.Screen.FromControl(this).Bounds.Top;
+			if (Location.Y < (screenTop + 5))
+				Location = new System.Drawing.Point(Location.X, screenTop);
 			base.OnLocationChanged(e);
 		}
 
