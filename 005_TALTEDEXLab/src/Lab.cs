@@ -1122,9 +1122,9 @@ namespace TALTEDEX.Lab
 				{
 					DeviceActualAlertAddress[dev] = Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]);
 					// Reads a fixed 0x10-byte header at the alert address.
-					// AlertMessageReadCompleted1 reads at least bytes 0 to 7 of it.
+					// AlertHeaderReadCompleted reads at least bytes 0 to 7 of it.
 					MemoryArea area = new MemoryArea(DeviceActualAlertAddress[dev], 0x10, dev);
-					area.ReadCompleted += new EventHandler(this.AlertMessageReadCompleted1);
+					area.ReadCompleted += new EventHandler(this.AlertHeaderReadCompleted);
 					dev.ReadMemoryFromDevice(area);
 				}
 			}
@@ -1135,7 +1135,7 @@ namespace TALTEDEX.Lab
 		/// otherwise nothing is shown. Byte 0 gives the text length and bytes 4 to 7 give the text
 		/// address, which is read next.
 		/// </summary>
-		private void AlertMessageReadCompleted1(object sender, EventArgs e)
+		private void AlertHeaderReadCompleted(object sender, EventArgs e)
 		{
 			if(sender.GetType() != typeof(MemoryArea))
 			{
@@ -1147,14 +1147,14 @@ namespace TALTEDEX.Lab
 				if((area.Data[1] & 0x04) > 0)
 				{
 					// Byte 0 limits the message to at most 255 bytes.
-					MemoryArea area2 = new MemoryArea(BitConverter.ToUInt32(area.Data, 4), area.Data[0], area.Device);
-					area2.ReadCompleted += new EventHandler(this.AlertMessageReadCompleted2);
-					area.Device.ReadMemoryFromDevice(area2);
+					MemoryArea textArea = new MemoryArea(BitConverter.ToUInt32(area.Data, 4), area.Data[0], area.Device);
+					textArea.ReadCompleted += new EventHandler(this.AlertTextReadCompleted);
+					area.Device.ReadMemoryFromDevice(textArea);
 				}
 			}
 		}
 
-		private void AlertMessageReadCompleted2(object sender, EventArgs e)
+		private void AlertTextReadCompleted(object sender, EventArgs e)
 		{
 			if (sender.GetType() != typeof(MemoryArea))
 			{
