@@ -1118,9 +1118,9 @@ namespace TALTEDEX.Lab
 						}
 					}
 				}
-				else if (DeviceActualAlertAddress.ContainsKey(dev) && DeviceActualAlertAddress[dev] != Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]) && Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]) != 0)
+				else if (DeviceActualAlertAddress.ContainsKey(dev) && DeviceActualAlertAddress[dev] != Convert.ToUInt32(dev.Parameters[134].Data[0]) && Convert.ToUInt32(dev.Parameters[134].Data[0]) != 0)
 				{
-					DeviceActualAlertAddress[dev] = Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]);
+					DeviceActualAlertAddress[dev] = Convert.ToUInt32(dev.Parameters[134].Data[0]);
 					// Reads a fixed 0x10-byte header at the alert address.
 					// AlertHeaderReadCompleted reads at least bytes 0 to 7 of it.
 					MemoryArea area = new MemoryArea(DeviceActualAlertAddress[dev], 0x10, dev);
