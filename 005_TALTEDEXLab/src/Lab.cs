@@ -400,7 +400,6 @@ namespace TALTEDEX.Lab
         /// </summary>
         private void LookForUSBDevices()
 		{
-			ushort count = (ushort)ParaInterface.Devices.Count;
 			ushort found = ParaInterface.UsbLookForDevices(0x1cbe, -1, ParaInterface.Licenses);
 			if (found > 0)
 			{
@@ -418,7 +417,6 @@ namespace TALTEDEX.Lab
 
 		private void LookForEthernetDevices()
 		{
-			int DevicesStart = ParaInterface.Devices.Count;
 			DeviceIpAdrBoxSettings settings = new DeviceIpAdrBoxSettings();
 			settings.defaultIP1 = Properties.Settings.Default.TCP_DefaultIP1;
 			settings.defaultIP2 = Properties.Settings.Default.TCP_DefaultIP2;
@@ -479,8 +477,6 @@ namespace TALTEDEX.Lab
 
 		private void LookForUDPDevices()
 		{
-			int DevicesStart = ParaInterface.Devices.Count;
-
 			DeviceIpAdrBox_UDP UDP_boxform = new DeviceIpAdrBox_UDP(ref EthernetSettings, "UDP");
 			if (UDP_boxform.ShowDialog() == DialogResult.OK)
 			{
