@@ -275,9 +275,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxStartupSerial.Name = "checkBoxStartupSerial";
 			this.checkBoxStartupSerial.Text = "Search at startup";
 			//
-			// textBoxSerialPorts
-			//
-			//
 			// label1
 			//
 			this.label1.AutoSize = true;
@@ -290,9 +287,6 @@ namespace TALTEDEX.Lab
 			this.textBoxSerialPorts.Location = new Point(10, 90);
 			this.textBoxSerialPorts.Name = "textBoxSerialPorts";
 			this.textBoxSerialPorts.Size = new Size(240, 20);
-			//
-			// numericUpDownSerialBaudrate
-			//
 			//
 			// label2
 			//
@@ -307,9 +301,6 @@ namespace TALTEDEX.Lab
 			this.numericUpDownSerialBaudrate.Name = "numericUpDownSerialBaudrate";
 			this.numericUpDownSerialBaudrate.Size = new Size(100, 20);
 			this.numericUpDownSerialBaudrate.Maximum = new decimal(new int[] { 4000000, 0, 0, 0 });
-			//
-			// comboBoxSerialParity
-			//
 			//
 			// label3
 			//
@@ -326,9 +317,6 @@ namespace TALTEDEX.Lab
 			this.comboBoxSerialParity.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.comboBoxSerialParity.Items.AddRange(new object[] { Parity.None, Parity.Odd, Parity.Even, Parity.Mark, Parity.Space });
 			//
-			// numericUpDownSerialTimeout
-			//
-			//
 			// label4
 			//
 			this.label4.AutoSize = true;
@@ -342,9 +330,6 @@ namespace TALTEDEX.Lab
 			this.numericUpDownSerialTimeout.Name = "numericUpDownSerialTimeout";
 			this.numericUpDownSerialTimeout.Size = new Size(100, 20);
 			this.numericUpDownSerialTimeout.Maximum = new decimal(new int[] { 60000, 0, 0, 0 });
-			//
-			// numericUpDownSerialRetry
-			//
 			//
 			// label5
 			//
@@ -366,9 +351,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxSerialBurst.Location = new Point(10, 220);
 			this.checkBoxSerialBurst.Name = "checkBoxSerialBurst";
 			this.checkBoxSerialBurst.Text = "Burst mode";
-			//
-			// numericUpDownSerialBurstBaudrate
-			//
 			//
 			// label6
 			//
@@ -420,9 +402,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxStartupEthernet.Name = "checkBoxStartupEthernet";
 			this.checkBoxStartupEthernet.Text = "Search at startup";
 			//
-			// numericUpDownEthernetTimeout
-			//
-			//
 			// label7
 			//
 			this.label7.AutoSize = true;
@@ -455,9 +434,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxUseUDP.Name = "checkBoxUseUDP";
 			this.checkBoxUseUDP.Text = "Use UDP";
 			//
-			// numericUpDownUDPTimeout
-			//
-			//
 			// label8
 			//
 			this.label8.AutoSize = true;
@@ -471,9 +447,6 @@ namespace TALTEDEX.Lab
 			this.numericUpDownUDPTimeout.Name = "numericUpDownUDPTimeout";
 			this.numericUpDownUDPTimeout.Size = new Size(100, 20);
 			this.numericUpDownUDPTimeout.Maximum = new decimal(new int[] { 60000, 0, 0, 0 });
-			//
-			// numericUpDownUDPMaxRetries
-			//
 			//
 			// label9
 			//
@@ -539,9 +512,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxStartupCAN.Name = "checkBoxStartupCAN";
 			this.checkBoxStartupCAN.Text = "Search at startup";
 			//
-			// comboBoxCANBaudrate
-			//
-			//
 			// label10
 			//
 			this.label10.AutoSize = true;
@@ -555,9 +525,6 @@ namespace TALTEDEX.Lab
 			this.comboBoxCANBaudrate.Name = "comboBoxCANBaudrate";
 			this.comboBoxCANBaudrate.Size = new Size(100, 20);
 			this.comboBoxCANBaudrate.DropDownStyle = ComboBoxStyle.DropDownList;
-			//
-			// numericUpDownCANHandle
-			//
 			//
 			// label11
 			//
@@ -574,9 +541,6 @@ namespace TALTEDEX.Lab
 			this.numericUpDownCANHandle.Hexadecimal = true;
 			this.numericUpDownCANHandle.Maximum = new decimal(new int[] { 255, 0, 0, 0 });
 			//
-			// numericUpDownCANTimeout
-			//
-			//
 			// label12
 			//
 			this.label12.AutoSize = true;
@@ -590,9 +554,6 @@ namespace TALTEDEX.Lab
 			this.numericUpDownCANTimeout.Name = "numericUpDownCANTimeout";
 			this.numericUpDownCANTimeout.Size = new Size(100, 20);
 			this.numericUpDownCANTimeout.Maximum = new decimal(new int[] { 60000, 0, 0, 0 });
-			//
-			// numericUpDownCANBroadcastID
-			//
 			//
 			// label13
 			//
@@ -648,9 +609,6 @@ namespace TALTEDEX.Lab
 			this.checkBoxUpdateChecks.Location = new Point(10, 20);
 			this.checkBoxUpdateChecks.Name = "checkBoxUpdateChecks";
 			this.checkBoxUpdateChecks.Text = "Check for updates";
-			//
-			// comboBoxHelpLanguage
-			//
 			//
 			// label14
 			//
