@@ -361,9 +361,9 @@ namespace TALTEDEX.Lab
 						arg.Device.DeviceInitialize(true, ParaInterface.Licenses);
                     }
 				}
-				ToolStripLabel temp = new ToolStripLabel(arg.Device.Description);
-				temp.Tag = arg.Device;
-				DevicesDropDown.Items.Add(temp);
+				ToolStripLabel label = new ToolStripLabel(arg.Device.Description);
+				label.Tag = arg.Device;
+				DevicesDropDown.Items.Add(label);
 				AlertMessageBoxAddParameters(arg.Device);
 			}
 		}
@@ -387,9 +387,9 @@ namespace TALTEDEX.Lab
 				{
 					DevicesDropDownButton.Text += "s";
 				}
-				ToolStripLabel temp = new ToolStripLabel(arg.Device.Description);
-				temp.Tag = arg.Device;
-				DevicesDropDown.Items.Add(temp);
+				ToolStripLabel label = new ToolStripLabel(arg.Device.Description);
+				label.Tag = arg.Device;
+				DevicesDropDown.Items.Add(label);
 				AlertMessageBoxAddParameters(arg.Device);
 			}
         }
@@ -400,7 +400,6 @@ namespace TALTEDEX.Lab
         /// </summary>
         private void LookForUSBDevices()
 		{
-			ushort count = (ushort)ParaInterface.Devices.Count;
 			ushort found = ParaInterface.UsbLookForDevices(0x1cbe, -1, ParaInterface.Licenses);
 			if (found > 0)
 			{
@@ -408,9 +407,9 @@ namespace TALTEDEX.Lab
 				{
 					if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 					{
-						ToolStripLabel temp = new ToolStripLabel(dev.Description);
-						temp.Tag = dev;
-						DevicesDropDown.Items.Add(temp);
+						ToolStripLabel label = new ToolStripLabel(dev.Description);
+						label.Tag = dev;
+						DevicesDropDown.Items.Add(label);
 					}
 				}
 			}
@@ -418,7 +417,6 @@ namespace TALTEDEX.Lab
 
 		private void LookForEthernetDevices()
 		{
-			int DevicesStart = ParaInterface.Devices.Count;
 			DeviceIpAdrBoxSettings settings = new DeviceIpAdrBoxSettings();
 			settings.defaultIP1 = Properties.Settings.Default.TCP_DefaultIP1;
 			settings.defaultIP2 = Properties.Settings.Default.TCP_DefaultIP2;
@@ -444,11 +442,11 @@ namespace TALTEDEX.Lab
 					// An address and port that already belong to a TCP device are skipped, so the
 					// same endpoint is never opened twice.
 					bool vorhanden = false;
-					foreach(Device hilf in ParaInterface.Devices.Values)
+					foreach(Device existing in ParaInterface.Devices.Values)
 					{
-						if(hilf.PInterfaceHandler.GetType() == typeof(EthernetParaInterface))
+						if(existing.PInterfaceHandler.GetType() == typeof(EthernetParaInterface))
 						{
-							EthernetParaInterface ParaI = (EthernetParaInterface)hilf.PInterfaceHandler;
+							EthernetParaInterface ParaI = (EthernetParaInterface)existing.PInterfaceHandler;
 							if(ParaI.DevIP.Equals(device.IpAdr) && ParaI.port == device.port)
 							{
 								vorhanden = true;
@@ -468,9 +466,9 @@ namespace TALTEDEX.Lab
 					{
 						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 						{
-							ToolStripLabel temp = new ToolStripLabel(dev.Description);
-							temp.Tag = dev;
-							DevicesDropDown.Items.Add(temp);
+							ToolStripLabel label = new ToolStripLabel(dev.Description);
+							label.Tag = dev;
+							DevicesDropDown.Items.Add(label);
 						}
 					}
 				}
@@ -479,8 +477,6 @@ namespace TALTEDEX.Lab
 
 		private void LookForUDPDevices()
 		{
-			int DevicesStart = ParaInterface.Devices.Count;
-
 			DeviceIpAdrBox_UDP UDP_boxform = new DeviceIpAdrBox_UDP(ref EthernetSettings, "UDP");
 			if (UDP_boxform.ShowDialog() == DialogResult.OK)
 			{
@@ -498,11 +494,11 @@ namespace TALTEDEX.Lab
 				foreach (ip_Device device in UDP_boxform.ip_adressen)
 				{
 					bool vorhanden = false;
-					foreach(Device hilf in ParaInterface.Devices.Values)
+					foreach(Device existing in ParaInterface.Devices.Values)
 					{
-						if(hilf.PInterfaceHandler.GetType() == typeof(UDPParaInterface))
+						if(existing.PInterfaceHandler.GetType() == typeof(UDPParaInterface))
 						{
-							UDPParaInterface ParaI = (UDPParaInterface)hilf.PInterfaceHandler;
+							UDPParaInterface ParaI = (UDPParaInterface)existing.PInterfaceHandler;
 							if(ParaI.DevIP.Equals(device.IpAdr) && ParaI.port == device.port)
 							{
 								vorhanden = true;
@@ -525,15 +521,15 @@ namespace TALTEDEX.Lab
 
 		private void LookForCANDevices()
 		{
-			DeviceIpAdrBox_CAN UDP_boxform = new DeviceIpAdrBox_CAN(ref CANSettings, "CAN");
-			if (UDP_boxform.ShowDialog() == DialogResult.OK)
+			DeviceIpAdrBox_CAN CAN_boxform = new DeviceIpAdrBox_CAN(ref CANSettings, "CAN");
+			if (CAN_boxform.ShowDialog() == DialogResult.OK)
 			{
 				Properties.Settings.Default.CANDefaultAddress = CANSettings.defaultAddress;
 				Properties.Settings.Default.CANDevices = CANSettings.Addresses;
 				Properties.Settings.Default.CANSelectedDevices = CANSettings.selectedAddresses;
 				Properties.Settings.Default.Save();
 
-				foreach (CAN_Device device in UDP_boxform.selected_devices)
+				foreach (CAN_Device device in CAN_boxform.selected_devices)
 				{
 					if (ParaInterface.CANLookForDevice(device.Address, ParaInterface.Licenses, Properties.Settings.Default.CANTimeout))
 					{
@@ -541,9 +537,9 @@ namespace TALTEDEX.Lab
 						{
 							if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 							{
-								ToolStripLabel temp = new ToolStripLabel(dev.Description);
-								temp.Tag = dev;
-								DevicesDropDown.Items.Add(temp);
+								ToolStripLabel label = new ToolStripLabel(dev.Description);
+								label.Tag = dev;
+								DevicesDropDown.Items.Add(label);
 							}
 						}
 					}
@@ -599,9 +595,9 @@ namespace TALTEDEX.Lab
 				{
 					if(!device.isInitialized && device.DeviceInitialize(true, ParaInterface.Licenses))
 					{
-						ToolStripLabel temp = new ToolStripLabel(device.Description);
-						temp.Tag = device;
-						DevicesDropDown.Items.Add(temp);
+						ToolStripLabel label = new ToolStripLabel(device.Description);
+						label.Tag = device;
+						DevicesDropDown.Items.Add(label);
 					}
 				}
 			}
@@ -630,8 +626,8 @@ namespace TALTEDEX.Lab
 					}
 					if (vorhanden == false)
 					{
-						ToolStripLabel temp2 = new ToolStripLabel(dev.Description);
-						DevicesDropDown.Items.Add(temp2);
+						ToolStripLabel newLabel = new ToolStripLabel(dev.Description);
+						DevicesDropDown.Items.Add(newLabel);
 					}
 				}
 			}
@@ -641,16 +637,16 @@ namespace TALTEDEX.Lab
 		{
 			// The button's ToString returns its Text, which was set to the plugin name, so the
 			// lookup is by name.
-			AvailablePlugin hilf = colAvailablePlugins.Find(sender.ToString());
-			if(hilf != null)
+			AvailablePlugin plugin = colAvailablePlugins.Find(sender.ToString());
+			if(plugin != null)
 			{
-				if(hilf.Running == true && hilf.Instance.MultipleInstancesAllowed == false)
+				if(plugin.Running == true && plugin.Instance.MultipleInstancesAllowed == false)
 				{
-					hilf.Instance.BringToFront();
+					plugin.Instance.BringToFront();
 					return;
 				}
-				hilf.Running = true;
-				hilf.Instance.Initialize(ParaInterface, PlugInNotificationEvent, colAvailablePlugins);
+				plugin.Running = true;
+				plugin.Instance.Initialize(ParaInterface, PlugInNotificationEvent, colAvailablePlugins);
 			}
 		}
 
@@ -715,9 +711,9 @@ namespace TALTEDEX.Lab
 							NewPlugin.Instance = (IPlugInInterface)Activator.CreateInstance(Plugin.GetType(ExportedType.ToString()));
 							NewPlugin.Instance.PlugInClosed += new EventHandler(Instance_PlugInClosed);
 
-							ToolStripMenuItem tstsiConfig = new ToolStripMenuItem();
-							tstsiConfig.DisplayStyle = ToolStripItemDisplayStyle.Image;
-							tstsiConfig.ToolTipText = NewPlugin.Instance.Name + " V" + NewPlugin.Instance.Version;
+							ToolStripMenuItem pluginButton = new ToolStripMenuItem();
+							pluginButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+							pluginButton.ToolTipText = NewPlugin.Instance.Name + " V" + NewPlugin.Instance.Version;
                             object bild = NewPlugin.Instance.GetIcon();
 							// A plugin without an icon is still registered but gets no toolbar
 							// button. It can then only be reached by name, for example
@@ -726,15 +722,15 @@ namespace TALTEDEX.Lab
 							{
 								if(bild.GetType() == typeof(Bitmap))
 								{
-									tstsiConfig.Image = (Bitmap)bild;
+									pluginButton.Image = (Bitmap)bild;
 								}
 								else
 								{
-									tstsiConfig.Image = ((Icon)bild).ToBitmap();
+									pluginButton.Image = ((Icon)bild).ToBitmap();
 								}
-								tstsiConfig.Text = NewPlugin.Instance.Name;
-								tstsiConfig.Click += new EventHandler(OnPlugInClickEventHandler);
-								ToolStripMain.Items.Add(tstsiConfig);
+								pluginButton.Text = NewPlugin.Instance.Name;
+								pluginButton.Click += new EventHandler(OnPlugInClickEventHandler);
+								ToolStripMain.Items.Add(pluginButton);
 							}
 							colAvailablePlugins.Add(NewPlugin);
 							NewPlugin = null;
@@ -787,9 +783,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.EthernetSettings.selectedips != null && this.EthernetSettings.selectedips.Count > 0)
 							{
-								foreach (String hilf in this.EthernetSettings.selectedips)
+								foreach (String entry in this.EthernetSettings.selectedips)
 								{
-									ip_Device device = new ip_Device(hilf);
+									ip_Device device = new ip_Device(entry);
 									if (device.IpAdr.Equals(LEA.device.IpAdr) && device.port == LEA.device.port)
 									{
 										enhalten = true;
@@ -809,9 +805,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.EthernetSettings.ips != null && this.EthernetSettings.ips.Count > 0)
 							{
-								foreach (String hilf in this.EthernetSettings.ips)
+								foreach (String entry in this.EthernetSettings.ips)
 								{
-									ip_Device device = new ip_Device(hilf);
+									ip_Device device = new ip_Device(entry);
 									if (device.IpAdr.Equals(LEA.device.IpAdr) && device.port == LEA.device.port)
 									{
 										enhalten = true;
@@ -857,9 +853,9 @@ namespace TALTEDEX.Lab
 							bool enhalten = false;
 							if (this.CANSettings != null && this.CANSettings.Addresses != null && this.CANSettings.Addresses.Count > 0)
 							{
-								foreach (String hilf in this.CANSettings.Addresses)
+								foreach (String entry in this.CANSettings.Addresses)
 								{
-									CAN_Device device = new CAN_Device(hilf);
+									CAN_Device device = new CAN_Device(entry);
 									if (device.Address == LEA.CANAddress)
 									{
 										enhalten = true;
@@ -933,9 +929,9 @@ namespace TALTEDEX.Lab
 					{
 						if (!dev.isInitialized && dev.DeviceInitialize(true, ParaInterface.Licenses))
 						{
-							ToolStripLabel temp = new ToolStripLabel(dev.Description);
-							temp.Tag = dev;
-							DevicesDropDown.Items.Add(temp);
+							ToolStripLabel label = new ToolStripLabel(dev.Description);
+							label.Tag = dev;
+							DevicesDropDown.Items.Add(label);
 						}
 					}
 				});
@@ -1099,32 +1095,32 @@ namespace TALTEDEX.Lab
 					{
 						// The index is copied before it is incremented, because the lambda below
 						// must capture the line being examined, not the advanced counter.
-						uint hilf = DeviceActualMessageLine[dev];
+						uint line = DeviceActualMessageLine[dev];
 						DeviceActualMessageLine[dev]++;
 						if (DeviceActualMessageLine[dev] == dev.Parameters[90].SubIDCount)
 						{
 							DeviceActualMessageLine[dev] = 0;
 						}
-						if (dev.Parameters[90].Value((ushort)hilf).StartsWith("!"))
+						if (dev.Parameters[90].Value((ushort)line).StartsWith("!"))
 						{
 							// Each alert gets its own thread, so the blocking MessageBox does not
 							// stall the loop or the UI thread. DefaultDesktopOnly lets the box
 							// show up without an owner window.
 							Thread t = new Thread(delegate ()
 							{
-								AlertMessageBox(dev.Parameters[90].Value((ushort)hilf).TrimStart(new char[] { '!' }), "Message from Device " + dev.ToString());
+								AlertMessageBox(dev.Parameters[90].Value((ushort)line).TrimStart(new char[] { '!' }), "Message from Device " + dev.ToString());
 							});
 							t.Start();
 						}
 					}
 				}
-				else if (DeviceActualAlertAddress.ContainsKey(dev) && DeviceActualAlertAddress[dev] != Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]) && Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]) != 0)
+				else if (DeviceActualAlertAddress.ContainsKey(dev) && DeviceActualAlertAddress[dev] != Convert.ToUInt32(dev.Parameters[134].Data[0]) && Convert.ToUInt32(dev.Parameters[134].Data[0]) != 0)
 				{
-					DeviceActualAlertAddress[dev] = Convert.ToUInt32(((object[])dev.Parameters[134].Data)[0]);
+					DeviceActualAlertAddress[dev] = Convert.ToUInt32(dev.Parameters[134].Data[0]);
 					// Reads a fixed 0x10-byte header at the alert address.
-					// AlertMessageReadCompleted1 reads at least bytes 0 to 7 of it.
+					// AlertHeaderReadCompleted reads at least bytes 0 to 7 of it.
 					MemoryArea area = new MemoryArea(DeviceActualAlertAddress[dev], 0x10, dev);
-					area.ReadCompleted += new EventHandler(this.AlertMessageReadCompleted1);
+					area.ReadCompleted += new EventHandler(this.AlertHeaderReadCompleted);
 					dev.ReadMemoryFromDevice(area);
 				}
 			}
@@ -1135,7 +1131,7 @@ namespace TALTEDEX.Lab
 		/// otherwise nothing is shown. Byte 0 gives the text length and bytes 4 to 7 give the text
 		/// address, which is read next.
 		/// </summary>
-		private void AlertMessageReadCompleted1(object sender, EventArgs e)
+		private void AlertHeaderReadCompleted(object sender, EventArgs e)
 		{
 			if(sender.GetType() != typeof(MemoryArea))
 			{
@@ -1147,14 +1143,14 @@ namespace TALTEDEX.Lab
 				if((area.Data[1] & 0x04) > 0)
 				{
 					// Byte 0 limits the message to at most 255 bytes.
-					MemoryArea area2 = new MemoryArea(BitConverter.ToUInt32(area.Data, 4), area.Data[0], area.Device);
-					area2.ReadCompleted += new EventHandler(this.AlertMessageReadCompleted2);
-					area.Device.ReadMemoryFromDevice(area2);
+					MemoryArea textArea = new MemoryArea(BitConverter.ToUInt32(area.Data, 4), area.Data[0], area.Device);
+					textArea.ReadCompleted += new EventHandler(this.AlertTextReadCompleted);
+					area.Device.ReadMemoryFromDevice(textArea);
 				}
 			}
 		}
 
-		private void AlertMessageReadCompleted2(object sender, EventArgs e)
+		private void AlertTextReadCompleted(object sender, EventArgs e)
 		{
 			if (sender.GetType() != typeof(MemoryArea))
 			{
@@ -1258,9 +1254,9 @@ namespace TALTEDEX.Lab
 		///////////////////////////////////////////////////
 		protected override void OnLocationChanged(EventArgs e)
 		{
-			int screenHeight1 = System.Windows.Forms.Screen.FromControl(this).Bounds.Top;
-			if (Location.Y < (screenHeight1 + 5))
-				Location = new System.Drawing.Point(Location.X, screenHeight1);
+			int screenTop = System.Windows.Forms.Screen.FromControl(this).Bounds.Top;
+			if (Location.Y < (screenTop + 5))
+				Location = new System.Drawing.Point(Location.X, screenTop);
 			base.OnLocationChanged(e);
 		}
 
