@@ -18,7 +18,7 @@ namespace TALTEDEX.Interface
 			{
 				// Low byte of the running value mixed with the input byte selects the table entry.
 				byte index = (byte)(((crc) & 0xff) ^ bytes[i]);
-				crc = (uint)((crc >> 8) ^ table[index]);
+				crc = (crc >> 8) ^ table[index];
 			}
 			return ~crc;
 		}
@@ -51,7 +51,7 @@ namespace TALTEDEX.Interface
 				{
 					if ((temp & 1) == 1)
 					{
-						temp = (uint)((temp >> 1) ^ poly);
+						temp = (temp >> 1) ^ poly;
 					}
 					else
 					{

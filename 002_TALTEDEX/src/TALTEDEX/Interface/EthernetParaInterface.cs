@@ -202,7 +202,7 @@ namespace TALTEDEX.Interface
                                 {
                                     writer.Write(list[ParaCount].ParaID);
                                     writer.Write(SubIDCount);
-                                    writer.Write((ushort)((ushort)list[ParaCount].SubIDCount - SubIDCount));
+                                    writer.Write((ushort)(list[ParaCount].SubIDCount - SubIDCount));
                                     HeaderSize += 6;
                                     DataSize += SingleParaSize;
                                     ParaCount++;
@@ -219,7 +219,7 @@ namespace TALTEDEX.Interface
                                     ushort SubIDCount_Out = 0;
                                     while (SingleParaSize + SingleParaData + DataSize < 486)
                                     {
-                                        SingleParaSize += (ushort)(SingleParaData);
+                                        SingleParaSize += SingleParaData;
                                         SubIDCount_Out++;
                                     }
                                     if (SingleParaSize <= 0)        // Nichts mehr einzufügen
@@ -683,7 +683,7 @@ namespace TALTEDEX.Interface
         {
             INetFwMgr manager = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr", false));
 
-            string appname = AppDomain.CurrentDomain.BaseDirectory.ToString() + AppDomain.CurrentDomain.FriendlyName;
+            string appname = AppDomain.CurrentDomain.BaseDirectory + AppDomain.CurrentDomain.FriendlyName;
             return true;
         }
         /// <summary>
@@ -749,7 +749,7 @@ namespace TALTEDEX.Interface
                     header.SubID = sr.ReadUInt16();
                     header.Count = sr.ReadUInt16();
                     data = new byte[receive_data_size];
-                    data = sr.ReadBytes((int)receive_data_size);
+                    data = sr.ReadBytes(receive_data_size);
                     Success = true;
                 }
             }
@@ -970,7 +970,7 @@ namespace TALTEDEX.Interface
 
                         Array.Copy(data, 0, valuedata, offset, count);
                         offset += count;
-                    } while (count >= (int)ETH_DATA_SIZE);
+                    } while (count >= ETH_DATA_SIZE);
 
                     using (MemoryStream ms = new MemoryStream(valuedata))
                     {

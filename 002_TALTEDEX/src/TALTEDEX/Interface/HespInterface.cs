@@ -452,7 +452,7 @@ namespace TALTEDEX.Interface
                 // the bytes 01 40 00 give 0x004001: type 1, sender 0, receiver 1.
                 temp2 = temp2 << 8 | temp; 
 
-                Packet.Type = (PacketType)(byte)(temp2 & 0x0F);
+                Packet.Type = (PacketType)(temp2 & 0x0F);
                 Packet.SenderAdr = (ushort)((temp2 >> 4) & 0x03FF);
                 Packet.ReceiverAdr = (ushort)((temp2 >>14) & 0x03FF);
                 if (Packet.Type == PacketType.GRANT)
@@ -535,7 +535,7 @@ namespace TALTEDEX.Interface
                 byte Byte_0 = (byte)(t & 0xFF);
                 ushort Word = (ushort)(t >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 TransmitWriter.Write(this.PacketID);
                 // A scope request is the header plus PacketID (5 bytes), then the CRC, giving 7
@@ -557,7 +557,7 @@ namespace TALTEDEX.Interface
                 byte Byte_0 = (byte)(t & 0xFF);
                 ushort Word = (ushort)(t >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 TransmitWriter.Write(this.ParaId);
                 TransmitWriter.Write(this.SubId);
@@ -565,7 +565,7 @@ namespace TALTEDEX.Interface
                 // be below 16 to survive the round trip through FromStream.
                 byte temp_type = (byte)this.Length;
                 temp_type <<= 4;
-                temp_type |= (byte)(int)this.DataType;
+                temp_type |= (byte)this.DataType;
                 TransmitWriter.Write(temp_type);
                 TransmitWriter.Write(this.Data);
                 this.Crc = MathCrc16.Calc(0xFFFF, p.ToArray(), 12, 0);
@@ -584,7 +584,7 @@ namespace TALTEDEX.Interface
                 byte Byte_0 = (byte)(t & 0xFF);
                 ushort Word = (ushort)(t >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 this.Crc = MathCrc16.Calc(0xFFFF, s.ToArray(), 3, 0);
                 TransmitWriter.Write(this.Crc);

@@ -107,7 +107,7 @@ namespace TALTEDEX.Interface
             if (crc == 0)
             {
                 _version = receiveBuffer[SERIAL_POSITION_Version];
-                _Name = Encoding.UTF8.GetString(receiveBuffer, (int)SERIAL_POSITION_Name, strLen);
+                _Name = Encoding.UTF8.GetString(receiveBuffer, SERIAL_POSITION_Name, strLen);
 
                 // The device must report a version between the supported minimum and the current
                 // actual value, inclusive. Either bound being violated throws.

@@ -36,7 +36,7 @@ namespace TALTEDEX.Interface
                 byte datalength = Generic.GetDataTypeLength((Parameter.DataTypes)_datatype);
                 // The counter follows the data. Its offset is the element count times the element
                 // size. For example, 10 elements of 4 bytes put it at 5 + 40 = 45.
-                ushort Responce_RunningCounter = BitConverter.ToUInt16(receiveBuffer, SERIAL_POSITION_Data + (int)(_Datalength * datalength));
+                ushort Responce_RunningCounter = BitConverter.ToUInt16(receiveBuffer, SERIAL_POSITION_Data + _Datalength * datalength);
                 if (Responce_RunningCounter == ExpectedRunningCounter)
                 {
                     // The data byte count plus nine, one more than the single-byte-length packets.

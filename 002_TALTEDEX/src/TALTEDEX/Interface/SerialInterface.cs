@@ -158,7 +158,7 @@ namespace TALTEDEX.Interface
         /// </summary>
         public string Address
         {
-            get { return "0x" + _DeviceAddress.ToString("X2") + " on " + _HardwarePort.ComPort.ToString(); }
+            get { return "0x" + _DeviceAddress.ToString("X2") + " on " + _HardwarePort.ComPort; }
         }
 
         public string ShortAddress

@@ -126,11 +126,11 @@ namespace TALTEDEX.Interface
                     // Byte 0 is the HID report ID; the device's reply carries the run ID at the
                     // same offset 1.
                     writer.Write((byte)0x00);
-                    writer.Write((byte)this.runID);
-                    writer.Write((byte)CMD);
-                    writer.Write((UInt16)header.ParaID);
-                    writer.Write((UInt16)header.SubID);
-                    writer.Write((UInt16)header.Count);
+                    writer.Write(this.runID);
+                    writer.Write(CMD);
+                    writer.Write(header.ParaID);
+                    writer.Write(header.SubID);
+                    writer.Write(header.Count);
                     writer.Write(data, 0, USB_DATA_SIZE);
                 }
 
@@ -203,11 +203,11 @@ namespace TALTEDEX.Interface
             using (BinaryWriter writer = new BinaryWriter(stream))
             {
                 writer.Write((byte)0x00);
-                writer.Write((byte)thisrunID);
-                writer.Write((byte)CMD);
-                writer.Write((UInt16)header.ParaID);
-                writer.Write((UInt16)header.SubID);
-                writer.Write((UInt16)header.Count);
+                writer.Write(thisrunID);
+                writer.Write(CMD);
+                writer.Write(header.ParaID);
+                writer.Write(header.SubID);
+                writer.Write(header.Count);
                 writer.Write(data, 0, USB_DATA_SIZE);
             }
 
@@ -360,7 +360,7 @@ namespace TALTEDEX.Interface
 
                     header.ParaID = p.ParaID;
                     header.Count = 1;
-                    header.SubID = (ushort)(SubID); 
+                    header.SubID = SubID; 
 
                     if (USB_ReportLesen((byte)PARA_CMD.READ_PARAMETER_DATA, ref header, ref buffer))
                     {
