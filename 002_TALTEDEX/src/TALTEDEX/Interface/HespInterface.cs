@@ -613,8 +613,7 @@ namespace TALTEDEX.Interface
                 packet.SenderAdr = 0;
                 packet.ReceiverAdr = ReceiverAdr;
 
-                MemoryStream packetStream = packet.ToStream();
-                return packetStream;
+                return packet.ToStream();
             }
         }
 

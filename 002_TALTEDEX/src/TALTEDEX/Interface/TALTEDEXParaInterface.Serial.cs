@@ -58,8 +58,7 @@ namespace TALTEDEX.Interface
         /// </summary>
         private static Parameter DescriptionParameter(Device dev, ushort id, Parameter.DataTypes type, ushort subIds)
         {
-            Parameter p = new Parameter(dev, 0, id, "", "", "{0}", "", subIds, type, 0, "");
-            return p;
+            return new Parameter(dev, 0, id, "", "", "{0}", "", subIds, type, 0, "");
         }
 
         /// <summary>

@@ -940,8 +940,7 @@ namespace TALTEDEX.Interface
 
                     if (found)
                     {
-                        string myPath = usb.DevicePathName;
-                        pfadDeviceVerlauf.Add(myPath);
+                        pfadDeviceVerlauf.Add(usb.DevicePathName);
                     }
                 }
                 pathIndex++;
