@@ -252,7 +252,7 @@ namespace TALTEDEX.Interface
 
                                 if (DevStream.DataAvailable)
                                 {
-                                    ushort doffset = 0;
+                                    ushort replyDataSize = 0;
                                     ushort PacketNumber = 0;
                                     byte[] header_data = new byte[14];
                                     int datain = DevStream.Read(header_data, 0, 14);
@@ -269,7 +269,7 @@ namespace TALTEDEX.Interface
                                         }
                                         PacketNumber = sr.ReadUInt16();
                                         sr.ReadUInt16();
-                                        doffset = sr.ReadUInt16();
+                                        replyDataSize = sr.ReadUInt16();
                                         if (PacketNumber >= RequestedSubID.Count || PacketNumber >= RequestedParaID.Count)	// unbekannte Paketnummer
                                         {
                                             Thread.Sleep(50);
@@ -278,8 +278,8 @@ namespace TALTEDEX.Interface
                                         }
                                     }
                                     // Daten aus puffer entnehmen
-                                    byte[] data = new byte[doffset];
-                                    datain = DevStream.Read(data, 0, doffset);
+                                    byte[] data = new byte[replyDataSize];
+                                    datain = DevStream.Read(data, 0, replyDataSize);
                                     using (MemoryStream dstream = new MemoryStream(data))
                                     {
                                         BinaryReader sr = new BinaryReader(dstream);
@@ -400,9 +400,9 @@ namespace TALTEDEX.Interface
                                     return false;
                                 }
                             }
-                            byte[] data1 = new byte[size - 6];
-                            datain = DevStream.Read(data1, 0, size - 6);
-                            using (MemoryStream mstream = new MemoryStream(data1))
+                            byte[] recordData = new byte[size - 6];
+                            datain = DevStream.Read(recordData, 0, size - 6);
+                            using (MemoryStream mstream = new MemoryStream(recordData))
                             {
                                 BinaryReader sr = new BinaryReader(mstream);
                                 counter++;      // ist ein Parameter empfangen
@@ -540,12 +540,12 @@ namespace TALTEDEX.Interface
                                 counter = sr.ReadUInt32();
                                 OffsetCount = sr.ReadInt32();
                             }
-                            byte[] data1 = new byte[size];
-                            datain = DevStream.Read(data1, 0, size);
+                            byte[] scopeData = new byte[size];
+                            datain = DevStream.Read(scopeData, 0, size);
                             datasize += size;
                             if (OffsetCount != ScopeBuffer.Count)
                                 return false;
-                            ScopeBuffer.AddRange(data1);       // Puffer drannhängen
+                            ScopeBuffer.AddRange(scopeData);       // Puffer drannhängen
                         }
                         return true;
                         #endregion
@@ -818,9 +818,9 @@ namespace TALTEDEX.Interface
                 {
 
                     ushort subid = 0;
-                    int counter = 0;
-                    ushort temp_size = (ushort)(p.AnzahlWerte * Parameter.DataTypeSize(p.DataType));
-                    byte[] valuedata = new byte[temp_size];
+                    int offset = 0;
+                    ushort req_size = (ushort)(p.AnzahlWerte * Parameter.DataTypeSize(p.DataType));
+                    byte[] valuedata = new byte[req_size];
 
                     while (subid < p.AnzahlWerte)
                     {
@@ -829,7 +829,7 @@ namespace TALTEDEX.Interface
                         Header.ParaID = p.ParaID;
                         Header.Count = p.AnzahlWerte;
                         Header.SubID = subid;
-                        if (!ETH_ReportAustauschen((int)PARA_CMD.READ_PARAMETER_DATA, ref Header, ref data, 0, temp_size) || Header.Count == 0xffff)
+                        if (!ETH_ReportAustauschen((int)PARA_CMD.READ_PARAMETER_DATA, ref Header, ref data, 0, req_size) || Header.Count == 0xffff)
                         {
                             break;
                         }
@@ -847,9 +847,9 @@ namespace TALTEDEX.Interface
                         {
                             break;
                         }
-                        Array.Copy(data, 0, valuedata, counter, count * Parameter.DataTypeSize(p.DataType));
+                        Array.Copy(data, 0, valuedata, offset, count * Parameter.DataTypeSize(p.DataType));
                         subid += (ushort)count;
-                        counter += count * Parameter.DataTypeSize(p.DataType);
+                        offset += count * Parameter.DataTypeSize(p.DataType);
                     }
                     using (MemoryStream ms = new MemoryStream(valuedata, 0, valuedata.Length))
                     {
