@@ -447,14 +447,14 @@ namespace TALTEDEX.Interface
             {
                 HespPacket Packet = new HespPacket();
                 int temp = ReceiveReader.ReadByte();
-                int temp2 = ReceiveReader.ReadUInt16();
+                int header = ReceiveReader.ReadUInt16();
                 // Rebuild the 24-bit header from one byte plus a little-endian word. For example,
                 // the bytes 01 40 00 give 0x004001: type 1, sender 0, receiver 1.
-                temp2 = temp2 << 8 | temp; 
+                header = header << 8 | temp; 
 
-                Packet.Type = (PacketType)(temp2 & 0x0F);
-                Packet.SenderAdr = (ushort)((temp2 >> 4) & 0x03FF);
-                Packet.ReceiverAdr = (ushort)((temp2 >>14) & 0x03FF);
+                Packet.Type = (PacketType)(header & 0x0F);
+                Packet.SenderAdr = (ushort)((header >> 4) & 0x03FF);
+                Packet.ReceiverAdr = (ushort)((header >>14) & 0x03FF);
                 if (Packet.Type == PacketType.GRANT)
                 {
                     Packet.Crc = ReceiveReader.ReadUInt16();
@@ -530,10 +530,10 @@ namespace TALTEDEX.Interface
 
                 // Receiver in bits 14-23, sender in bits 4-13, type in bits 0-3. Addresses wider
                 // than 10 bits would spill into the bits beyond the 24 that are written.
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
                 TransmitWriter.Write(Word);
 
@@ -552,10 +552,10 @@ namespace TALTEDEX.Interface
                 MemoryStream p = new MemoryStream(new byte[14]);
                 BinaryWriter TransmitWriter = new BinaryWriter(p);
 
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
                 TransmitWriter.Write(Word);
 
@@ -579,10 +579,10 @@ namespace TALTEDEX.Interface
                 MemoryStream s = new MemoryStream(new byte[5]);
                 BinaryWriter TransmitWriter = new BinaryWriter(s);
 
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
                 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
                 TransmitWriter.Write(Word);
 
@@ -810,7 +810,7 @@ namespace TALTEDEX.Interface
                     if (terminate)
                     {
                         BinaryReader scopeReader = new BinaryReader(new MemoryStream(SerialPort.LastReceivedPacket.BulkData));
-                        int l = 0;
+                        int chunkLength = 0;
                         if (packet_count == 0)
                         {
                             size = scopeReader.ReadUInt32();
@@ -818,17 +818,17 @@ namespace TALTEDEX.Interface
                             // Excess beyond size is dropped. For example, with size 10, packet 0
                             // of length 8 yields 4 bytes, and the next packet of length 8 is
                             // clamped to 6.
-                            l = SerialPort.LastReceivedPacket.DataLength - 4;
+                            chunkLength = SerialPort.LastReceivedPacket.DataLength - 4;
                         }
                         else
-                            l = SerialPort.LastReceivedPacket.DataLength;
-                        if ((received_data + l) > size)
-                            l = (int)(size - received_data);
+                            chunkLength = SerialPort.LastReceivedPacket.DataLength;
+                        if ((received_data + chunkLength) > size)
+                            chunkLength = (int)(size - received_data);
 
                         byte[] bufByte;
-                        bufByte = new byte[l];
-                        scopeReader.Read(bufByte, 0, l);
-                        received_data += (uint)l;
+                        bufByte = new byte[chunkLength];
+                        scopeReader.Read(bufByte, 0, chunkLength);
+                        received_data += (uint)chunkLength;
                         ScopeBuffer.AddRange(bufByte);
                         progress.Value = (int)received_data;
                         TimeLabel.Text = timer.Elapsed.Seconds.ToString() + "s";
