@@ -33,14 +33,14 @@ namespace TALTEDEX.Interface
                 _Datalength = (ushort)((receiveBuffer[SERIAL_POSITION_DataLength + 1] << 8) + receiveBuffer[SERIAL_POSITION_DataLength]);
 
                 _datatype = receiveBuffer[SERIAL_POSITION_DataType];
-                byte datalength = Generic.GetDataTypeLength((Parameter.DataTypes)_datatype);
+                byte elementSize = Generic.GetDataTypeLength((Parameter.DataTypes)_datatype);
                 // The counter follows the data. Its offset is the element count times the element
                 // size. For example, 10 elements of 4 bytes put it at 5 + 40 = 45.
-                ushort Responce_RunningCounter = BitConverter.ToUInt16(receiveBuffer, SERIAL_POSITION_Data + _Datalength * datalength);
+                ushort Responce_RunningCounter = BitConverter.ToUInt16(receiveBuffer, SERIAL_POSITION_Data + _Datalength * elementSize);
                 if (Responce_RunningCounter == ExpectedRunningCounter)
                 {
                     // The data byte count plus nine, one more than the single-byte-length packets.
-                    UInt32 ExpectedMessageLength = (UInt32)(_Datalength * datalength) + 1/*Datatype*/ + 1/*calltype*/ + 2/*parameterid*/ + 2/*Subid*/+1/*datalengthbyte1*/+2/*datalengthbyte2*/;
+                    UInt32 ExpectedMessageLength = (UInt32)(_Datalength * elementSize) + 1/*Datatype*/ + 1/*calltype*/ + 2/*parameterid*/ + 2/*Subid*/+1/*datalengthbyte1*/+2/*datalengthbyte2*/;
                     if (receiveBufferPosition != ExpectedMessageLength)
                     {
                         logger.Error("Serial Parameter Error: Wrong Data Length");

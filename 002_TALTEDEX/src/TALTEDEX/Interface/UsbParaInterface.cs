@@ -531,11 +531,11 @@ namespace TALTEDEX.Interface
                     Int32 ValuesPerTransfer = (USB_DATA_SIZE / Parameter.DataTypeSize(p.DataType));
                     Int32 Length = ValuesPerTransfer * Parameter.DataTypeSize(p.DataType);
                     Int32 TransferCount = 1;
-                    byte[] arr = Generic.GetValueData(p, Value);
+                    byte[] buffer = Generic.GetValueData(p, Value);
 
                     using (MemoryStream memStream = new MemoryStream(new byte[(TransferCount * Length)], 0, TransferCount * Length))
                     {
-                        memStream.Write(arr, 0, arr.Length);
+                        memStream.Write(buffer, 0, buffer.Length);
                         memStream.Seek(0, SeekOrigin.Begin);
                         for (int j = 0; j < TransferCount; j++)
                         {
