@@ -167,7 +167,7 @@ namespace TALTEDEX.Interface
                         byte[] SendBuffer = new byte[MAX_ETH_DATA_SIZE];
                         using (MemoryStream SendStream = new MemoryStream(SendBuffer))
                         {
-                            ushort HeaderSize = 14;					    // Start mit 14 Bytes Paketheader belegt;
+                            ushort HeaderSize = tcp_para_header_size;					    // Start mit 14 Bytes Paketheader belegt;
                             ushort DataSize = 0;
                             ushort datapos = 0;
                             BinaryWriter writer = new BinaryWriter(SendStream);     // Schreibenutzung
@@ -254,8 +254,8 @@ namespace TALTEDEX.Interface
                                 {
                                     ushort replyDataSize = 0;
                                     ushort PacketNumber = 0;
-                                    byte[] header_data = new byte[14];
-                                    int datain = DevStream.Read(header_data, 0, 14);
+                                    byte[] header_data = new byte[tcp_para_header_size];
+                                    int datain = DevStream.Read(header_data, 0, tcp_para_header_size);
                                     using (MemoryStream mstream = new MemoryStream(header_data)) // Header auswerten
                                     {
                                         BinaryReader sr = new BinaryReader(mstream);
@@ -388,14 +388,14 @@ namespace TALTEDEX.Interface
                                 TimeoutStopwatch.Restart();
                                 if ((identifier != 0x56AAAFFD) || (datain != 6))  // falsche Paket-ID oder falsche Runid
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }
                                 size = sr.ReadUInt16();
                                 if (size < 6)  // ungültige Paketgröße
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }
@@ -532,7 +532,7 @@ namespace TALTEDEX.Interface
                                 int identifier = sr.ReadInt32();
                                 if ((identifier != 0x56AAAFFC) || (datain != 14))  // falsche Paket-ID oder falsche Runid
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }

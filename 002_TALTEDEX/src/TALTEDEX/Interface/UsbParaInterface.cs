@@ -576,7 +576,7 @@ namespace TALTEDEX.Interface
                 Boolean ret = true;
                 if (OpenPort())
                 {
-                    if (val.Length > 55)
+                    if (val.Length > USB_DATA_SIZE - 1)
                         val = val.Substring(0, USB_DATA_SIZE - 1);
 
                     Int32 Length = val.Length + 1;
