@@ -458,11 +458,11 @@ namespace TALTEDEX.Interface
                 if (Packet.Type == PacketType.GRANT)
                 {
                     Packet.Crc = ReceiveReader.ReadUInt16();
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // A GRANT packet is the 3-byte header followed by the CRC, so the CRC covers
                     // only bytes 0-2.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 3, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 3, 0);
                 }
                 else
                 if (Packet.Type == PacketType.READ_STRING_ACK)
@@ -475,12 +475,12 @@ namespace TALTEDEX.Interface
                     Packet.DataLength = ReceiveReader.ReadByte();
                     Packet.Crc = ReceiveReader.ReadUInt16();
                     Packet.BulkData = ReceiveReader.ReadBytes(Packet.DataLength);
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // The CRC skips its own field at offsets 9-10. It covers the 9 header and id
                     // bytes first, then continues over the bulk data that starts at offset 11.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 9, 0);
-                    Packet.CalculatedCrc = MathCrc16.Calc(Packet.CalculatedCrc, t.ToArray(), Packet.DataLength,11);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 9, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(Packet.CalculatedCrc, stream.ToArray(), Packet.DataLength,11);
                 }
                 else
                     if( Packet.Type == PacketType.READ_SCOPE_ACK)
@@ -489,11 +489,11 @@ namespace TALTEDEX.Interface
                         Packet.DataLength = ReceiveReader.ReadByte();
                         Packet.BulkData = ReceiveReader.ReadBytes(Packet.DataLength);
                         Packet.Crc = ReceiveReader.ReadUInt16();
-                        MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                        t.Seek(0, SeekOrigin.Begin);
+                        MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                        stream.Seek(0, SeekOrigin.Begin);
                         // The CRC follows the data, covering the header (3), PacketID (2), length
                         // (1) and DataLength data bytes. For example, DataLength 8 gives 14 bytes.
-                        Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), (uint)(6 + Packet.DataLength), 0);
+                        Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), (uint)(6 + Packet.DataLength), 0);
                     }
                     else
                 {
@@ -506,11 +506,11 @@ namespace TALTEDEX.Interface
                     
                     Packet.Data = ReceiveReader.ReadUInt32();
                     Packet.Crc = ReceiveReader.ReadUInt16();
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // Fixed 14-byte layout: header (3), ParaId (2), SubId (2), length/type byte
                     // (1), Data (4), with the CRC over those 12 bytes.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 12, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 12, 0);
                 }
                 return Packet;
             }
@@ -563,10 +563,10 @@ namespace TALTEDEX.Interface
                 TransmitWriter.Write(this.SubId);
                 // The size goes in the high nibble and the data type in the low nibble. Both must
                 // be below 16 to survive the round trip through FromStream.
-                byte temp_type = (byte)this.Length;
-                temp_type <<= 4;
-                temp_type |= (byte)this.DataType;
-                TransmitWriter.Write(temp_type);
+                byte lengthAndType = (byte)this.Length;
+                lengthAndType <<= 4;
+                lengthAndType |= (byte)this.DataType;
+                TransmitWriter.Write(lengthAndType);
                 TransmitWriter.Write(this.Data);
                 this.Crc = MathCrc16.Calc(0xFFFF, p.ToArray(), 12, 0);
                 TransmitWriter.Write(this.Crc);
