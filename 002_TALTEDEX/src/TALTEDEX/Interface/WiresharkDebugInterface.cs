@@ -66,8 +66,7 @@ namespace TALTEDEX.Interface
                 us = (uint)((cycleStart.Ticks - t.Ticks) / 10);
 
                 pcap_hdr_p p = new pcap_hdr_p(length, datetime, us);
-                byte[] bytes = p.ToByteArray();
-                handler.Send(bytes);
+                handler.Send(p.ToByteArray());
                 handler.Send(data, (int)length, SocketFlags.None);
             }
             catch
@@ -94,8 +93,7 @@ namespace TALTEDEX.Interface
                 // An error record has a fixed 7-byte payload. The counter is stored low byte
                 // first: 0x1234 → 0x34, 0x12.
                 pcap_hdr_p p = new pcap_hdr_p(7, datetime, us);
-                byte[] bytes = p.ToByteArray();
-                handler.Send(bytes);
+                handler.Send(p.ToByteArray());
                 byte[] error = new byte[7];
                 error[0] = 0;  //channel
                 error[1] = 0x6A; //error
@@ -121,8 +119,7 @@ namespace TALTEDEX.Interface
                 // The snap length is 65535. 147 is the first user-defined pcap link type, so the
                 // analyzer needs a dissector assigned to it.
                 pcap_hdr_g g = new pcap_hdr_g(65535, 147);
-                byte[] data = g.ToByteArray();
-                handler.Send(data);
+                handler.Send(g.ToByteArray());
                 // Create the state object.   
                 StateObject state = new StateObject();
                 state.workSocket = handler;
