@@ -167,7 +167,7 @@ namespace TALTEDEX.Interface
                         byte[] SendBuffer = new byte[MAX_ETH_DATA_SIZE];
                         using (MemoryStream SendStream = new MemoryStream(SendBuffer))
                         {
-                            ushort HeaderSize = 14;					    // Start mit 14 Bytes Paketheader belegt;
+                            ushort HeaderSize = tcp_para_header_size;					    // Start mit 14 Bytes Paketheader belegt;
                             ushort DataSize = 0;
                             ushort datapos = 0;
                             BinaryWriter writer = new BinaryWriter(SendStream);     // Schreibenutzung
@@ -202,7 +202,7 @@ namespace TALTEDEX.Interface
                                 {
                                     writer.Write(list[ParaCount].ParaID);
                                     writer.Write(SubIDCount);
-                                    writer.Write((ushort)((ushort)list[ParaCount].SubIDCount - SubIDCount));
+                                    writer.Write((ushort)(list[ParaCount].SubIDCount - SubIDCount));
                                     HeaderSize += 6;
                                     DataSize += SingleParaSize;
                                     ParaCount++;
@@ -219,7 +219,7 @@ namespace TALTEDEX.Interface
                                     ushort SubIDCount_Out = 0;
                                     while (SingleParaSize + SingleParaData + DataSize < 486)
                                     {
-                                        SingleParaSize += (ushort)(SingleParaData);
+                                        SingleParaSize += SingleParaData;
                                         SubIDCount_Out++;
                                     }
                                     if (SingleParaSize <= 0)        // Nichts mehr einzufügen
@@ -252,10 +252,10 @@ namespace TALTEDEX.Interface
 
                                 if (DevStream.DataAvailable)
                                 {
-                                    ushort doffset = 0;
+                                    ushort replyDataSize = 0;
                                     ushort PacketNumber = 0;
-                                    byte[] header_data = new byte[14];
-                                    int datain = DevStream.Read(header_data, 0, 14);
+                                    byte[] header_data = new byte[tcp_para_header_size];
+                                    int datain = DevStream.Read(header_data, 0, tcp_para_header_size);
                                     using (MemoryStream mstream = new MemoryStream(header_data)) // Header auswerten
                                     {
                                         BinaryReader sr = new BinaryReader(mstream);
@@ -269,7 +269,7 @@ namespace TALTEDEX.Interface
                                         }
                                         PacketNumber = sr.ReadUInt16();
                                         sr.ReadUInt16();
-                                        doffset = sr.ReadUInt16();
+                                        replyDataSize = sr.ReadUInt16();
                                         if (PacketNumber >= RequestedSubID.Count || PacketNumber >= RequestedParaID.Count)	// unbekannte Paketnummer
                                         {
                                             Thread.Sleep(50);
@@ -278,8 +278,8 @@ namespace TALTEDEX.Interface
                                         }
                                     }
                                     // Daten aus puffer entnehmen
-                                    byte[] data = new byte[doffset];
-                                    datain = DevStream.Read(data, 0, doffset);
+                                    byte[] data = new byte[replyDataSize];
+                                    datain = DevStream.Read(data, 0, replyDataSize);
                                     using (MemoryStream dstream = new MemoryStream(data))
                                     {
                                         BinaryReader sr = new BinaryReader(dstream);
@@ -388,21 +388,21 @@ namespace TALTEDEX.Interface
                                 TimeoutStopwatch.Restart();
                                 if ((identifier != 0x56AAAFFD) || (datain != 6))  // falsche Paket-ID oder falsche Runid
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }
                                 size = sr.ReadUInt16();
                                 if (size < 6)  // ungültige Paketgröße
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }
                             }
-                            byte[] data1 = new byte[size - 6];
-                            datain = DevStream.Read(data1, 0, size - 6);
-                            using (MemoryStream mstream = new MemoryStream(data1))
+                            byte[] recordData = new byte[size - 6];
+                            datain = DevStream.Read(recordData, 0, size - 6);
+                            using (MemoryStream mstream = new MemoryStream(recordData))
                             {
                                 BinaryReader sr = new BinaryReader(mstream);
                                 counter++;      // ist ein Parameter empfangen
@@ -532,7 +532,7 @@ namespace TALTEDEX.Interface
                                 int identifier = sr.ReadInt32();
                                 if ((identifier != 0x56AAAFFC) || (datain != 14))  // falsche Paket-ID oder falsche Runid
                                 {
-                                    Thread.Sleep(MAX_ETH_DATA_SIZE);
+                                    Thread.Sleep(500);
                                     while (DevStream.DataAvailable) DevStream.ReadByte();
                                     return false;
                                 }
@@ -540,12 +540,12 @@ namespace TALTEDEX.Interface
                                 counter = sr.ReadUInt32();
                                 OffsetCount = sr.ReadInt32();
                             }
-                            byte[] data1 = new byte[size];
-                            datain = DevStream.Read(data1, 0, size);
+                            byte[] scopeData = new byte[size];
+                            datain = DevStream.Read(scopeData, 0, size);
                             datasize += size;
                             if (OffsetCount != ScopeBuffer.Count)
                                 return false;
-                            ScopeBuffer.AddRange(data1);       // Puffer drannhängen
+                            ScopeBuffer.AddRange(scopeData);       // Puffer drannhängen
                         }
                         return true;
                         #endregion
@@ -683,7 +683,7 @@ namespace TALTEDEX.Interface
         {
             INetFwMgr manager = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr", false));
 
-            string appname = AppDomain.CurrentDomain.BaseDirectory.ToString() + AppDomain.CurrentDomain.FriendlyName;
+            string appname = AppDomain.CurrentDomain.BaseDirectory + AppDomain.CurrentDomain.FriendlyName;
             return true;
         }
         /// <summary>
@@ -749,7 +749,7 @@ namespace TALTEDEX.Interface
                     header.SubID = sr.ReadUInt16();
                     header.Count = sr.ReadUInt16();
                     data = new byte[receive_data_size];
-                    data = sr.ReadBytes((int)receive_data_size);
+                    data = sr.ReadBytes(receive_data_size);
                     Success = true;
                 }
             }
@@ -818,9 +818,9 @@ namespace TALTEDEX.Interface
                 {
 
                     ushort subid = 0;
-                    int counter = 0;
-                    ushort temp_size = (ushort)(p.AnzahlWerte * Parameter.DataTypeSize(p.DataType));
-                    byte[] valuedata = new byte[temp_size];
+                    int offset = 0;
+                    ushort req_size = (ushort)(p.AnzahlWerte * Parameter.DataTypeSize(p.DataType));
+                    byte[] valuedata = new byte[req_size];
 
                     while (subid < p.AnzahlWerte)
                     {
@@ -829,7 +829,7 @@ namespace TALTEDEX.Interface
                         Header.ParaID = p.ParaID;
                         Header.Count = p.AnzahlWerte;
                         Header.SubID = subid;
-                        if (!ETH_ReportAustauschen((int)PARA_CMD.READ_PARAMETER_DATA, ref Header, ref data, 0, temp_size) || Header.Count == 0xffff)
+                        if (!ETH_ReportAustauschen((int)PARA_CMD.READ_PARAMETER_DATA, ref Header, ref data, 0, req_size) || Header.Count == 0xffff)
                         {
                             break;
                         }
@@ -847,9 +847,9 @@ namespace TALTEDEX.Interface
                         {
                             break;
                         }
-                        Array.Copy(data, 0, valuedata, counter, count * Parameter.DataTypeSize(p.DataType));
+                        Array.Copy(data, 0, valuedata, offset, count * Parameter.DataTypeSize(p.DataType));
                         subid += (ushort)count;
-                        counter += count * Parameter.DataTypeSize(p.DataType);
+                        offset += count * Parameter.DataTypeSize(p.DataType);
                     }
                     using (MemoryStream ms = new MemoryStream(valuedata, 0, valuedata.Length))
                     {
@@ -970,7 +970,7 @@ namespace TALTEDEX.Interface
 
                         Array.Copy(data, 0, valuedata, offset, count);
                         offset += count;
-                    } while (count >= (int)ETH_DATA_SIZE);
+                    } while (count >= ETH_DATA_SIZE);
 
                     using (MemoryStream ms = new MemoryStream(valuedata))
                     {

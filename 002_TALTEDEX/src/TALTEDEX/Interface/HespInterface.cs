@@ -447,22 +447,22 @@ namespace TALTEDEX.Interface
             {
                 HespPacket Packet = new HespPacket();
                 int temp = ReceiveReader.ReadByte();
-                int temp2 = ReceiveReader.ReadUInt16();
+                int header = ReceiveReader.ReadUInt16();
                 // Rebuild the 24-bit header from one byte plus a little-endian word. For example,
                 // the bytes 01 40 00 give 0x004001: type 1, sender 0, receiver 1.
-                temp2 = temp2 << 8 | temp; 
+                header = header << 8 | temp; 
 
-                Packet.Type = (PacketType)(byte)(temp2 & 0x0F);
-                Packet.SenderAdr = (ushort)((temp2 >> 4) & 0x03FF);
-                Packet.ReceiverAdr = (ushort)((temp2 >>14) & 0x03FF);
+                Packet.Type = (PacketType)(header & 0x0F);
+                Packet.SenderAdr = (ushort)((header >> 4) & 0x03FF);
+                Packet.ReceiverAdr = (ushort)((header >>14) & 0x03FF);
                 if (Packet.Type == PacketType.GRANT)
                 {
                     Packet.Crc = ReceiveReader.ReadUInt16();
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // A GRANT packet is the 3-byte header followed by the CRC, so the CRC covers
                     // only bytes 0-2.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 3, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 3, 0);
                 }
                 else
                 if (Packet.Type == PacketType.READ_STRING_ACK)
@@ -475,12 +475,12 @@ namespace TALTEDEX.Interface
                     Packet.DataLength = ReceiveReader.ReadByte();
                     Packet.Crc = ReceiveReader.ReadUInt16();
                     Packet.BulkData = ReceiveReader.ReadBytes(Packet.DataLength);
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // The CRC skips its own field at offsets 9-10. It covers the 9 header and id
                     // bytes first, then continues over the bulk data that starts at offset 11.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 9, 0);
-                    Packet.CalculatedCrc = MathCrc16.Calc(Packet.CalculatedCrc, t.ToArray(), Packet.DataLength,11);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 9, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(Packet.CalculatedCrc, stream.ToArray(), Packet.DataLength,11);
                 }
                 else
                     if( Packet.Type == PacketType.READ_SCOPE_ACK)
@@ -489,11 +489,11 @@ namespace TALTEDEX.Interface
                         Packet.DataLength = ReceiveReader.ReadByte();
                         Packet.BulkData = ReceiveReader.ReadBytes(Packet.DataLength);
                         Packet.Crc = ReceiveReader.ReadUInt16();
-                        MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                        t.Seek(0, SeekOrigin.Begin);
+                        MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                        stream.Seek(0, SeekOrigin.Begin);
                         // The CRC follows the data, covering the header (3), PacketID (2), length
                         // (1) and DataLength data bytes. For example, DataLength 8 gives 14 bytes.
-                        Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), (uint)(6 + Packet.DataLength), 0);
+                        Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), (uint)(6 + Packet.DataLength), 0);
                     }
                     else
                 {
@@ -506,11 +506,11 @@ namespace TALTEDEX.Interface
                     
                     Packet.Data = ReceiveReader.ReadUInt32();
                     Packet.Crc = ReceiveReader.ReadUInt16();
-                    MemoryStream t = ReceiveReader.BaseStream as MemoryStream;
-                    t.Seek(0, SeekOrigin.Begin);
+                    MemoryStream stream = ReceiveReader.BaseStream as MemoryStream;
+                    stream.Seek(0, SeekOrigin.Begin);
                     // Fixed 14-byte layout: header (3), ParaId (2), SubId (2), length/type byte
                     // (1), Data (4), with the CRC over those 12 bytes.
-                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, t.ToArray(), 12, 0);
+                    Packet.CalculatedCrc = MathCrc16.Calc(0xFFFF, stream.ToArray(), 12, 0);
                 }
                 return Packet;
             }
@@ -530,12 +530,12 @@ namespace TALTEDEX.Interface
 
                 // Receiver in bits 14-23, sender in bits 4-13, type in bits 0-3. Addresses wider
                 // than 10 bits would spill into the bits beyond the 24 that are written.
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 TransmitWriter.Write(this.PacketID);
                 // A scope request is the header plus PacketID (5 bytes), then the CRC, giving 7
@@ -552,21 +552,21 @@ namespace TALTEDEX.Interface
                 MemoryStream p = new MemoryStream(new byte[14]);
                 BinaryWriter TransmitWriter = new BinaryWriter(p);
 
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 TransmitWriter.Write(this.ParaId);
                 TransmitWriter.Write(this.SubId);
                 // The size goes in the high nibble and the data type in the low nibble. Both must
                 // be below 16 to survive the round trip through FromStream.
-                byte temp_type = (byte)this.Length;
-                temp_type <<= 4;
-                temp_type |= (byte)(int)this.DataType;
-                TransmitWriter.Write(temp_type);
+                byte lengthAndType = (byte)this.Length;
+                lengthAndType <<= 4;
+                lengthAndType |= (byte)this.DataType;
+                TransmitWriter.Write(lengthAndType);
                 TransmitWriter.Write(this.Data);
                 this.Crc = MathCrc16.Calc(0xFFFF, p.ToArray(), 12, 0);
                 TransmitWriter.Write(this.Crc);
@@ -579,12 +579,12 @@ namespace TALTEDEX.Interface
                 MemoryStream s = new MemoryStream(new byte[5]);
                 BinaryWriter TransmitWriter = new BinaryWriter(s);
 
-                int t = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
+                int header = (this.ReceiverAdr << 10 | this.SenderAdr) << 4 | (byte)this.Type;
                 
-                byte Byte_0 = (byte)(t & 0xFF);
-                ushort Word = (ushort)(t >> 8);
+                byte Byte_0 = (byte)(header & 0xFF);
+                ushort Word = (ushort)(header >> 8);
                 TransmitWriter.Write(Byte_0);
-                TransmitWriter.Write((ushort)Word);
+                TransmitWriter.Write(Word);
 
                 this.Crc = MathCrc16.Calc(0xFFFF, s.ToArray(), 3, 0);
                 TransmitWriter.Write(this.Crc);
@@ -613,8 +613,7 @@ namespace TALTEDEX.Interface
                 packet.SenderAdr = 0;
                 packet.ReceiverAdr = ReceiverAdr;
 
-                MemoryStream packetStream = packet.ToStream();
-                return packetStream;
+                return packet.ToStream();
             }
         }
 
@@ -811,7 +810,7 @@ namespace TALTEDEX.Interface
                     if (terminate)
                     {
                         BinaryReader scopeReader = new BinaryReader(new MemoryStream(SerialPort.LastReceivedPacket.BulkData));
-                        int l = 0;
+                        int chunkLength = 0;
                         if (packet_count == 0)
                         {
                             size = scopeReader.ReadUInt32();
@@ -819,17 +818,17 @@ namespace TALTEDEX.Interface
                             // Excess beyond size is dropped. For example, with size 10, packet 0
                             // of length 8 yields 4 bytes, and the next packet of length 8 is
                             // clamped to 6.
-                            l = SerialPort.LastReceivedPacket.DataLength - 4;
+                            chunkLength = SerialPort.LastReceivedPacket.DataLength - 4;
                         }
                         else
-                            l = SerialPort.LastReceivedPacket.DataLength;
-                        if ((received_data + l) > size)
-                            l = (int)(size - received_data);
+                            chunkLength = SerialPort.LastReceivedPacket.DataLength;
+                        if ((received_data + chunkLength) > size)
+                            chunkLength = (int)(size - received_data);
 
                         byte[] bufByte;
-                        bufByte = new byte[l];
-                        scopeReader.Read(bufByte, 0, l);
-                        received_data += (uint)l;
+                        bufByte = new byte[chunkLength];
+                        scopeReader.Read(bufByte, 0, chunkLength);
+                        received_data += (uint)chunkLength;
                         ScopeBuffer.AddRange(bufByte);
                         progress.Value = (int)received_data;
                         TimeLabel.Text = timer.Elapsed.Seconds.ToString() + "s";
