@@ -608,6 +608,7 @@ namespace TALTEDEX.Parametereditor
             Control control = (Control)sender;
             ToolTipError.Hide(control);
             ToolTipError.RemoveAll();
+            control.Leave -= ParameterListView_CustomControl_Leave;
             ((ParameterListView)control.Parent).RemoveCustomControl();
         }
 

@@ -164,6 +164,18 @@ namespace TALTEDEX.Parametereditor.Tests
         }
 
         [Fact]
+        public void InlineEditorLeftByFocusElsewhereGoesAwayAndWritesNothing()
+        {
+            DockParaListView view = OpenGroupOf(101);
+            EditValue(view.ListViewParameter, 101, "abc");
+            Control edit = view.ListViewParameter.Controls.Cast<Control>().Last();
+            edit.Text = "3";
+            Tree.Focus();
+            WaitFor(() => view.ListViewParameter.Controls.Count == 0);
+            Assert.Equal(7, sim.Device.Get(101).Raw[0]);
+        }
+
+        [Fact]
         public void InlineEditorWritesTheDeviceTextOfTheChosenSubstitutionText()
         {
             ParameterWertersatzttexte texts = new ParameterWertersatzttexte { ParaId = 101 };
